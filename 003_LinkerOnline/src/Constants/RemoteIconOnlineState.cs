@@ -1,0 +1,13 @@
+namespace Linker.Online.Constants
+{
+    /// <summary>
+    /// Result of looking up a site's icon; Unknown is the default value 0.
+    /// </summary>
+    public enum RemoteIconOnlineState
+    {
+        Unknown,
+        Missing,
+        Invalid,
+        Available,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Linker.Storage.Contract.Constant
+{
+    /// <summary>
+    /// Result of checking a site icon online.
+    /// </summary>
+    public enum IconOnlineState
+    {
+        Unknown,
+        Missing,
+        Invalid,
+        Available
+    }
+}

@@ -1,0 +1,12 @@
+namespace Linker.Storage.Contract.Constant
+{
+    public enum LogType
+    {
+        LifeTime,
+        /// <summary>
+        /// LifeTime takes the value 0 implicitly.
+        /// </summary>
+        Automatic = 1,
+        User_Click = 1000
+    }
+}

@@ -1,0 +1,17 @@
+using Linker.Engine.AutoFile.Rules.Named.Literal;
+using Linker.Engine.AutoFile.Rules.Static;
+using Linker.Engine.Constant;
+using Linker.Engine.Establisher;
+using Linker.Engine.Model;
+
+
+namespace Linker.WPFGUI.Interfaces
+{
+    /// <summary>
+    /// Editor bound to a single auto-file rule.
+    /// </summary>
+    public interface IRuleEditor
+    {
+        Linker.Engine.AutoFile.Rules.Shared.Rule_Base Rule { get; }
+    }
+}

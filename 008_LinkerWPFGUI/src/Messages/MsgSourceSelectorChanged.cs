@@ -1,0 +1,7 @@
+namespace Linker.WPFGUI.Messages {
+  /// <summary>
+  /// Signal-only message, no payload.
+  /// </summary>
+  public class MsgSourceSelectorChanged {
+  }
+}

@@ -1,0 +1,9 @@
+namespace WelmeLio.Core.Identity.Client.Constant
+{
+    public enum IdentityVerificationStatus
+    {
+        Success,
+        Expired,
+        Invalid
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace WelmeLio.Core.Identity.Client.Errors.Forbidden
+{
+    public class IdentityMissingException : ApplicationException
+    {
+        public IdentityMissingException()
+            : base("Identity is missing") { }
+    }
+}

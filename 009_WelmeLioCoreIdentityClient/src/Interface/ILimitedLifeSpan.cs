@@ -1,0 +1,9 @@
+using System;
+
+namespace WelmeLio.Core.Identity.Client.Interface
+{
+    public interface ILimitedLifeSpan
+    {
+        Boolean HasExpired();
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace WelmeLio.Core.REST.Client.Errors.Mapped
+{
+    /// <summary>
+    /// Exception that will be thrown when a special condition has occurred
+    /// on the server side.
+    /// </summary>
+    [Serializable]
+    public class NotFoundException : WelmeLio.Core.REST.Client.Errors.Shared.RemoteAPIException
+    {
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public NotFoundException(string errorMessage) : base(errorMessage)
+        {
+        }
+          
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public NotFoundException(Exception ex) : base(ex)
+        {
+        }
+    }
+}

@@ -8,6 +8,10 @@ namespace Linker.Storage.Contract.Constant
         Unknown,
         Missing,
         Invalid,
-        Available
+        Available,
+        Unchecked,
+        NotUpdated,
+        ProcessFailed,
+        NoLongerExists
     }
 }

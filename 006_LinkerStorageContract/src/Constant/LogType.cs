@@ -7,6 +7,8 @@ namespace Linker.Storage.Contract.Constant
         /// LifeTime takes the value 0 implicitly.
         /// </summary>
         Automatic = 1,
-        User_Click = 1000
+        User_Click = 1000,
+        Comment,
+        LinkClicked
     }
 }

@@ -25,6 +25,8 @@ namespace Linker.Storage.Contract.Constant
         /// <summary>
         /// Web page is found and is ready to be viewed
         /// </summary>
-        Valid
+        Valid,
+        Unchecked,
+        ResolveSiteFirst
     }
 }

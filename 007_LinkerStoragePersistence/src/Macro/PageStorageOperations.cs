@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using WelmeLio.Core.Data.Persistance.SELRINEX.Interface;
-using WelmeLio.Core.Data.Persistance.SELRINEX.Macro;
+using WelmeLio.Core.Data.Persistance.CRM.Interface;
+using WelmeLio.Core.Data.Persistance.CRM.Macro;
 
 using Linker.Storage.Contract.Constant;
 using Linker.Storage.Contract.Model;
@@ -19,7 +19,7 @@ namespace Linker.Storage.Persistence.Macro
         /// <summary>
         /// Raising ClientVersion together with DateModified marks the page as changed, so it syncs.
         /// </summary>
-        public static void UpdateLinkPageModified(IScopeInstance scopeInstance, ILinkID linkIds)
+        public static void UpdateLinkPageModified(this IScopeInstance scopeInstance, ILinkID linkIds)
         {
             string strSQLCmd = @"UPDATE Page SET
                                 DateModified    = @LastModified,

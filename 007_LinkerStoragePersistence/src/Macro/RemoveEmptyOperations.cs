@@ -1,7 +1,7 @@
 using System;
 
-using WelmeLio.Core.Data.Persistance.SELRINEX.Interface;
-using WelmeLio.Core.Data.Persistance.SELRINEX.Macro;
+using WelmeLio.Core.Data.Persistance.CRM.Interface;
+using WelmeLio.Core.Data.Persistance.CRM.Macro;
 
 using Linker.Storage.Contract.Constant;
 

@@ -7,13 +7,13 @@ namespace Linker.Storage.Persistence.Mapper
 {
     static class FolderMapper
     {
-        internal static Folder ToDTO(FolderEntity entity)
+        internal static Folder ToDTO(this FolderEntity entity)
         {
             if (entity == null) return null;
             return UpdateDTO(entity, new Folder());
         }
 
-        internal static Folder UpdateDTO(FolderEntity entity, Folder dto)
+        internal static Folder UpdateDTO(this FolderEntity entity, Folder dto)
         {
             if (entity == null) return null;
             dto.ID = entity.ID;
@@ -23,7 +23,7 @@ namespace Linker.Storage.Persistence.Mapper
             return dto;
         }
 
-        internal static FolderEntity ToEntity(Folder dto)
+        internal static FolderEntity ToEntity(this Folder dto)
         {
             var newEntity = new FolderEntity
             {
@@ -34,7 +34,7 @@ namespace Linker.Storage.Persistence.Mapper
             return UpdateEntity(dto, newEntity);
         }
 
-        internal static FolderEntity UpdateEntity(Folder dto, FolderEntity entity)
+        internal static FolderEntity UpdateEntity(this Folder dto, FolderEntity entity)
         {
             entity.ParentID = dto.ParentID;
             entity.Name = dto.Name;

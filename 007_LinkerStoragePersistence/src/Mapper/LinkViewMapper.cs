@@ -80,7 +80,7 @@ namespace Linker.Storage.Persistence.Mapper
                 ID = entity.TagID.Value,
                 Name = entity.TagName,
 
-                DisplayColor = entity.TagColor ?? Color.Empty,
+                DisplayColor = entity.TagColor ?? Color.Empty.ToArgb(),
             };
         }
         internal static LinkViewFolder ToViewFolder(LinkViewView entity)

@@ -107,7 +107,7 @@ namespace Linker.Storage.Persistence.Mapper
         #endregion
 
         #region OnlineIcon
-        internal static OnlineIcon ToDTO(OnlineIconEntity entity)
+        internal static OnlineIcon ToDTO(this OnlineIconEntity entity)
         {
             if (entity == null) return null;
             // Icons are keyed by their path, not by a page, so no link identity is needed.

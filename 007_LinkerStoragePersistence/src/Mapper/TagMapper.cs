@@ -7,7 +7,7 @@ namespace Linker.Storage.Persistence.Mapper
 {
     static class TagMapper
     {
-        internal static Tag ToDTO(TagEntity entity)
+        internal static Tag ToDTO(this TagEntity entity)
         {
             if (entity == null) return null;
             return UpdateDTO(entity, new Tag());

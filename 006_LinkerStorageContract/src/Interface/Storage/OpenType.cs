@@ -16,5 +16,10 @@ namespace Linker.Storage.Contract.Interface.Storage
         No_Folders,
         No_Tags,
         Deleted,
+        CheckedOut,
+        MyNotes,
+        Recent,
+        Bookmarks,
+        FileOrFolder
     }
 }

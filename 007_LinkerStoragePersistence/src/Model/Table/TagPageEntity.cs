@@ -12,7 +12,7 @@ namespace Linker.Storage.Persistence.Model.Table
     /// sync can still see them.
     /// </summary>
     [Table("TagPage")]
-    public class TagPageEntity : ITrackDeleteItem, ISyncItem
+    public class TagPageEntity : ITrackDeleteItem, ITrackItem, ISyncItem
     {
         [Key]
         public Guid TagID { get; set; }

@@ -5,15 +5,12 @@ using System.Text;
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Interface.Storage.Batch;
 using Linker.Storage.Contract.Model.Composite;
-using Linker.Storage.Contract.Model.Content;
 using Linker.Storage.Persistence.Helper;
 using Linker.Storage.Persistence.Mapper;
 using Linker.Storage.Persistence.Macro;
-using Linker.Storage.Persistence.Model.Content;
 using Linker.Storage.Persistence.Model.View;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
-using WelmeLio.Core.Data.Persistance.CRM.Macro.SQL;
 
 namespace Linker.Storage.Persistence.Storage.Batch
 {

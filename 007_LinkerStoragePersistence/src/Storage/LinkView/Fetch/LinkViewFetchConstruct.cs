@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Linker.Storage.Contract.Interface.Common;
-using Linker.Storage.Contract.Model.Common;
 using Linker.Storage.Contract.Model.Composite;
 using Linker.Storage.Contract.Model.Parameter;
 using WelmeLio.Core.Data.Model.Common;
 using WelmeLio.Core.Data.Persistance.CRM.Helper;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
-using WelmeLio.Core.Data.Schema.TSQLGenerator.Common;
-using WelmeLio.Core.Web.Utility.ExceptionHandler;
 
 namespace Linker.Storage.Persistence.Storage.LinkView.Fetch
 {
@@ -55,7 +52,7 @@ namespace Linker.Storage.Persistence.Storage.LinkView.Fetch
         /// </summary>
         protected override void AddScopeWHEREExpression(List<string> sqlLines, dynamic dynParams, bool bNoTags)
         {
-            base.AddScopeWHEREExpression(sqlLines, dynParams, bNoTags);
+            base.AddScopeWHEREExpression(sqlLines, (object)dynParams, bNoTags);
         }
     }
 }

@@ -4,15 +4,12 @@ using System.Dynamic;
 using System.Linq;
 using System.Text;
 using Linker.Storage.Contract.Model.Parameter;
-using Linker.Storage.Persistence.Model.Content;
 using Linker.Storage.Persistence.Model.Lifetime;
-using Linker.Storage.Persistence.Model.SQL;
 using Linker.Storage.Persistence.Model.View;
 using WelmeLio.Core.Data.Model.Common;
 using WelmeLio.Core.Data.Model.Interfaces.Lifetime;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
-using WelmeLio.Core.Data.Persistance.CRM.Macro.SQL;
 
 namespace Linker.Storage.Persistence.Storage.LinkView.Fetch
 {

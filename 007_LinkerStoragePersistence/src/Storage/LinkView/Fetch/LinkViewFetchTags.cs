@@ -84,7 +84,7 @@ namespace Linker.Storage.Persistence.Storage.LinkView.Fetch
             sqlLines.Add("Page.ID IN (SELECT PageID FROM TagPage WHERE TagID IN @tagIDs AND DateDeleted IS NULL)");
             dynParams.tagIDs = _aguidTagID;
 
-            base.AddScopeWHEREExpression(sqlLines, dynParams, bNoTags);
+            base.AddScopeWHEREExpression(sqlLines, (object)dynParams, bNoTags);
         }
     }
 }

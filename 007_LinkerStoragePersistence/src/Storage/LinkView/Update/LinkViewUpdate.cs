@@ -2,18 +2,16 @@ using System;
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Interface.Storage.ListView;
 using Linker.Storage.Contract.Model.Composite;
-using Linker.Storage.Contract.Model.Entity;
 using Linker.Storage.Persistence.Mapper;
 using Linker.Storage.Persistence.Model.Table;
 using WelmeLio.Core.Data.Model.Common;
 using WelmeLio.Core.Data.Persistance.CRM.Helper;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
-using WelmeLio.Core.Data.Schema.TSQLGenerator.Common;
-using WelmeLio.Core.Web.Utility.ExceptionHandler;
 
 namespace Linker.Storage.Persistence.Storage.LinkView.Update
 {
+    using LinkView = Linker.Storage.Contract.Model.Composite.LinkView;
     /// <summary>
     ///     Contains the code to update the tables when there are additions and deletions in the link/list view.
     /// </summary>
@@ -85,7 +83,7 @@ namespace Linker.Storage.Persistence.Storage.LinkView.Update
             ICRUDOperator<SiteEntity> crudOperatorSite = CRUDOperatorCache.Operator<SiteEntity>(_scopeConnection);
             // Existing site and page rows are left untouched; only missing rows are created, so
             // calling this twice for the same item inserts nothing the second time.
-            SiteEntity dtoSite = crudOperatorSite.FetchSingle(_scopeConnection, new { SiteID = item.SiteID });
+            SiteEntity dtoSite = crudOperatorSite.FetchSingle(_scopeConnection, new { ID = item.SiteID });
             if (dtoSite == null)
             {
                 dtoSite = LinkMapper.CreateSite(item.SiteID, item.SitePath);
@@ -93,7 +91,7 @@ namespace Linker.Storage.Persistence.Storage.LinkView.Update
             }
 
             PageEntity dtoPage =
-                crudOperatorPage.FetchSingle(_scopeConnection, new { PageID = item.PageID, SiteID = item.SiteID });
+                crudOperatorPage.FetchSingle(_scopeConnection, new { ID = item.PageID, SiteID = item.SiteID });
             if (dtoPage == null)
             {
                 dtoPage = LinkMapper.CreatePage(dtoSite, item.PageID, item.PagePath);

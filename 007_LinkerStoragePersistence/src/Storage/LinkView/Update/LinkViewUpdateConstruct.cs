@@ -1,16 +1,15 @@
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Model.Composite;
-using Linker.Storage.Contract.Model.Entity;
 using Linker.Storage.Persistence.Macro;
 using Linker.Storage.Persistence.Mapper;
 using Linker.Storage.Persistence.Model.Table;
 using WelmeLio.Core.Data.Persistance.CRM.Helper;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
-using WelmeLio.Core.Web.Utility.ExceptionHandler;
 
 namespace Linker.Storage.Persistence.Storage.LinkView.Update
 {
+    using LinkView = Linker.Storage.Contract.Model.Composite.LinkView;
     /// <summary>
     ///     Contains the code to update the Model.Link table when we are creating a total search list of links.
     /// </summary>
@@ -46,7 +45,7 @@ namespace Linker.Storage.Persistence.Storage.LinkView.Update
                 Connection,
                 new
                     {
-                        PageID = linkUrl.PageID, 
+                        ID = linkUrl.PageID, 
                         SiteID = linkUrl.SiteID
                     });
         }
@@ -70,7 +69,7 @@ namespace Linker.Storage.Persistence.Storage.LinkView.Update
                 Connection,
                 new
                     {
-                        PageID = item.PageID, 
+                        ID = item.PageID, 
                         SiteID = item.SiteID
                     });
         }

@@ -1,17 +1,16 @@
 using System;
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Model.Composite;
-using Linker.Storage.Contract.Model.Entity;
 using Linker.Storage.Persistence.Macro;
 using Linker.Storage.Persistence.Mapper;
 using Linker.Storage.Persistence.Model.Table;
 using WelmeLio.Core.Data.Persistance.CRM.Helper;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
-using WelmeLio.Core.Web.Utility.ExceptionHandler;
 
 namespace Linker.Storage.Persistence.Storage.LinkView.Update
 {
+    using LinkView = Linker.Storage.Contract.Model.Composite.LinkView;
     /// <summary>
     ///     Contains the code to update the fat model.FolderPage table when we are showing a ListVeiw.
     /// </summary>

@@ -2,16 +2,15 @@ using System;
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Interface.Storage;
 using Linker.Storage.Contract.Model.Composite;
-using Linker.Storage.Contract.Model.Entity;
 using Linker.Storage.Persistence.Mapper;
 using Linker.Storage.Persistence.Model.Table;
 using WelmeLio.Core.Data.Persistance.CRM.Helper;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
-using WelmeLio.Core.Web.Utility.ExceptionHandler;
 
 namespace Linker.Storage.Persistence.Storage.LinkView.Update
 {
+    using LinkView = Linker.Storage.Contract.Model.Composite.LinkView;
     /// <summary>
     ///     Contains the code to update the fat link link table when we are showing a basic Open File Dialog box.
     /// </summary>
@@ -52,7 +51,7 @@ namespace Linker.Storage.Persistence.Storage.LinkView.Update
                     Connection,
                     new
                         {
-                            PageID = linkUrl.PageID, 
+                            ID = linkUrl.PageID, 
                             SiteID = linkUrl.SiteID
                         });
                 return;
@@ -87,7 +86,7 @@ namespace Linker.Storage.Persistence.Storage.LinkView.Update
                 Connection,
                 new
                     {
-                        PageID = item.PageID, 
+                        ID = item.PageID, 
                         SiteID = item.SiteID
                     });
         }

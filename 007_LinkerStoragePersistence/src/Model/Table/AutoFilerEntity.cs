@@ -1,0 +1,44 @@
+using WelmeLio.Core.Data.Model.Attributes;
+using WelmeLio.Core.Data.Model.Interfaces.Lifetime;
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Linker.Storage.Persistence.Model.Table
+{
+    /// <summary>
+    /// An auto-filer (a named rule set) and its data. Deleting removes the row (DateDeleted stays
+    /// NULL), so a name added again after a delete is live
+    /// </summary>
+    [Table("AutoFiler")]
+    public class AutoFilerEntity : ITrackItem
+    {
+        [Key]
+        public Guid ID { get; set; }
+
+        [Required]
+        [MaxLength(255)]
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The rules as stored text
+        /// </summary>
+        [DataType(DataType.Text)]
+        public string Value { get; set; }
+
+        /// <summary>
+        /// See ITrackItem
+        /// </summary>
+        public DateTime DateCreated { get; set; }
+
+        /// <summary>
+        /// See ITrackItem
+        /// </summary>
+        public DateTime? DateModified { get; set; }
+
+        /// <summary>
+        /// Not set by this storage; queries read live rows as DateDeleted IS NULL
+        /// </summary>
+        public DateTime? DateDeleted { get; set; }
+    }
+}

@@ -1,0 +1,34 @@
+namespace WelmeLio.Core.Architecture.Interface
+{
+    /// <summary>
+    /// Handle of a queued job, returned when the job is started and handed to its completion
+    /// callback; callers compare trackers by reference.
+    /// </summary>
+    public interface ITracker
+    {
+        /// <summary>
+        /// The result the job set, or null while running or when it failed.
+        /// </summary>
+        object Result { get; }
+
+        /// <summary>
+        /// True once the job has finished, failed or been cancelled.
+        /// </summary>
+        bool IsCompleted();
+
+        /// <summary>
+        /// True when the job finished without an error and was not cancelled.
+        /// </summary>
+        bool IsSucessful();
+
+        /// <summary>
+        /// Asks the job to stop; its monitor reports not running from then on.
+        /// </summary>
+        void Cancel();
+
+        /// <summary>
+        /// The current status text built from the job's template, message and progress.
+        /// </summary>
+        string GetStatusMessage();
+    }
+}

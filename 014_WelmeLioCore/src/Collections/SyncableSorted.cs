@@ -1,0 +1,136 @@
+using System.Collections;
+using System.Collections.Generic;
+using WelmeLio.Core.Collections.Events;
+
+namespace WelmeLio.Core.Collections
+{
+    /// <summary>
+    /// A list kept in comparer order that holds each item once. Derived collections learn of
+    /// each change through OnCollectionChanged: an add after the item is in place, a removal
+    /// while the item is still at its index.
+    /// </summary>
+    public class SyncableSorted<T> : IEnumerable<T>
+    {
+        #region Fields
+        private readonly List<T> _lstItems = new List<T>();
+        private readonly IComparer<T> _comparer;
+        private int _intChangeCount;
+        #endregion
+
+        #region Constructors
+        /// <summary>
+        /// Creates an empty list in the default order of T.
+        /// </summary>
+        public SyncableSorted() : this(Comparer<T>.Default)
+        {
+        }
+
+        /// <summary>
+        /// Creates an empty list in the comparer's order.
+        /// </summary>
+        public SyncableSorted(IComparer<T> comparer)
+        {
+            _comparer = comparer ?? Comparer<T>.Default;
+        }
+
+        /// <summary>
+        /// Creates a list holding the items of another, without reporting them as changes.
+        /// </summary>
+        public SyncableSorted(IEnumerable<T> enumCopy, IComparer<T> comparer) : this(comparer)
+        {
+            foreach (T item in enumCopy)
+            {
+                int intIndex = _lstItems.BinarySearch(item, _comparer);
+                if (intIndex < 0)
+                    _lstItems.Insert(~intIndex, item);
+            }
+        }
+        #endregion
+
+        #region Properties
+        /// <summary>
+        /// Items held.
+        /// </summary>
+        public int Count
+        {
+            get { return _lstItems.Count; }
+        }
+
+        /// <summary>
+        /// The item at a position in sort order.
+        /// </summary>
+        public T this[int intIndex]
+        {
+            get { return _lstItems[intIndex]; }
+        }
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// Position of the item, or -1 when it is not held.
+        /// </summary>
+        public int IndexOf(T item)
+        {
+            int intIndex = _lstItems.BinarySearch(item, _comparer);
+            return intIndex < 0 ? -1 : intIndex;
+        }
+
+        /// <summary>
+        /// Inserts the item at its sort position; false when an equal item is already held.
+        /// </summary>
+        public bool Add(T item)
+        {
+            int intIndex = _lstItems.BinarySearch(item, _comparer);
+            if (intIndex >= 0)
+                return false;
+
+            intIndex = ~intIndex;
+            _lstItems.Insert(intIndex, item);
+            OnCollectionChanged(CollectionChangeAction.Add, intIndex);
+            return true;
+        }
+
+        /// <summary>
+        /// Removes the item at a position, reporting the removal first.
+        /// </summary>
+        public void RemoveAt(int intIndex)
+        {
+            OnCollectionChanged(CollectionChangeAction.Remove, intIndex);
+            _lstItems.RemoveAt(intIndex);
+        }
+
+        /// <summary>
+        /// Enumerates the items in sort order.
+        /// </summary>
+        public IEnumerator<T> GetEnumerator()
+        {
+            return _lstItems.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+        #endregion
+
+        #region Protected
+        /// <summary>
+        /// Reports a change at an index; the base counts it.
+        /// </summary>
+        protected virtual void OnCollectionChanged(CollectionChangeAction changeAction, int intIndex)
+        {
+            _intChangeCount++;
+        }
+
+        /// <summary>
+        /// Returns the changes counted since the last reset and starts counting again.
+        /// </summary>
+        protected int ChangeCountReset()
+        {
+            int intChanges = _intChangeCount;
+            _intChangeCount = 0;
+            return intChanges;
+        }
+        #endregion
+    }
+}

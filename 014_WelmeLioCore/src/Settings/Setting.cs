@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Newtonsoft.Json;
+
+namespace WelmeLio.Core.Settings
+{
+    /// <summary>
+    /// A node of the settings tree: typed values and child nodes by name. Values are addressed
+    /// by '/'-separated paths from this node, e.g. "LinkCheck/NewPeriod" is the value NewPeriod
+    /// of child LinkCheck; they are kept as invariant text, so the tree encodes to JSON as it is.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    public class Setting
+    {
+        #region Fields
+        private readonly object _objSync = new object();
+
+        [JsonProperty("Values")]
+        private Dictionary<string, string> _dictValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        [JsonProperty("Children")]
+        private Dictionary<string, Setting> _dictChildren = new Dictionary<string, Setting>(StringComparer.OrdinalIgnoreCase);
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// The value at the path converted to T, or tDefault when it is not set or does not
+        /// convert.
+        /// </summary>
+        public T GetValue<T>(string strPath, T tDefault)
+        {
+            string strName;
+            Setting setting = _Resolve(strPath, false, out strName);
+            if (setting == null)
+                return tDefault;
+
+            string strValue;
+            lock (setting._objSync)
+            {
+                if (!setting._dictValues.TryGetValue(strName, out strValue))
+                    return tDefault;
+            }
+
+            try
+            {
+                if (typeof(T) == typeof(string))
+                    return (T)(object)strValue;
+                if (strValue == null)
+                    return tDefault;
+                Type typeValue = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+                if (typeValue.IsEnum)
+                    return (T)Enum.Parse(typeValue, strValue, true);
+                return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(strValue);
+            }
+            catch (Exception)
+            {
+                // Text written by another version that no longer converts falls back to the default.
+                return tDefault;
+            }
+        }
+
+        /// <summary>
+        /// Sets the value at the path, adding the nodes on the way.
+        /// </summary>
+        public void SetValue<T>(string strPath, T tValue)
+        {
+            string strName;
+            Setting setting = _Resolve(strPath, true, out strName);
+            string strValue = tValue == null ? null
+                : tValue is string strText ? strText
+                : TypeDescriptor.GetConverter(typeof(T)).ConvertToInvariantString(tValue);
+
+            lock (setting._objSync)
+                setting._dictValues[strName] = strValue;
+        }
+        #endregion
+
+        #region Private
+        /// <summary>
+        /// The node holding the path's last part, which is returned as the value name; null when
+        /// a node is missing and bCreate is false.
+        /// </summary>
+        private Setting _Resolve(string strPath, bool bCreate, out string strName)
+        {
+            string[] astrParts = (strPath ?? string.Empty).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (astrParts.Length == 0)
+                throw new ArgumentException("A setting path names a value", nameof(strPath));
+
+            Setting setting = this;
+            for (int intIndex = 0; intIndex < astrParts.Length - 1; intIndex++)
+            {
+                Setting settingChild;
+                lock (setting._objSync)
+                {
+                    if (!setting._dictChildren.TryGetValue(astrParts[intIndex], out settingChild))
+                    {
+                        if (!bCreate)
+                        {
+                            strName = null;
+                            return null;
+                        }
+                        settingChild = new Setting();
+                        setting._dictChildren.Add(astrParts[intIndex], settingChild);
+                    }
+                }
+                setting = settingChild;
+            }
+            strName = astrParts[astrParts.Length - 1];
+            return setting;
+        }
+        #endregion
+    }
+}

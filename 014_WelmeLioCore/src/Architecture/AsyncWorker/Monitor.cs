@@ -170,7 +170,11 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
             get { lock (_objSync) return _bCancelled; }
         }
 
-        internal void Complete(Exception expError)
+        /// <summary>
+        /// Marks the job finished, with the error it failed with or null; the processor running
+        /// the job calls it before handing the tracker to the completion callback.
+        /// </summary>
+        public void Complete(Exception expError)
         {
             lock (_objSync)
             {

@@ -10,7 +10,7 @@ namespace WelmeLio.Core.Collections
     /// through OnCollectionChanged: an add after the item is in place, a removal while the item
     /// is still at its index, and a move (MoveTo, from and to index) after it happened.
     /// </summary>
-    public class SyncableIndexedNotify<T> : IEnumerable<T>
+    public class SyncableIndexedNotify<T> : IEnumerable<T>, ICollection<T>
     {
         #region Fields
         private readonly List<T> _lstItems = new List<T>();
@@ -97,6 +97,46 @@ namespace WelmeLio.Core.Collections
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+        #endregion
+
+        #region ICollection
+        bool ICollection<T>.IsReadOnly
+        {
+            get { return false; }
+        }
+
+        void ICollection<T>.Add(T item)
+        {
+            Add(item);
+        }
+
+        /// <summary>
+        /// Removes the items one by one from the end, each reported as a removal.
+        /// </summary>
+        void ICollection<T>.Clear()
+        {
+            for (int intIndex = _lstItems.Count - 1; intIndex >= 0; intIndex--)
+                RemoveAt(intIndex);
+        }
+
+        bool ICollection<T>.Contains(T item)
+        {
+            return IndexOf(item) >= 0;
+        }
+
+        void ICollection<T>.CopyTo(T[] array, int arrayIndex)
+        {
+            _lstItems.CopyTo(array, arrayIndex);
+        }
+
+        bool ICollection<T>.Remove(T item)
+        {
+            int intIndex = IndexOf(item);
+            if (intIndex < 0)
+                return false;
+            RemoveAt(intIndex);
+            return true;
         }
         #endregion
 

@@ -70,14 +70,14 @@ namespace Linker.Storage.Chrome.Persistence
             switch(browserClass)
             {
                 case BrowserClass.Brave:
-                    strLinksLocation = @"BraveSoftware\Brave-Browser\User Data";
+                    strLinksLocation = Path.Combine("BraveSoftware", "Brave-Browser", "User Data");
                     break;
                 case BrowserClass.Edge:
-                    strLinksLocation = @"Microsoft\Edge\User Data";
+                    strLinksLocation = Path.Combine("Microsoft", "Edge", "User Data");
                     break;
                 // Any browser kind other than Brave or Edge falls back to the Chrome folder.
                 default:
-                    strLinksLocation = @"Google\Chrome\User Data";
+                    strLinksLocation = Path.Combine("Google", "Chrome", "User Data");
                     break;
             }
 

@@ -179,7 +179,7 @@ namespace Linker.MessageHost
 
             // The tick count gives each file a time-ordered name; a second message within the same
             // tick reuses that name.
-            return $"{sPath}\\{DateTime.Now.Ticks.ToString()}.json";
+            return Path.Combine(sPath, $"{DateTime.Now.Ticks.ToString()}.json");
         }
     }
 }

@@ -1,0 +1,23 @@
+namespace WelmeLio.ApplicationCore.Boot.Interfaces
+{
+    /// <summary>
+    /// The folders the application keeps its files in
+    /// </summary>
+    public interface IAppEnvironmentService
+    {
+        /// <summary>
+        /// The folder of the user's data for this product
+        /// </summary>
+        string UserDataPath { get; }
+
+        /// <summary>
+        /// Create, if needed, a folder in the user's data folder and give its full path
+        /// </summary>
+        string MakeUserSubDirectory(string strName);
+
+        /// <summary>
+        /// Create, if needed, a folder in the application's temporary folder and give its full path
+        /// </summary>
+        string MakeApplicationTempDirectory(string strName);
+    }
+}

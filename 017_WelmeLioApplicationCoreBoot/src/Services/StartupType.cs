@@ -1,0 +1,13 @@
+namespace WelmeLio.ApplicationCore.Boot.Services
+{
+    /// <summary>
+    /// How the application is started
+    /// </summary>
+    public enum StartupType
+    {
+        /// <summary>
+        /// From the command line, with no windows
+        /// </summary>
+        Cli
+    }
+}

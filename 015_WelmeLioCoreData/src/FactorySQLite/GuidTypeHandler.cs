@@ -5,14 +5,14 @@ using Dapper;
 namespace WelmeLio.Core.Data.FactorySQLite
 {
     /// <summary>
-    /// Stores Guids as their text form ("D" format) and reads text or 16-byte blobs back
+    /// Stores Guids as 16-byte blobs, as the provider binds them (also inside expanded IN lists),
+    /// and reads blobs or text back
     /// </summary>
     public class GuidTypeHandler : SqlMapper.TypeHandler<Guid>
     {
         public override void SetValue(IDbDataParameter parameter, Guid value)
         {
-            parameter.DbType = DbType.String;
-            parameter.Value = value.ToString("D");
+            parameter.Value = value;
         }
 
         public override Guid Parse(object value)

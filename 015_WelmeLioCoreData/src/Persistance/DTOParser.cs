@@ -146,6 +146,8 @@ namespace WelmeLio.Core.Data.Persistance
                     return "'0001-01-01 00:00:00'";
                 case "BLOB":
                     return "X''";
+                case "GUID":
+                    return "X'00000000000000000000000000000000'";
                 default:
                     return "''";
             }

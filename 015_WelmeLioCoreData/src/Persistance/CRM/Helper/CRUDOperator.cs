@@ -97,7 +97,8 @@ namespace WelmeLio.Core.Data.Persistance.CRM.Helper
         }
 
         /// <summary>
-        /// Inserts the row; an unset DateCreated becomes now and an unset DateModified DateCreated
+        /// Inserts the row; an unset DateCreated becomes now and an unset DateModified DateCreated; a
+        /// row the server never saw (no ServerVersion) gets ClientVersion 1 so sync pushes it
         /// </summary>
         public void Insert(IScopeConnection scopeConnection, T entity)
         {
@@ -161,7 +162,7 @@ namespace WelmeLio.Core.Data.Persistance.CRM.Helper
 
         /// <summary>
         /// Finds the row by keys (deleted or not) and applies fnUpdate; inserts fnLoad() after
-        /// fnUpdate when missing and bInsertIfMissing
+        /// fnUpdate when missing and bInsertIfMissing, and then also revives a soft-deleted row
         /// </summary>
         public T FetchUpdate(IScopeConnection scopeConnection, object keys, Func<T> fnLoad, Action<T> fnUpdate,
             bool bInsertIfMissing = true, bool updateLastModifyTime = false)
@@ -222,12 +223,16 @@ namespace WelmeLio.Core.Data.Persistance.CRM.Helper
                 InsertRow(scopeInstance, entity);
                 return entity;
             }
-            if (fnNeedsUpdate != null && !fnNeedsUpdate(entity))
-            {
-                return entity;
-            }
             object[] arBefore = _arProperties.Select(o => o.GetValue(entity)).ToArray();
-            fnUpdate?.Invoke(entity);
+            // A soft-deleted row found where the row is asked to exist is revived in place
+            if (bInsertIfMissing && entity is ITrackDeleteItem deleteItem && deleteItem.DateDeleted.HasValue)
+            {
+                deleteItem.DateDeleted = null;
+            }
+            if (fnNeedsUpdate == null || fnNeedsUpdate(entity))
+            {
+                fnUpdate?.Invoke(entity);
+            }
             bool bChanged = false;
             for (int i = 0; i < _arProperties.Length && !bChanged; i++)
             {
@@ -260,6 +265,10 @@ namespace WelmeLio.Core.Data.Persistance.CRM.Helper
                 {
                     trackItem.DateModified = trackItem.DateCreated;
                 }
+            }
+            if (entity is ISyncItem syncItem && syncItem.ClientVersion == 0 && !syncItem.ServerVersion.HasValue)
+            {
+                syncItem.ClientVersion = 1;
             }
             scopeInstance.Execute(_strInsert, entity);
         }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Linker.Tests.MessageHost
@@ -45,8 +46,14 @@ namespace Linker.Tests.MessageHost
                 input.Close();
 
                 using MemoryStream output = new();
-                host.StandardOutput.BaseStream.CopyTo(output);
-                Assert.True(host.WaitForExit(30000));
+                Task copy = host.StandardOutput.BaseStream.CopyToAsync(output);
+                bool ended = host.WaitForExit(30000);
+                if (!ended)
+                {
+                    host.Kill();
+                }
+                Assert.True(ended);
+                copy.Wait();
                 Assert.Equal(0, host.ExitCode);
 
                 byte[] reply = Frame("\"SUCESS\"");

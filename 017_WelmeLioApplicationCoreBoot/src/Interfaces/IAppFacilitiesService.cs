@@ -1,3 +1,5 @@
+using WelmeLio.Core.Settings;
+
 namespace WelmeLio.ApplicationCore.Boot.Interfaces
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace WelmeLio.ApplicationCore.Boot.Interfaces
     /// </summary>
     public interface IAppFacilitiesService
     {
+        /// <summary>
+        /// The user's settings
+        /// </summary>
+        Setting UserSettings { get; }
     }
 }

@@ -1,4 +1,5 @@
 using WelmeLio.ApplicationCore.Boot.Interfaces;
+using WelmeLio.Core.Settings;
 
 namespace WelmeLio.ApplicationCore.Boot.Services
 {
@@ -7,5 +8,22 @@ namespace WelmeLio.ApplicationCore.Boot.Services
     /// </summary>
     public class AppFacilitiesService : IAppFacilitiesService
     {
+        #region Fields
+
+        private readonly Setting _settingUser = new Setting();
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// The user's settings, held for the run of the application
+        /// </summary>
+        public Setting UserSettings
+        {
+            get { return _settingUser; }
+        }
+
+        #endregion
     }
 }

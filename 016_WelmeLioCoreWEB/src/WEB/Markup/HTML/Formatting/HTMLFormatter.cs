@@ -62,6 +62,12 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Formatting
             }
         }
 
+        public override void OnDirective(Interface.IHTMLParser htmlParser, Elements.HTMLElementText elementText)
+        {
+            NewLine();
+            base.OnDirective(htmlParser, elementText);
+        }
+
         protected override bool SkipBlankText()
         {
             return true;

@@ -1,0 +1,21 @@
+// Stand-in for the Outlook host program (Microsoft.Office.Interop.Outlook), which reaches the
+// program over COM and is not served here. A plain in-memory model with only the interfaces and
+// members the WelmeLio.Windows Outlook wrapper calls; a caller fills its folders and items.
+namespace Microsoft.Office.Interop.Outlook
+{
+    /// <summary>
+    /// An item that is not a mail, such as a contact or an appointment.
+    /// </summary>
+    public class OtherItem
+    {
+        internal OtherItem(OlItemType olItemType)
+        {
+            ItemType = olItemType;
+        }
+
+        /// <summary>
+        /// Kind of the item.
+        /// </summary>
+        public OlItemType ItemType { get; }
+    }
+}

@@ -1,4 +1,3 @@
-using Linker.Storage.Contract.Helper;
 using Linker.Storage.Contract.Model;
 using WelmeLio.Core.Data.Model.Error;
 using WelmeLio.Core.Data.Model.Structure;

@@ -1,5 +1,3 @@
-using WelmeLio.Core.WPFGUI.Position;
-
 namespace Linker.Engine.Constant
 {
     /// <summary>

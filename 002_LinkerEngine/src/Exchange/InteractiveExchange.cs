@@ -337,7 +337,7 @@ namespace Linker.Engine.Exchange
         /// </summary>
         /// <param name="strData"></param>
         /// <param name="bIncludeHTML">true to include HTML</param>
-        public static void SetClipboardText(string strData, bool bIncludeHTML)
+        public static void SetClipboardText(string strData, bool bIncludeHTML = false)
         {
             // Empty text leaves the clipboard as it was.
             if (!string.IsNullOrEmpty(strData))
@@ -424,7 +424,7 @@ namespace Linker.Engine.Exchange
             ExternalTargetNotesHTML htmlTarget = new ExternalTargetNotesHTML(htmlTextTarget, extractSource);
 
             // Return object
-            ExchangeHelper.LinkExchangeToTarget(ExchangeHelper.ToLinkExchange(enumLinkNotes), textTarget, htmlTarget);
+            ExchangeHelper.LinkExchangeToTarget(enumLinkNotes.ToLinkExchange(), textTarget, htmlTarget);
 
             // Set clipboard
             DataObject toDobj = new DataObject();

@@ -53,7 +53,7 @@ namespace Linker.Engine.Helper
                         case MetaID.PageExpires:
                             // The two date cases spell the nullable type differently, but both ask
                             // for DateTime? with a null fallback.
-                            linkEditTarget.Page.DateExpires = metaData.GetValue<DateTime?>(metaID, null);
+                            linkEditTarget.Page.DateExpires = metaData.GetValue<DateTime?>(metaID, (DateTime?)null);
                             break;
                         case MetaID.PageLastClick:
                             linkEditTarget.Page.DateLastClick = metaData.GetValue(metaID, (DateTime?)null);

@@ -47,21 +47,21 @@ namespace Linker.Engine.Actions.ReadDelta
                 switch (monitor.Parameter.Selection.SourceType)
                 {
                     case Navigation.ViewType.Folder:
-                        linkViewFetch = linkerStorage.CreateLinkViewFetchFolder(monitor.Parameter.Selection.Folder);
+                        linkViewFetch = linkerStorage.CreateLinkViewFetchFolder(monitor.Parameter.Selection.Folder, null);
                         break;
 
                     case Navigation.ViewType.Tags:
-                        linkViewFetch = linkerStorage.CreateLinkViewFetchTags(monitor.Parameter.Selection.Tags);
+                        linkViewFetch = linkerStorage.CreateLinkViewFetchTags(monitor.Parameter.Selection.Tags, null);
                         break;
 
                     case Navigation.ViewType.Construct:
-                        linkViewFetch = linkerStorage.CreateLinkViewFetchConstruct();
+                        linkViewFetch = linkerStorage.CreateLinkViewFetchConstruct(null);
                         break;
 
                     // Any source type not listed falls to the open-type view; a null OpenType
                     // becomes the enum default.
                     default:
-                        linkViewFetch = linkerStorage.CreateLinkViewFetchOpen(monitor.Parameter.Selection.OpenType.GetValueOrDefault());
+                        linkViewFetch = linkerStorage.CreateLinkViewFetchOpen(monitor.Parameter.Selection.OpenType.GetValueOrDefault(), null);
                         break;
                 }
 

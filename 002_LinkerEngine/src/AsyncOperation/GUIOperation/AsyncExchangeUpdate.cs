@@ -154,7 +154,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         /// Queues a NewDocumentVALMEMEXAction on this object's private background processor. The only
         /// argument the action gets is this object, so it reaches the document through Exchange.
         /// </summary>
-        public ITracker<NewDocumentVALMEMEXResult> StartNewDocumentVALMEMEX(Action<ITracker<NewDocumentVALMEMEXResult>> actComplete)
+        public ITracker<NewDocumentVALMEMEXResult> StartNewDocumentVALMEMEX(Action<ITracker<NewDocumentVALMEMEXResult>> actComplete = null)
         {
             // Set the parameters for the operation
             NewDocumentVALMEMEXParams param = new NewDocumentVALMEMEXParams
@@ -201,7 +201,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         /// passed through as null.
         /// </summary>
         public ITracker<UpdateLinkRatingResult> StartUpdateLinkRating(IEnumerable<LinkURL> lstlinks, bool bPage,
-            int? intRating, Action<ITracker<UpdateLinkRatingResult>> actComplete)
+            int? intRating, Action<ITracker<UpdateLinkRatingResult>> actComplete = null)
         {
             // Set the parameters for the operation
             UpdateLinkRatingParams param = new UpdateLinkRatingParams
@@ -235,7 +235,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         /// unchanged as the Set flag.
         /// </summary>
         public ITracker<UpdateLinkTagsResult> StartUpdateLinkTags(IEnumerable<LinkURL> lstlinks,
-            IEnumerable<Tag> listTagsSet, bool bSet, Action<ITracker<UpdateLinkTagsResult>> actComplete)
+            IEnumerable<Tag> listTagsSet, bool bSet, Action<ITracker<UpdateLinkTagsResult>> actComplete = null)
         {
             // Set the parameters for the operation
             UpdateLinkTagsParams param = new UpdateLinkTagsParams
@@ -406,7 +406,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         }
 
         public ITracker<FolderRemoveEmptyResult> StartFolderRemoveEmpty(
-            Action<ITracker<FolderRemoveEmptyResult>> actComplete)
+            Action<ITracker<FolderRemoveEmptyResult>> actComplete = null)
         {
             // Set the parameters for the operation
             FolderRemoveEmptyParams param = new FolderRemoveEmptyParams
@@ -419,7 +419,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         }
 
         public ITracker<FolderRemoveDuplicateResult> StartFolderRemoveDuplicate(
-            Action<ITracker<FolderRemoveDuplicateResult>> actComplete)
+            Action<ITracker<FolderRemoveDuplicateResult>> actComplete = null)
         {
             // Set the parameters for the operation
             FolderRemoveDuplicateParams param = new FolderRemoveDuplicateParams
@@ -436,7 +436,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         /// string. A null foldersMerge throws ArgumentNullException before the job is queued.
         /// </summary>
         public ITracker<FolderMergeResult> StartFolderMerge(IEnumerable<Folder> foldersMerge, 
-            string folderDest, Action<ITracker<FolderMergeResult>> actComplete)
+            string folderDest, Action<ITracker<FolderMergeResult>> actComplete = null)
         {
             // Set the parameters for the operation
             FolderMergeParams param = new FolderMergeParams
@@ -496,7 +496,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         }
 
         public ITracker<TagRemoveEmptyResult> StartTagRemoveEmpty(
-            Action<ITracker<TagRemoveEmptyResult>> actComplete)
+            Action<ITracker<TagRemoveEmptyResult>> actComplete = null)
         {
             // Set the parameters for the operation
             TagRemoveEmptyParams param = new TagRemoveEmptyParams
@@ -523,7 +523,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
 
 
         public ITracker<LinksDeleteResult> StartDeleteLinks(SourceSelection sourceSelection,
-            IEnumerable<LinkURL> linkUrls, Action<ITracker<LinksDeleteResult>> actComplete)
+            IEnumerable<LinkURL> linkUrls, Action<ITracker<LinksDeleteResult>> actComplete = null)
         {
             // Set the parameters for the operation
             LinksDeleteParams param = new LinksDeleteParams
@@ -673,7 +673,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         /// </summary>
         public ITracker<ImportDirectResult> StartImportDirect(string strTargetPath, 
             LinkExCollection linkExCollection,
-            Action<ITracker<ImportDirectResult>> actComplete)
+            Action<ITracker<ImportDirectResult>> actComplete = null)
         {
             // Set the parameters for the operation
             ImportDirectParams param = new ImportDirectParams
@@ -694,7 +694,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         /// raised here, before the job starts.
         /// </summary>
         public ITracker<ImportFileSystemResult> StartImportFileSystem(string strTargetPath, 
-            string strSource, Action<ITracker<ImportFileSystemResult>> actComplete)
+            string strSource, Action<ITracker<ImportFileSystemResult>> actComplete = null)
         {
             // Set the parameters for the operation
             LocationParser lp = new LocationParser(strTargetPath);
@@ -726,7 +726,7 @@ namespace Linker.Engine.AsyncOperation.GUIOperation
         }
 
         public ITracker<ImportTextResult> StartImportText(string strTargetPath, string strAnchorLocation, string strSource, 
-                TextDisposition textDisposition, Action<ITracker<ImportTextResult>> actComplete)
+                TextDisposition textDisposition, Action<ITracker<ImportTextResult>> actComplete = null)
         {
             // Set the parameters for the operation
             ImportTextParams param = new ImportTextParams

@@ -567,7 +567,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync
                 return false;
             
             // NeedRefresh still passes, because initialization is what refreshes the token.
-            if (this._linkerIdentityService.State == IdentityState.NeedLogin || this._linkerIdentityService.State == IdentityState.Unknown)
+            if (this._linkerIdentityService.State == IdentityState.NeedLogin || this._linkerIdentityService.State == IdentityState.NoUser)
                 return false;
 
             return true;

@@ -439,7 +439,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync
                 State = ManagerState.SyncCleanup;
 
             if (pullComplete)
-                TrafficMonitorHelper.LogStatus(_trafficMonitor, ResponseStatus.OK);
+                TrafficMonitorHelper.LogStatus(_trafficMonitor, ResponseStatus.Ok);
         }
         void ILinkSyncManagerInt.SyncTaskClose(ISyncTask syncTaskSender)
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Linker.Engine.Exchange.Model;
-using Linker.Engine.Exchange.Shared;
 using WelmeLio.Core.Collections;
 using WelmeLio.Core.Collections.TreeNamed;
 

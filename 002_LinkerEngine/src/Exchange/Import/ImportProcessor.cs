@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Linker.Engine.Exchange.Import.Common;
 using Linker.Engine.Exchange.Import.Target;
 using Linker.Engine.Exchange.Model;
-using Linker.Engine.Exchange.Shared;
 using Linker.Engine.Helper;
 using Linker.Engine.Mapper;
 using Linker.Engine.Navigation;

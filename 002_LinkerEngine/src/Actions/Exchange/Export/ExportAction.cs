@@ -23,7 +23,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Linker.Engine.AsyncOperation;
-using static WelmeLio.Core.Data.Model.Common.Bind.BackgroundUpdateEventDelegates;
 
 namespace Linker.Engine.Actions.Exchange.Export
 {

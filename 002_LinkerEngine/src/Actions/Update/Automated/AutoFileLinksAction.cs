@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Linker.Engine.Actions.Update.Extras;
 using Linker.Engine.AsyncOperation.GUIOperation;
 using Linker.Engine.AutoFile;
 using Linker.Engine.Constant;
@@ -67,7 +66,7 @@ namespace Linker.Engine.Actions.Update.Automated
                 // Fetch all if none are provided.
                 if (linkList == null)
                 {
-                    linkList = linkerStorage.CreateLinkViewFetchOpen(OpenType.Links).FetchAllURLs().ToList();
+                    linkList = linkerStorage.CreateLinkViewFetchOpen(OpenType.Links, null).FetchAllURLs().ToList();
                 }
 
                 var location = new ContextLocation(linkerStorage);

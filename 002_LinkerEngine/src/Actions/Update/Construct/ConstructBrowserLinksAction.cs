@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Linker.Engine.Actions.Update.Extras;
-using Linker.Engine.Algorthim.BrowserLinks;
 using Linker.Engine.AsyncOperation.GUIOperation;
 using Linker.Engine.Constant;
 using Linker.Engine.Exchange.Import.Interfaces;
@@ -84,7 +82,7 @@ namespace Linker.Engine.Actions.Update.Construct
                 using (IWebLynxStorage landingLinkerStorage = monitor.Parameter.Exchange.LandingZoneStorageOpen())
                 using (landingLinkerStorage.EnterLargeLinkUpdate())
                 {
-                    count = ImportProcessor.UpdateDataStore(monitor, landingLinkerStorage, linkCollection, monitor.Parameter.DestFolder, monitor.Parameter.DestTags, false);
+                    count = Engine.Exchange.Import.ImportProcessor.UpdateDataStore(monitor, landingLinkerStorage, linkCollection, monitor.Parameter.DestFolder, monitor.Parameter.DestTags, false);
                 }
             }
 

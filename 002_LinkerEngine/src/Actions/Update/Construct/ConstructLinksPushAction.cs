@@ -4,7 +4,6 @@ using Linker.Engine.Exchange.Export.Common;
 using Linker.Engine.Exchange.Export.Source;
 using Linker.Engine.Exchange.Export.Target;
 using Linker.Engine.Navigation;
-using Linker.Engine.Algorthim;
 using Linker.Storage.Contract.Interface.Storage;
 using Linker.Storage.Contract.Model.Parameter;
 using Linker.Storage.Contract.Structure;

@@ -74,7 +74,7 @@ namespace Linker.Engine.Actions.Update.Construct
         /// </summary>
         private InternalSource CreateSource(IWebLynxStorage linkerStorage, ConstructLocationPushParams exportParams)
         {
-            InternalSource source = ExchangeProcessor.ResolveDataSource(linkerStorage, exportParams.PathSource);
+            InternalSource source = Engine.Exchange.ExchangeProcessor.ResolveDataSource(linkerStorage, exportParams.PathSource);
             if (source is InternalSourceFolder sourceFolder)
             {
                 sourceFolder.Recurse = true;

@@ -12,10 +12,10 @@ using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Data.Model.Structure.Extras;
-using Model = Linker.Storage.Contract.Model;
 
 namespace Linker.Engine.Actions.Update.Folder
 {
+	using Model = Linker.Storage.Contract.Model;
 	/// <summary>
 	/// FolderDest is a path, and the copy is created beneath it under the source folder's own name.
 	/// </summary>

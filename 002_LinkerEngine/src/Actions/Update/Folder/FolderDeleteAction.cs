@@ -10,10 +10,10 @@ using Linker.Storage.Contract.Model.Parameter;
 using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using Model = Linker.Storage.Contract.Model;
 
 namespace Linker.Engine.Actions.Update.Folder
 {
+	using Model = Linker.Storage.Contract.Model;
 	/// <summary>
 	/// Folders are deleted in list order, then their links are marked as modified.
 	/// </summary>

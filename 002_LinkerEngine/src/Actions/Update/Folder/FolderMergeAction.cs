@@ -10,10 +10,10 @@ using Linker.Storage.Contract.Model.Parameter;
 using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using Model = Linker.Storage.Contract.Model;
 
 namespace Linker.Engine.Actions.Update.Folder
 {
+	using Model = Linker.Storage.Contract.Model;
 	/// <summary>
 	/// FolderDest is a path given as a string, and FoldersMerge lists the folders to be merged into
 	/// it.

@@ -7,10 +7,10 @@ using Linker.Storage.Contract.Structure;
 using Linker.Engine.Constant;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using Model = Linker.Storage.Contract.Model;
 
 namespace Linker.Engine.Actions.Update.Folder
 {
+	using Model = Linker.Storage.Contract.Model;
 	/// <summary>
 	/// No input other than the exchange: every folder in storage is checked for duplicate names.
 	/// </summary>

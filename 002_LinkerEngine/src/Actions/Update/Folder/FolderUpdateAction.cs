@@ -9,10 +9,10 @@ using Linker.Storage.Contract.Model.Parameter;
 using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using Model = Linker.Storage.Contract.Model;
 
 namespace Linker.Engine.Actions.Update.Folder
 {
+	using Model = Linker.Storage.Contract.Model;
 	/// <summary>
 	/// Folder is written back to storage as given.
 	/// </summary>

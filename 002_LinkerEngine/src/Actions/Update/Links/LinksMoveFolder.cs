@@ -55,7 +55,7 @@ namespace Linker.Engine.Actions.Update.Links
                     // The source is resolved from a path and may have no link view; deleting from
                     // it is then skipped.
                     Engine.Exchange.Import.Target.DataTarget targetSource = ExchangeProcessor.ResolveDataTarget(storage, monitor.Parameter.PathSource);
-                    Engine.Exchange.Import.Target.DataTargetFolder targetDest = new Exchange.Import.Target.DataTargetFolder(storage, monitor.Parameter.FolderDest);
+                    Engine.Exchange.Import.Target.DataTargetFolder targetDest = new Engine.Exchange.Import.Target.DataTargetFolder(storage, monitor.Parameter.FolderDest);
 
                     foreach (LinkURL url in monitor.Parameter.LinksMove)
                     {

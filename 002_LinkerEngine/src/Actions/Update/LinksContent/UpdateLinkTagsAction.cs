@@ -22,7 +22,7 @@ namespace Linker.Engine.Actions.Update.LinksContent
 	{
 		public AsyncExchangeUpdate Exchange { get; set; }
 		public List<LinkURL> Links { get; set; }
-		public List<Tag> Tags { get; set; }
+		public List<Linker.Storage.Contract.Model.Tag> Tags { get; set; }
 		public bool Set { get; set; }
 	}
 

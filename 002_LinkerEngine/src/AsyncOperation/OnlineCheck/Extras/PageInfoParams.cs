@@ -3,64 +3,40 @@ using Linker.Engine.AsyncOperation.GUIOperation;
 namespace Linker.Engine.AsyncOperation.OnlineCheck.Extras
 {
     /// <summary>
-    /// Carries the exchange and options for a page check; the factory uses the type to choose page
-    /// results.
+    /// Options for a page info check: whether to include content, whether to overwrite existing
+    /// data, and the exchange update passed along with the request.
     /// </summary>
     public class PageInfoParams
     {
-        #region Fields
-
+        private readonly bool _bOverwrite;
         private readonly AsyncExchangeUpdate _exchangeUpdate;
 
-        private bool _includeContent;
+        /// <summary>
+        /// The true initialiser has no effect, because the only constructor always assigns it.
+        /// </summary>
+        private readonly bool _bIncludeContent = true;
 
-        private bool _overwrite;
 
-        #endregion Fields
-
-        #region Constructor
-
-        internal PageInfoParams(AsyncExchangeUpdate exchangeUpdate)
+        internal PageInfoParams(bool bIncludeContent, bool bOverwrite, AsyncExchangeUpdate exchangeUpdate)
         {
+            _bIncludeContent = bIncludeContent;
+            _bOverwrite = bOverwrite;
             _exchangeUpdate = exchangeUpdate;
         }
 
-        #endregion Constructor
+        public bool IncludeContent
+        {
+            get { return _bIncludeContent; }
+        }
 
-        #region public Properties
+        public bool Overwrite
+        {
+            get { return _bOverwrite; }
+        }
 
         public AsyncExchangeUpdate ExchangeUpdate
         {
             get { return _exchangeUpdate; }
         }
-
-        /// <summary>
-        /// Gets or sets IncludeContent.
-        /// </summary>
-        /// <value>boolean value for IncludeContent.</value>
-        public bool IncludeContent
-        {
-            get { return _includeContent; }
-
-            set
-            {
-                _includeContent = value;
-            }
-        }
-
-        /// <summary>
-        /// Passed unchanged with each page update to StartUpdateLink.
-        /// </summary>
-        public bool Overwrite
-        {
-            get { return _overwrite; }
-
-            set
-            {
-                _overwrite = value;
-            }
-        }
-
-        #endregion public Properties
     }
 }

@@ -3,6 +3,7 @@ using Linker.Online.Model.Sync.Active.Link;
 using Linker.Online.Model.Sync.Active.Link.LinkParts;
 using Linker.Storage.Contract.Constant;
 using Linker.Storage.Contract.Model.Sync;
+using LinkSync = Linker.Storage.Contract.Model.Sync.LinkSync;
 using Linker.Storage.Contract.Structure;
 
 namespace Linker.Engine.AsyncOperation.OnlineSync.Mapper

@@ -1,5 +1,4 @@
 using Linker.Storage.Contract.Interface.Common;
-using Linker.Storage.Contract.Interface.SiteScan;
 
 namespace Linker.Engine.AsyncOperation.SiteScan.Events
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Linker.Engine.AutoFile.Rules.Events;
 using Linker.Engine.AutoFile.Rules.Helper;
 using Linker.Engine.AutoFile.Rules.Interface;
 using WelmeLio.Core.Collections;

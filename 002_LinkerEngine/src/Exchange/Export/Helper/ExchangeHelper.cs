@@ -11,7 +11,7 @@ namespace Linker.Engine.Exchange.Export.Helper
         /// and finish after the last. No folder callbacks are made here, so targets see a flat
         /// list.
         /// </summary>
-        public static void LinkExchangeToTarget(IEnumerable<LinkEx> enumLinkEx, ExternalTarget[] aTargets)
+        public static void LinkExchangeToTarget(IEnumerable<LinkEx> enumLinkEx, params ExternalTarget[] aTargets)
         {
             // Distribute the links to the targets
             foreach (ExternalTarget target in aTargets)

@@ -62,7 +62,7 @@ namespace Linker.Engine.Exchange.Export.Source
     /// </summary>
     /// <param name="monitor">Monitor to check when it should bailout.</param>
     /// <param name="aExternalTargets">The target we are exporting to.</param>
-    public abstract void Export(IMonitor monitor, InternalTarget[] aExternalTargets);
+    public abstract void Export(IMonitor monitor, params InternalTarget[] aExternalTargets);
 
     // ------------------------------------------------
     /// <summary>

@@ -3,7 +3,6 @@ using Linker.Engine.Exchange.Common;
 using Linker.Engine.Exchange.Export.Interfaces;
 using Linker.Engine.Exchange.Model;
 using Linker.Engine.Helper;
-using Linker.Storage.Contract.Interface.Data;
 using Linker.Storage.Contract.Model;
 using JetBrains.Annotations;
 

@@ -3,7 +3,6 @@ using Linker.Engine.Exchange.Export.Interfaces;
 using Linker.Engine.Exchange.Export.Target;
 using Linker.Engine.Exchange.Import;
 using Linker.Engine.Exchange.Model;
-using Linker.Engine.Interface;
 using Linker.Storage.Contract.Interface.Storage;
 using Linker.Storage.Contract.Model;
 

@@ -106,13 +106,13 @@ namespace Linker.Engine.Exchange.Export.TargetEx
             }
             // Description and note come only from metadata here; the extract source is not
             // consulted.
-            if (lnkExport.MetaData.HasValue(MetaID.PageDescription))
+            if (lnkExport.MetaData.HasValue<string>(MetaID.PageDescription))
             {
                 Storage.Output.Write("<div class=\"linkerdesc\">");
                 Storage.Output.Write(HTMLText.HtmlEncode(lnkExport.MetaData.GetValue(MetaID.PageDescription, String.Empty)));
                 Storage.Output.WriteLine("</div>");
             }
-            if (lnkExport.MetaData.HasValue(MetaID.PageNote))
+            if (lnkExport.MetaData.HasValue<string>(MetaID.PageNote))
             {
                 Storage.Output.Write("<div class=\"linkernote\">");
                 // The note is encoded as one block, so its line breaks are not turned into markup.

@@ -65,7 +65,7 @@ namespace Linker.Engine.Exchange.Export.TargetEx
 			else
 				Storage.Output.Write(HTMLText.HtmlEncode(strURL));
 			Storage.Output.WriteLine("</a>");
-			if (lnkExport.MetaData.HasValue(MetaID.PageDescription))
+			if (lnkExport.MetaData.HasValue<string>(MetaID.PageDescription))
 			{
 				Storage.Output.Write(new String('\t', tabDepth));
 				Storage.Output.Write("<DD>");

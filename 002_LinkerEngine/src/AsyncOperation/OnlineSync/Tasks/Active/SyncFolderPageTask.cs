@@ -53,7 +53,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active
                                 {
                                     FolderID = folder.FolderID,
                                     PageID = folder.PageID,
-                                    Change = (folder.Deleted) ? Online.Constants.SyncChange.Delete : Online.Constants.SyncChange.Upsert,
+                                    Change = (folder.Deleted) ? Online.Constants.SyncChange.Delete : Online.Constants.SyncChange.Update,
                                     ServerVersion = folder.ServerVersion ?? 0
                                 };
 

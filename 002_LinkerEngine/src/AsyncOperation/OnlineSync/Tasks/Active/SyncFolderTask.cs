@@ -46,7 +46,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active {
 						Changes = storage.FolderStorage.SyncPushFetch(500)
 							.Select(folder => new FolderReference {
 							 ID = folder.ID,
-							 Change = folder.Deleted ? SyncChange.Deleted : SyncChange.Updated,
+							 Change = folder.Deleted ? SyncChange.Delete : SyncChange.Update,
 							 Data = folder.Deleted ? null : new FolderData {
 								 ParentID = folder.ParentID,
 								 Name = folder.Name,
@@ -84,11 +84,11 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active {
 						manager.ReadVersions[Entity] = serverChanges.VersionBlock.MaxVersion;
 
 						storage.FolderStorage.SyncPullDelete(serverChanges.Changes
-						  .Where(change => change.Change == SyncChange.Deleted)
+						  .Where(change => change.Change == SyncChange.Delete)
 						  .Select(change => change.ID));
 
 						storage.FolderStorage.SyncPullUpdate(serverChanges.Changes
-						  .Where(change => change.Change != SyncChange.Deleted)
+						  .Where(change => change.Change != SyncChange.Delete)
 						  .Select(change => new Storage.Contract.Model.Sync.FolderSync {
 							  ID = change.ID,
 							  ParentID = change.Data.ParentID,

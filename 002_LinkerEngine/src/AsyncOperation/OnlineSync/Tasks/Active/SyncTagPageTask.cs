@@ -54,7 +54,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active
                                 {
                                     TagID = tag.TagID,
                                     PageID = tag.PageID,
-                                    Change = (tag.Deleted) ? Online.Constants.SyncChange.Delete : Online.Constants.SyncChange.Upsert,
+                                    Change = (tag.Deleted) ? Online.Constants.SyncChange.Delete : Online.Constants.SyncChange.Update,
                                     ServerVersion = tag.ServerVersion ?? 0
                                 };
 

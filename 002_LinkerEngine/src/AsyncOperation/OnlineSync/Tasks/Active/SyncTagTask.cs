@@ -53,7 +53,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active
                                 var mappedTag = new TagReference()
                                 {
                                     ID = tag.ID,
-                                    Change = (tag.Deleted) ? Online.Constants.SyncChange.Delete : Online.Constants.SyncChange.Upsert,
+                                    Change = (tag.Deleted) ? Online.Constants.SyncChange.Delete : Online.Constants.SyncChange.Update,
                                     Data = (tag.Deleted) ? null :
                                         new TagData()
                                         {

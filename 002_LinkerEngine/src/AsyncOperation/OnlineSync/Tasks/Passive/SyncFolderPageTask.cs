@@ -10,8 +10,6 @@ using Linker.Engine.AsyncOperation.OnlineSync.Tasks.Shared;
 using Linker.Online.Mapper.Passive.Serializer;
 using Linker.Online.Model.Sync.Passive.Common;
 using Linker.Online.Model.Sync.Passive.Entity;
-using Linker.Storage.Contract.Exception;
-using Linker.Storage.Contract.Extention;
 using Linker.Storage.Contract.Interface.Sync;
 using Linker.Storage.Contract.Model.Sync;
 using Linker.Storage.Contract.Model.Sync.Version;

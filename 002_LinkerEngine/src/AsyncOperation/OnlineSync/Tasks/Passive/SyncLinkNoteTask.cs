@@ -51,7 +51,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Passive {
 
 					// Send updated/deleted items to server
 					using (var stream = new MemoryStream()) {
-						var pushCount = entityAcessor.WriteChanges(stream, storage.LinkNoteStorage.SyncPushFetch(500).Select(change => change.ToLinkNoteData()));
+						var pushCount = entityAcessor.WriteChanges(stream, storage.LinkNoteStorage.SyncPushFetch(500).Select(change => LinkSyncMapperPassive.ToLinkNoteData(change)));
 
 						stream.Position = 0;
 
@@ -89,7 +89,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Passive {
 
 						fileData.Position = 0;
 						storage.LinkNoteStorage.SyncPullUpdate(entityAcessor.QueryUpdated(fileData)
-						  .Select(ent => ent.ToLinkNoteSync()));
+						  .Select(ent => LinkSyncMapperPassive.ToLinkNoteSync(ent)));
 
 						updateReceived = true;
 

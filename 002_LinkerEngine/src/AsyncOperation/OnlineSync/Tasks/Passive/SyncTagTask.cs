@@ -51,7 +51,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Passive {
 
 					// Send updated/deleted items to server
 					using (var stream = new MemoryStream()) {
-						var pushCount = entityAcessor.WriteChanges(stream, storage.TagStorage.SyncPushFetch(500).Select(change => change.ToTagData()));
+						var pushCount = entityAcessor.WriteChanges(stream, storage.TagStorage.SyncPushFetch(500).Select(change => LinkSyncMapperPassive.ToTagData(change)));
 
 						stream.Position = 0;
 
@@ -89,7 +89,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Passive {
 
 						fileData.Position = 0;
 						storage.TagStorage.SyncPullUpdate(entityAcessor.QueryUpdated(fileData)
-						  .Select(ent => ent.ToTagSync()));
+						  .Select(ent => LinkSyncMapperPassive.ToTagSync(ent)));
 
 						updateReceived = true;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Linker.Storage.Contract.Common;
 using Linker.Storage.Contract.Constant;
 using Linker.Storage.Contract.Interface.Storage;
 using Linker.Storage.Contract.Interface.Storage.ListView;
@@ -10,6 +11,7 @@ using Linker.Storage.Contract.Model.Parameter;
 using Linker.Storage.Contract.Structure;
 using Linker.Storage.Persistence.Storage;
 using WelmeLio.Core.Data.Model.Common;
+using WelmeLio.Core.Data.Model.Structure.Extras;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
 using Xunit;
@@ -283,6 +285,34 @@ namespace Linker.Tests.Storage
                 storage.Dispose();
                 Assert.Throws<ObjectDisposedException>(() => storage.TagStorage);
             }
+        }
+
+        [Fact]
+        public void FolderPaths_NavigatorCreatesAndWalksTheTreeByPath()
+        {
+            using (var doc = new StorageDocument())
+            {
+                WebLynxStorage storage = doc.Create();
+                var navigator = new TreeNavigator<Guid, Folder>(storage.FolderStorage, Folder.CreateHome(), CreateFolder, FolderHelper.CleanFolderPath);
+                Folder bank = navigator.MoveTo(@"Example Folders\Administration\ Bank ");
+                Assert.Equal(new[] { ("Example Folders", 1), ("Administration", 2), ("Bank", 3) },
+                    storage.FolderStorage.FetchPath(bank.ID).Select(o => (o.Name, o.Depth)).ToArray());
+                Assert.Equal("Example Folders/Administration/Bank", navigator.MakePath());
+
+                navigator.MoveTo("Example Folders");
+                navigator.Enter("Administration/Tax");
+                Assert.Equal("Example Folders/Administration/Tax", navigator.MakePath());
+                Assert.Equal("Example Folders", navigator.Exit().Name);
+                Assert.Null(navigator.MoveTo("Nowhere", false));
+                Assert.Single(storage.FolderStorage.FetchChildren(KnownFolder.Home));
+            }
+        }
+
+        private static Folder CreateFolder(TreeNavigator<Guid, Folder> treeNavigator, string strName)
+        {
+            Folder folder = Folder.Create(treeNavigator.Location.ID, strName);
+            folder.Depth = treeNavigator.Depth;
+            return folder;
         }
     }
 }

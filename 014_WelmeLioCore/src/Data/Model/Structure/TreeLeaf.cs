@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using WelmeLio.Core.Data.Model.Interfaces.StorageTree;
+
+namespace WelmeLio.Core.Data.Model.Structure
+{
+    /// <summary>
+    /// A node of an item tree: its item and its child nodes
+    /// </summary>
+    public class TreeLeaf<TKey, T>
+        where T : class, ITreeItem<TKey>
+    {
+        #region Fields
+
+        private readonly List<TreeLeaf<TKey, T>> _lstChildren = new List<TreeLeaf<TKey, T>>();
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// A node for the item below the parent (null for the root)
+        /// </summary>
+        public TreeLeaf(TreeLeaf<TKey, T> treeLeafParent, T item)
+        {
+            Parent = treeLeafParent;
+            Item = item;
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// The item's key
+        /// </summary>
+        public TKey ID => Item.ID;
+
+        /// <summary>
+        /// The item's name
+        /// </summary>
+        public string Name => Item.Name;
+
+        /// <summary>
+        /// The item
+        /// </summary>
+        public T Item { get; }
+
+        /// <summary>
+        /// The parent node, null for the root
+        /// </summary>
+        public TreeLeaf<TKey, T> Parent { get; }
+
+        /// <summary>
+        /// The child nodes
+        /// </summary>
+        public IReadOnlyList<TreeLeaf<TKey, T>> Children => _lstChildren;
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// The child node with this name, or null
+        /// </summary>
+        public TreeLeaf<TKey, T> FindChild(string strName)
+        {
+            return _lstChildren.Find(o => o.Name == strName);
+        }
+
+        internal TreeLeaf<TKey, T> AddChild(T item)
+        {
+            var treeLeaf = new TreeLeaf<TKey, T>(this, item);
+            _lstChildren.Add(treeLeaf);
+            return treeLeaf;
+        }
+
+        #endregion
+    }
+}

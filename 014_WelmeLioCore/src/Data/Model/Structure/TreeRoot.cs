@@ -1,0 +1,40 @@
+namespace WelmeLio.Core.Data.Model.Structure
+{
+    using WelmeLio.Core.Data.Model.Interfaces.StorageTree;
+
+    /// <summary>
+    /// The root node of an item tree; named children missing below a node are made by CreateItem
+    /// </summary>
+    public abstract class TreeRoot<TKey, T> : TreeLeaf<TKey, T>
+        where T : class, ITreeItem<TKey>
+    {
+        #region Constructors
+
+        /// <summary>
+        /// A tree whose root holds the item
+        /// </summary>
+        protected TreeRoot(T itemRoot)
+            : base(null, itemRoot)
+        {
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// The child of the node with this name, made by CreateItem when missing
+        /// </summary>
+        public TreeLeaf<TKey, T> Add(TreeLeaf<TKey, T> treeLeafParent, string strName)
+        {
+            return treeLeafParent.FindChild(strName) ?? treeLeafParent.AddChild(CreateItem(treeLeafParent, strName));
+        }
+
+        /// <summary>
+        /// Makes a new item named strName below the parent node
+        /// </summary>
+        public abstract T CreateItem(TreeLeaf<TKey, T> treeLeafParent, string strName);
+
+        #endregion
+    }
+}

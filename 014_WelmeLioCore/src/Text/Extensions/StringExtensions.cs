@@ -33,6 +33,52 @@ namespace WelmeLio.Core.Text.Extensions
             return stringBuilder.ToString();
         }
 
+        /// <summary>
+        /// True when the whole text matches the pattern, where '*' stands for any run of characters
+        /// and '?' for one character
+        /// </summary>
+        public static bool IsWildcardMatch(this string strText, string strPattern, bool bIgnoreCase)
+        {
+            if (strText == null || strPattern == null)
+            {
+                return false;
+            }
+            int intText = 0, intPattern = 0, intStarPattern = -1, intStarText = -1;
+            while (intText < strText.Length)
+            {
+                if (intPattern < strPattern.Length && strPattern[intPattern] == '*')
+                {
+                    intStarPattern = ++intPattern;
+                    intStarText = intText;
+                }
+                else if (intPattern < strPattern.Length &&
+                         (strPattern[intPattern] == '?' || CharEquals(strPattern[intPattern], strText[intText], bIgnoreCase)))
+                {
+                    intPattern++;
+                    intText++;
+                }
+                else if (intStarPattern >= 0)
+                {
+                    intPattern = intStarPattern;
+                    intText = ++intStarText;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            while (intPattern < strPattern.Length && strPattern[intPattern] == '*')
+            {
+                intPattern++;
+            }
+            return intPattern == strPattern.Length;
+        }
+
+        private static bool CharEquals(char cA, char cB, bool bIgnoreCase)
+        {
+            return bIgnoreCase ? char.ToUpperInvariant(cA) == char.ToUpperInvariant(cB) : cA == cB;
+        }
+
         #endregion
     }
 }

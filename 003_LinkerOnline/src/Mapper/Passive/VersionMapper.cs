@@ -16,6 +16,7 @@ namespace Linker.Online.Mapper.Passive
             {
                 MinVersion = dto.MinVersion,
                 CheckVersion = dto.CheckVersion,
+                Count = dto.Count,
                 MaxVersion = dto.MaxVersion
             };
         }

@@ -9,7 +9,9 @@ using Linker.Storage.Contract.Model;
 using Linker.Storage.Contract.Model.Composite;
 using Linker.Storage.Contract.Model.Parameter;
 using Linker.Storage.Contract.Structure;
+using Linker.Storage.Persistence.Macro;
 using Linker.Storage.Persistence.Storage;
+using WelmeLio.Core.Data.FactorySQLite;
 using WelmeLio.Core.Data.Model.Common;
 using WelmeLio.Core.Data.Model.Structure.Extras;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
@@ -284,6 +286,63 @@ namespace Linker.Tests.Storage
                 // A disposed storage refuses further use
                 storage.Dispose();
                 Assert.Throws<ObjectDisposedException>(() => storage.TagStorage);
+            }
+        }
+
+        [Fact]
+        public void LinkCheckQueue_UncheckedAndDueLinksWithCheckLocks()
+        {
+            using (var doc = new StorageDocument())
+            {
+                WebLynxStorage storage = doc.Create();
+                LinkEdit linkA = storage.LinkEditStorage.OpenCreateLink(URL_A, out _);
+                linkA.EnsureOnline();
+                linkA.PageOnline.OnlineStatus = OnlineState.Valid;
+                linkA.PageOnline.DateLastCheck = DateTime.Now.AddDays(-10);
+                storage.LinkEditStorage.SaveLink(linkA);
+                SaveLink(storage, URL_B, "Bravo");
+
+                Assert.Equal(new[] { URL_B }, storage.GetUncheckedLinks().Select(o => o.URL).ToArray());
+                Assert.Equal(2, storage.GetLinksToCheck(TimeSpan.FromDays(1)).Count());
+                Assert.Equal(new[] { URL_B }, storage.GetLinksToCheck(TimeSpan.FromDays(30)).Select(o => o.URL).ToArray());
+                storage.SetLoadingStatus(new[] { new LinkURL(URL_B) });
+                Assert.Empty(storage.GetUncheckedLinks());
+                storage.ResetLoadingStatus(new LinkURL(URL_B));
+                Assert.Single(storage.GetUncheckedLinks());
+                storage.SetLoadingStatus(new[] { new LinkURL(URL_B) });
+                storage.CleanOrphanedData(true);
+                Assert.Single(storage.GetUncheckedLinks());
+            }
+        }
+
+        [Fact]
+        public void CompactRecover_CopiesTheLiveRowsIntoAFreshFile()
+        {
+            using (var doc = new StorageDocument())
+            {
+                WebLynxStorage storage = doc.Create();
+                LinkEdit linkA = SaveLink(storage, URL_A, "Alpha");
+                SaveLink(storage, URL_B, "Bravo");
+                Folder work = storage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Work"));
+                storage.LinkFolderStorage.UpdateFolders(linkA.Page.ID, new[] { work.ID }, false);
+                storage.LinkEditStorage.DeleteLink(new LinkURL(URL_B));
+                doc.Close();
+
+                // As DocumentMacros.CompactRecoverDocument
+                string strRecoverName = doc.FileName + "-recover.linker";
+                using (IScopeConnection db0 = SQLiteScopeConnection.OpenDataBase(doc.FileName))
+                {
+                    DatabaseOperations.CheckCreateTables(db0);
+                    using (IScopeConnection db1 = SQLiteScopeConnection.OpenDataBase(strRecoverName))
+                    {
+                        DatabaseOperations.CheckCreateTables(db1);
+                        DatabaseOperations.CopyTables(db0, db1);
+                        var recovered = new WebLynxStorage(db1);
+                        Assert.Equal("Alpha", recovered.LinkEditStorage.OpenLink(URL_A).Page.Name);
+                        Assert.Null(recovered.LinkEditStorage.OpenLink(URL_B));
+                        Assert.Equal(new[] { work.ID }, recovered.LinkFolderStorage.FetchFolderIDs(linkA.Page.ID).ToArray());
+                    }
+                }
             }
         }
 

@@ -52,6 +52,7 @@ namespace Linker.Tests.Storage
                 }
                 WebLynxStorage storage = doc.Open();
                 Assert.Equal("Old", storage.TagStorage.FindItem("Old").Name);
+                long lngSchemaVersion;
                 using (IScopeInstance scope = doc.Connection.EnterUpdate())
                 {
                     var indexes = scope.FetchAll<string>("SELECT name FROM sqlite_master WHERE type = 'index' AND sql IS NOT NULL").ToList();
@@ -60,13 +61,14 @@ namespace Linker.Tests.Storage
                     Assert.Contains("IX_PageLog_Lookup", indexes);
                     Assert.Contains("IX_CheckLock_Lookup", indexes);
                     Assert.Equal(0, scope.ExecuteScalar<int>("SELECT COUNT(*) FROM sqlite_master WHERE name LIKE '%_migrate'"));
-                    string strSql = scope.ExecuteScalar<string>("SELECT sql FROM sqlite_master WHERE name = 'Tag'");
-                    doc.Close();
-                    doc.Open();
-                    using (IScopeInstance scopeAgain = doc.Connection.EnterUpdate())
-                    {
-                        Assert.Equal(strSql, scopeAgain.ExecuteScalar<string>("SELECT sql FROM sqlite_master WHERE name = 'Tag'"));
-                    }
+                    lngSchemaVersion = scope.ExecuteScalar<long>("PRAGMA schema_version");
+                }
+                doc.Close();
+                doc.Open();
+                using (IScopeInstance scope = doc.Connection.EnterUpdate())
+                {
+                    // Tables that already match their entities are not rebuilt on open
+                    Assert.Equal(lngSchemaVersion, scope.ExecuteScalar<long>("PRAGMA schema_version"));
                 }
             }
         }

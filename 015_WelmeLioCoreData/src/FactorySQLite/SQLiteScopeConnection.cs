@@ -175,7 +175,7 @@ namespace WelmeLio.Core.Data.FactorySQLite
                     if (_intDepth > 0)
                     {
                         _intDepth = 0;
-                        Close(true);
+                        Close();
                     }
                 }
             }
@@ -223,7 +223,7 @@ namespace WelmeLio.Core.Data.FactorySQLite
                     _intOwnerThread = 0;
                     try
                     {
-                        Close(true);
+                        Close();
                     }
                     finally
                     {
@@ -252,7 +252,7 @@ namespace WelmeLio.Core.Data.FactorySQLite
             }
         }
 
-        private void Close(bool bCommit)
+        private void Close()
         {
             SqliteConnection connection = _connection;
             SqliteTransaction transaction = _transaction;
@@ -260,10 +260,7 @@ namespace WelmeLio.Core.Data.FactorySQLite
             _transaction = null;
             try
             {
-                if (bCommit)
-                {
-                    transaction?.Commit();
-                }
+                transaction?.Commit();
             }
             finally
             {

@@ -1,7 +1,7 @@
+using WelmeLio.Core.Data.Model.Interfaces.StorageTree;
+
 namespace WelmeLio.Core.Data.Model.Structure
 {
-    using WelmeLio.Core.Data.Model.Interfaces.StorageTree;
-
     /// <summary>
     /// The root node of an item tree; named children missing below a node are made by CreateItem
     /// </summary>

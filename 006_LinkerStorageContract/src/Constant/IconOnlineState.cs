@@ -12,6 +12,17 @@ namespace Linker.Storage.Contract.Constant
         Unchecked,
         NotUpdated,
         ProcessFailed,
-        NoLongerExists
+        NoLongerExists,
+        AccessFailure,
+        InternetFailure,
+        NotAttempted,
+        OnlineSucceeded,
+        Offline,
+        Online,
+        Warning,
+        Broken,
+        NotSupported,
+        Ok,
+        UpdatedError
     }
 }

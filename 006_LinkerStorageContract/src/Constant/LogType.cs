@@ -9,6 +9,14 @@ namespace Linker.Storage.Contract.Constant
         Automatic = 1,
         User_Click = 1000,
         Comment,
-        LinkClicked
+        LinkClicked,
+        Default,
+        Delete,
+        Information,
+        Created,
+        Updated,
+        Edit,
+        Added,
+        Change
     }
 }

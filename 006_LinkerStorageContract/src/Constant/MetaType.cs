@@ -9,6 +9,8 @@ namespace Linker.Storage.Contract.Constant
         /// Fact is value 0, so an unassigned MetaType reads as Fact.
         /// </summary>
         Fact,
-        Link
+        Link,
+        LINK,
+        META
     }
 }

@@ -27,6 +27,14 @@ namespace Linker.Storage.Contract.Constant
         /// </summary>
         Valid,
         Unchecked,
-        ResolveSiteFirst
+        ResolveSiteFirst,
+        Online,
+        Offline,
+        Unknown,
+        ClickError,
+        ClientError,
+        MultiRedirect,
+        Ok,
+        RedirectToMain
     }
 }

@@ -20,6 +20,9 @@ namespace Linker.Storage.Contract.Interface.Storage
         MyNotes,
         Recent,
         Bookmarks,
-        FileOrFolder
+        FileOrFolder,
+        Perminent_Delete,
+        Links,
+        Document
     }
 }

@@ -7,11 +7,10 @@ using System.ComponentModel.DataAnnotations.Schema;
 namespace Linker.Storage.Persistence.Model.Table
 {
     /// <summary>
-    /// An auto-filer (a named rule set) and its data. Deleting removes the row (DateDeleted stays
-    /// NULL), so a name added again after a delete is live
+    /// An auto-filer (a named rule set) and its data; deleted softly
     /// </summary>
     [Table("AutoFiler")]
-    public class AutoFilerEntity : ITrackItem
+    public class AutoFilerEntity : ITrackDeleteItem, ITrackItem
     {
         [Key]
         public Guid ID { get; set; }
@@ -37,7 +36,7 @@ namespace Linker.Storage.Persistence.Model.Table
         public DateTime? DateModified { get; set; }
 
         /// <summary>
-        /// Not set by this storage; queries read live rows as DateDeleted IS NULL
+        /// See ITrackDeleteItem
         /// </summary>
         public DateTime? DateDeleted { get; set; }
     }

@@ -256,7 +256,7 @@ namespace Linker.Storage.Persistence.Storage.Location
                         fnLoad: () => FolderMapper.CreateEntity(guidFolderToID, pageID),
                         fnUpdate: page =>
                         {
-                            // An empty update leaves an existing target link exactly as it was.
+                            // An empty update leaves an existing live target link exactly as it was; a removed one is revived.
                             return;
                         },
                         bInsertIfMissing: true);

@@ -231,7 +231,7 @@ namespace Linker.Storage.Persistence.Storage.Location
                         fnLoad: () => TagMapper.CreateEntity(guidTagToID, pageID),
                         fnUpdate: page =>
                         {
-                            // An empty update keeps an existing target link unchanged.
+                            // An empty update keeps an existing live target link unchanged; a removed one is revived.
                             return;
                         },
                         bInsertIfMissing: true);

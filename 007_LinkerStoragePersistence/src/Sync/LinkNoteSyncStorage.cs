@@ -20,6 +20,9 @@ namespace Linker.Storage.Persistence.Sync
         {
         }
 
+        /// <summary>
+        /// Up to quantity rows with a change waiting for push, deleted ones marked Deleted
+        /// </summary>
         public IEnumerable<LinkNoteSync> SyncPushFetch(int quantity)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -30,6 +33,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Marks the pushed rows as in step (ClientVersion 0)
+        /// </summary>
         public void SyncPushComplete(IEnumerable<long> enumLinkNoteIDs)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -38,6 +44,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Deletes the rows the server deleted, unless they have a change waiting for push
+        /// </summary>
         public void SyncPullDelete(IEnumerable<long> enumLinkNoteIDs)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -48,6 +57,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Inserts or updates the rows from the server with its versions, skipping rows with a change waiting for push
+        /// </summary>
         public void SyncPullUpdate(IEnumerable<LinkNoteSync> enumLinkNotes)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())

@@ -20,6 +20,9 @@ namespace Linker.Storage.Persistence.Sync
         {
         }
 
+        /// <summary>
+        /// Up to quantity rows with a change waiting for push, deleted ones marked Deleted
+        /// </summary>
         public IEnumerable<LinkSync> SyncPushFetch(int quantity)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -35,6 +38,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Marks the pushed rows as in step (ClientVersion 0)
+        /// </summary>
         public void SyncPushComplete(IEnumerable<LinkKeySync> enumLinkIDs)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -47,6 +53,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Inserts or updates the rows from the server with its versions, skipping rows with a change waiting for push
+        /// </summary>
         public void SyncPullUpdate(IEnumerable<LinkSync> enumLinks)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())

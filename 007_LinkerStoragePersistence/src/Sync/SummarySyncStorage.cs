@@ -33,6 +33,9 @@ namespace Linker.Storage.Persistence.Sync
             _scopeConnection = scopeConnection;
         }
 
+        /// <summary>
+        /// The per-tag and per-folder summaries of placed pages
+        /// </summary>
         public SummarySync GetVersionSummary()
         {
             using (IScopeInstance scopeInstance = _scopeConnection.EnterUpdate())

@@ -19,6 +19,9 @@ namespace Linker.Storage.Persistence.Sync
         {
         }
 
+        /// <summary>
+        /// Up to quantity rows with a change waiting for push, deleted ones marked Deleted
+        /// </summary>
         public IEnumerable<TagPageSync> SyncPushFetch(int quantity)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -29,6 +32,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Marks the pushed rows as in step (ClientVersion 0)
+        /// </summary>
         public void SyncPushComplete(IEnumerable<TagPageSync> enumTagPages)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -41,6 +47,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Inserts or updates the rows from the server with its versions, skipping rows with a change waiting for push
+        /// </summary>
         public void SyncPullUpdate(IEnumerable<TagPageSync> enumTagPages)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())

@@ -19,6 +19,9 @@ namespace Linker.Storage.Persistence.Sync
         {
         }
 
+        /// <summary>
+        /// Up to quantity rows with a change waiting for push, deleted ones marked Deleted
+        /// </summary>
         public IEnumerable<TagSync> SyncPushFetch(int quantity)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -29,6 +32,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Marks the pushed rows as in step (ClientVersion 0)
+        /// </summary>
         public void SyncPushComplete(IEnumerable<Guid> enumTagIDs)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -37,6 +43,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Deletes the rows the server deleted, unless they have a change waiting for push
+        /// </summary>
         public void SyncPullDelete(IEnumerable<Guid> enumTagIDs)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())
@@ -47,6 +56,9 @@ namespace Linker.Storage.Persistence.Sync
             }
         }
 
+        /// <summary>
+        /// Inserts or updates the rows from the server with its versions, skipping rows with a change waiting for push
+        /// </summary>
         public void SyncPullUpdate(IEnumerable<TagSync> enumTags)
         {
             using (IScopeInstance scopeInstance = Connection.EnterUpdate())

@@ -28,6 +28,9 @@ namespace Linker.Storage.Persistence.Sync
 
         #region IWebLynxSync
 
+        /// <summary>
+        /// A sync object on a new connection to the same document
+        /// </summary>
         public IWebLynxSync Clone()
         {
             return new WebLynxSync(_scopeConnection.Clone());
@@ -81,6 +84,9 @@ namespace Linker.Storage.Persistence.Sync
             DatabaseOperations.RemoveOrphaned_LinkUnsynced(_scopeConnection);
         }
 
+        /// <summary>
+        /// Disposes the owned connection
+        /// </summary>
         public void Dispose()
         {
             if (!_bDisposed)

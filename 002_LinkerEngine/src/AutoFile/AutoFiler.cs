@@ -1,7 +1,6 @@
 using Linker.Engine.AutoFile.Rules.Helper;
 using Linker.Engine.AutoFile.Rules.Interface;
 using Linker.Engine.AutoFile.Rules.Shared;
-using WelmeLio.Core.PropertyValue.Events;
 using WelmeLio.Core.Text.Serialisation.JSON;
 using System;
 using System.ComponentModel;

@@ -1,7 +1,5 @@
 using Linker.Storage.Contract.Model;
-using WelmeLio.Core.Data.Model.Error;
 using WelmeLio.Core.Data.Model.Structure;
-using WelmeLio.Core.Structure.Events.Error;
 using System;
 
 namespace Linker.Engine.Collections

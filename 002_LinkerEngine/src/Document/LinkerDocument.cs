@@ -17,9 +17,7 @@ using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Product.Licensing.Constants;
 using WelmeLio.Core.Architecture;
 using WelmeLio.Core.Text.Common;
-using WelmeLio.Core.WEBEngine.Task;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Interface;
-using WelmeLio.Core.Architecture.Common;
 using WelmeLio.Core.Architecture.Interface;
 
 namespace Linker.Engine.Document

@@ -1,5 +1,4 @@
 using WelmeLio.Core.Architecture.AsyncWorker;
-using WelmeLio.Core.Architecture.Enum;
 using WelmeLio.Core.IO.Common;
 using WelmeLio.Core.WEB.Common;
 using System.IO;

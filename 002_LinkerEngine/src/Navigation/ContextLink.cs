@@ -1,4 +1,3 @@
-using WelmeLio.Core.Extentions;
 using Linker.Storage.Contract.Interface.Storage;
 using Linker.Storage.Contract.Model;
 using System;

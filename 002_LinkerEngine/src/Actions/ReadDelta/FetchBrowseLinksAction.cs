@@ -9,7 +9,6 @@ using Linker.Storage.Contract.Model.Parameter;
 using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using WelmeLio.Core.Collections.Extention;
 using System.Collections.Generic;
 using System.Linq;
 

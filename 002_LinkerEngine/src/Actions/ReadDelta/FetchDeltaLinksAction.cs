@@ -8,7 +8,6 @@ using Linker.Storage.Contract.Model.Composite;
 using Linker.Storage.Contract.Model.Parameter;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using WelmeLio.Core.Collections.Extention;
 using WelmeLio.Core.Data.Model;
 using WelmeLio.Core.Data.Model.Common;
 using WelmeLio.Core.Data.Model.Extensions;

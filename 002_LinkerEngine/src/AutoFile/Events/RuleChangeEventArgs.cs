@@ -1,5 +1,3 @@
-using WelmeLio.Core.Architecture.Events;
-using WelmeLio.Core.Data.Model.Interface;
 using Linker.Engine.AutoFile.Rules.Interface;
 
 namespace Linker.Engine.AutoFile.Events

@@ -124,4 +124,9 @@ namespace Linker.Engine.AutoFile.Events
         /// </summary>
         public AutoFiler Item { get { return this._ruleSet; } }
     }
+
+    /// <summary>
+    /// Handler signature for a change to a single rule.
+    /// </summary>
+    public delegate void RuleChangedEventHandler(object sender, RuleChangedEventArgs e);
 }

@@ -1,5 +1,3 @@
-using WelmeLio.Core.Data.Model.Interface;
-using WelmeLio.Core.WEB.IO.Model.Interface;
 using Linker.Engine.Exchange.Model;
 using Linker.Engine.Navigation;
 using Linker.Storage.Contract.Interface.Common;

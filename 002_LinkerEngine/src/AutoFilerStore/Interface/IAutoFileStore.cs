@@ -1,5 +1,4 @@
 using Linker.Engine.AutoFile;
-using WelmeLio.Core.Data.Persistance.Interface;
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Model;
 using System;

@@ -7,7 +7,6 @@ using WelmeLio.Core.IO;
 using WelmeLio.Core.IO.Bulk;
 using WelmeLio.Core.IO.Extentions;
 using WelmeLio.Core.Text.Common;
-using WelmeLio.Core.Text.Serialisation.Utility;
 using FileSystemExtentions=WelmeLio.Core.IO.Extentions.FileSystemExtentions;
 
 namespace Linker.Engine.Document.FileCache

@@ -16,7 +16,6 @@ using Linker.Storage.Contract.Model;
 using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using WelmeLio.Core.Collections.Extention;
 using WelmeLio.Core.Collections.TreeNamed;
 using System;
 using System.Collections.Generic;

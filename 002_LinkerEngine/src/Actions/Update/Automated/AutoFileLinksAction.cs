@@ -10,8 +10,6 @@ using Linker.Storage.Contract.Model;
 using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using WelmeLio.Core.Architecture.Text;
-using WelmeLio.Core.Text.Builder;
 
 namespace Linker.Engine.Actions.Update.Automated
 {

@@ -4,7 +4,6 @@ using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Interface.Storage;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using WelmeLio.Core.Data.Model.Streams;
 
 namespace Linker.Engine.Actions.Update.Automated
 {

@@ -1,7 +1,6 @@
 using System;
 using Linker.Online.Model.Sync.Passive.Common;
 using Linker.Storage.Contract.Model.Sync.Version;
-using WelmeLio.Core.Data.CheckLog;
 
 namespace Linker.Engine.AsyncOperation.OnlineSync.Mapper
 {

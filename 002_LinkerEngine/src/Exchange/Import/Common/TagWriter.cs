@@ -2,7 +2,6 @@ namespace Linker.Engine.Exchange.Import.Common
 {    
     using System;
     using System.Collections.Generic;
-    using WelmeLio.Core.Text.Serialisation.Base;
     using Linker.Engine.Shared;
     using Linker.Storage.Contract.Interface.Common;
     using Linker.Storage.Contract.Interface.Storage;

@@ -1,6 +1,5 @@
 using Linker.Engine.Exchange.Import.Interfaces;
 using WelmeLio.Core.Architecture.Interface;
-using WelmeLio.Core.WEB.IO;
 using System.IO;
 
 namespace Linker.Engine.Exchange.Import.Interfaces

@@ -18,7 +18,6 @@ using WelmeLio.Core.Architecture.Logging.Extentions;
 using WelmeLio.Core.Architecture.Threading;
 using WelmeLio.Core.IO.Common;
 using WelmeLio.Core.IO.SyncStore.Engine;
-using WelmeLio.Core.IO.SyncStore.Exception;
 using WelmeLio.Core.IO.SyncStore.Helper;
 using WelmeLio.Core.IO.SyncStore.ModelFile;
 

@@ -3,7 +3,6 @@ using Linker.Engine.AsyncOperation.OnlineSync.Constant;
 using Linker.Engine.AsyncOperation.OnlineSync.Interfaces;
 using Linker.Online.Service;
 using WelmeLio.Core.Architecture.Threading;
-using WelmeLio.Core.Data.Log;
 
 namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Shared
 {

@@ -6,7 +6,6 @@ using WelmeLio.Core.WEB.Markup.HTML.Extraction.Model;
 using WelmeLio.Core.WEB.Markup.HTML.Extraction.Resource;
 using WelmeLio.Core.WEB.Markup.HTML.Parsing;
 using WelmeLio.Core.WEBEngine.Interfaces;
-using WelmeLio.Core.WEBEngine.Resource.MIMEType;
 using System;
 
 namespace Linker.Engine.Actions.NotUsed

@@ -46,7 +46,7 @@ namespace Linker.Engine.Document.FileCache
       get { return _cacheDirectory; }
       set
       {
-        // Leading and trailing separators are trimmed, because one is added again when names are
+        // Trailing separators are trimmed, because one is added again when names are
         // built.
         value = _CleanPath(value);
         if (!Directory.Exists(value))
@@ -384,7 +384,7 @@ namespace Linker.Engine.Document.FileCache
 
     private static String _CleanPath(String strSource)
     {
-      return strSource.Trim(LocalPath.DirSeps);
+      return strSource.TrimEnd(LocalPath.DirSeps);
     }
     #endregion
   }

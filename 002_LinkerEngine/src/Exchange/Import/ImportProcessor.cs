@@ -117,7 +117,7 @@ namespace Linker.Engine.Exchange.Import
                             pageNote = new PageNote(linkEdit);
 
                         pageNote.AppendToNote(strNote);
-                        _linkerStorage.LinkEditStorage.UpdateNote(linkEdit, strNote);
+                        _linkerStorage.LinkEditStorage.UpdateNote(pageNote);
                     }
 
                     // Source is only read when metadata exists; otherwise the log names

@@ -58,16 +58,16 @@ namespace Linker.Engine.Mapper
                 case "image":
                 case "url":
                 case "identifier-url":
-                    return MetaType.LINK;
+                    return MetaType.Link;
             }
 
-            return MetaType.META;
+            return MetaType.Fact;
         }
 
 
         private static MetaType GetLinkType( string knownTag )
         {
-            return MetaType.LINK;
+            return MetaType.Link;
         }
     }
 }

@@ -138,7 +138,7 @@ namespace Linker.Engine.Model
             {
                 return _viewType != ViewType.Open
                     ? false
-                    : _openType.GetValueOrDefault() == Storage.Contract.Interface.Storage.OpenType.Perminent_Delete;
+                    : _openType.GetValueOrDefault() == Storage.Contract.Interface.Storage.OpenType.Deleted;
             }
         }
 

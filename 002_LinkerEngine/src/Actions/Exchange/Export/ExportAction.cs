@@ -191,7 +191,7 @@ namespace Linker.Engine.Actions.Exchange.Export
             switch (exportParams.ExportSource)
             {
                 case ExportSource.Document:
-                    internalSource = ExchangeProcessor.ResolveDataSource(linkerStorage, string.Format("[{0}]", OpenType.Document));
+                    internalSource = ExchangeProcessor.ResolveDataSource(linkerStorage, string.Format("[{0}]", OpenType.All));
                     break;
 
                 case ExportSource.Selection:

@@ -64,7 +64,7 @@ namespace Linker.Engine.Actions.Update.Automated
                 // Fetch all if none are provided.
                 if (linkList == null)
                 {
-                    linkList = linkerStorage.CreateLinkViewFetchOpen(OpenType.Links, null).FetchAllURLs().ToList();
+                    linkList = linkerStorage.CreateLinkViewFetchOpen(OpenType.All, null).FetchAllURLs().ToList();
                 }
 
                 var location = new ContextLocation(linkerStorage);

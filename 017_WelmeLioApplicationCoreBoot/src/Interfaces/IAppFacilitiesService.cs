@@ -1,0 +1,15 @@
+using WelmeLio.Core.Settings;
+
+namespace WelmeLio.ApplicationCore.Boot.Interfaces
+{
+    /// <summary>
+    /// Facilities the application offers its parts
+    /// </summary>
+    public interface IAppFacilitiesService
+    {
+        /// <summary>
+        /// The user's settings
+        /// </summary>
+        Setting UserSettings { get; }
+    }
+}

@@ -3,6 +3,8 @@ using System.Windows;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Services;
 using WelmeLio.Core.Architecture.Interface;
+using WelmeLio.Core.Architecture.Logging;
+using WelmeLio.Core.Architecture.Logging.Extentions;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.WPFGUI.Interfaces;
 
@@ -41,24 +43,22 @@ namespace WelmeLio.ApplicationCore.WPF
     public abstract void StartApplication(IViewManagerService viewManager, bool bFirstInstance, string[] astrArguments);
 
     /// <summary>
-    /// Windows is ending the session: the user settings are saved.
+    /// Windows is ending the session (the application then closes as on exit); the reason is
+    /// logged. Applications close first what must not be lost.
     /// </summary>
     public virtual void SessionEnding(ReasonSessionEnding reasonEnding)
     {
-      ZoneApplication.Current.Services.FindFirst<IAppFacilitiesService>()?.SaveSettings();
+      AppLog.Output.WriteInformation("Session ending: " + reasonEnding, nameof(BootStrapBase));
     }
 
     /// <summary>
     /// The application is closing (expError set when an unhandled error ends it; slaveExit when
-    /// it only handed its work to the first instance): services are told, settings saved.
+    /// it only handed its work to the first instance): the services are told.
     /// </summary>
     public virtual void CloseApplication(Exception expError, bool slaveExit)
     {
       foreach (IScopeApplication scope in ZoneApplication.Current.Services.FindAll<IScopeApplication>())
         scope.CloseApplication(expError);
-
-      if (slaveExit == false)
-        ZoneApplication.Current.Services.FindFirst<IAppFacilitiesService>()?.SaveSettings();
     }
     #endregion
 

@@ -94,7 +94,7 @@ namespace WelmeLio.ApplicationCore.WPF
     private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
     {
       // An unhandled error ends the application; CloseApplication receives it.
-      AppLog.Output.WriteError(e.Exception);
+      AppLog.Output.WriteError("Unhandled error", nameof(WelmeLioApp), e.Exception);
       _expError = e.Exception;
       e.Handled = true;
       Shutdown(1);

@@ -1,13 +1,15 @@
 using System.ComponentModel;
 using WelmeLio.Core.Collections.Interfaces;
+using WelmeLio.Core.MVVM.Interface.DragDrop;
 using WelmeLio.Core.MVVM.ViewModel.BoundTypes;
 
 namespace WelmeLio.Core.MVVM.ViewModel.BoundTypesSync
 {
   /// <summary>
-  /// A keyed model bound into a synchronised list; follows the model's own changes.
+  /// A keyed model bound into a synchronised list (a drop target); follows the model's own
+  /// changes.
   /// </summary>
-  public class ItemSelectSync<TKey, T> : ItemSelect<T> where T : IIdenifiable<TKey>
+  public class ItemSelectSync<TKey, T> : ItemSelect<T>, IDropableElement where T : IIdenifiable<TKey>
   {
     #region Constructors
     public ItemSelectSync(T tModel) : base(tModel)

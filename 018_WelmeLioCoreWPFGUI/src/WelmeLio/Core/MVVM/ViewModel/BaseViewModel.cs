@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using WelmeLio.Core.Common;
 
 namespace WelmeLio.Core.MVVM.ViewModel
@@ -19,6 +21,22 @@ namespace WelmeLio.Core.MVVM.ViewModel
     #endregion
 
     #region Protected Functions
+    /// <summary>
+    /// Assigns a changed value, disposes the value it replaces (when disposable) and raises
+    /// PropertyChanged; false when the value is unchanged.
+    /// </summary>
+    protected bool SetAndNotifyDispose<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+    {
+      if (EqualityComparer<T>.Default.Equals(field, value))
+        return false;
+
+      T valueOld = field;
+      field = value;
+      (valueOld as IDisposable)?.Dispose();
+      RaisePropertyChanged(propertyName);
+      return true;
+    }
+
     /// <summary>
     /// Releases what the view model holds; called once, by Dispose.
     /// </summary>

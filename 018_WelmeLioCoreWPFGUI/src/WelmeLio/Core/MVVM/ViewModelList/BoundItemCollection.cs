@@ -160,9 +160,30 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     /// <summary>
     /// The selected items, in list order.
     /// </summary>
-    public IEnumerable<TItem> GetSelectedEntries()
+    public IEnumerable<TItem> GetSelected()
     {
       return this.Where(item => item.IsSelected);
+    }
+
+    /// <summary>
+    /// The first selected item, or null.
+    /// </summary>
+    public TItem FirstSelectedEntry()
+    {
+      return this.FirstOrDefault(item => item.IsSelected);
+    }
+
+    /// <summary>
+    /// Position of the first selected item, or -1.
+    /// </summary>
+    public int FirstSelectedIndex()
+    {
+      for (int intIndex = 0; intIndex < Count; intIndex++)
+      {
+        if (this[intIndex].IsSelected)
+          return intIndex;
+      }
+      return -1;
     }
 
     /// <summary>
@@ -183,28 +204,25 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     }
 
     /// <summary>
-    /// Selects the models that match and clears the others.
+    /// Selects the models that match and clears the others; false when none matched.
     /// </summary>
-    public void SetSelectedItems(Func<T, bool> funcSelect)
+    public bool SetSelectedItems(Func<T, bool> funcSelect)
     {
+      bool bAny = false;
       foreach (TItem item in this.ToList())
+      {
         item.IsSelected = funcSelect(item.Model);
+        bAny |= item.IsSelected;
+      }
+      return bAny;
     }
 
     /// <summary>
-    /// Selects every item.
+    /// Selects every item (bSelect) or none.
     /// </summary>
-    public void SelectAll()
+    public void SelectAllItems(bool bSelect)
     {
-      SetSelectedItems(model => true);
-    }
-
-    /// <summary>
-    /// Clears the selection.
-    /// </summary>
-    public void SelectNone()
-    {
-      SetSelectedItems(model => false);
+      SetSelectedItems(model => bSelect);
     }
 
     /// <summary>

@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using WelmeLio.Core.Common;
+using WelmeLio.Core.MVVM.Interface;
 
 namespace WelmeLio.Core.MVVM.ViewModel
 {
   /// <summary>
   /// Base of every view model: property change notification and a dispose hook.
   /// </summary>
-  public abstract class BaseViewModel : NotificationObject, IDisposable
+  public abstract class BaseViewModel : NotificationObject, IViewModel
   {
     #region Data Members
     private bool _bDisposed = false;

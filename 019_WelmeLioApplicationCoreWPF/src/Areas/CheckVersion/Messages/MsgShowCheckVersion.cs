@@ -1,0 +1,9 @@
+namespace WelmeLio.ApplicationCore.WPF.Areas.CheckVersion.Messages
+{
+  /// <summary>
+  /// Asks for the version check.
+  /// </summary>
+  public class MsgShowCheckVersion
+  {
+  }
+}

@@ -12,6 +12,8 @@ namespace WelmeLio.Core.Architecture.ZoneManager
 
         private readonly Dictionary<Type, Lazy<object>> _dicServices = new Dictionary<Type, Lazy<object>>();
 
+        private readonly Dictionary<Type, Type> _dicImplementations = new Dictionary<Type, Type>();
+
         #endregion
 
         #region Methods
@@ -27,6 +29,7 @@ namespace WelmeLio.Core.Architecture.ZoneManager
             lock (_dicServices)
             {
                 _dicServices[typeof(TInterface)] = service;
+                _dicImplementations[typeof(TInterface)] = typeof(TImplementation);
             }
 
             if (!bDelayCreate)
@@ -52,6 +55,36 @@ namespace WelmeLio.Core.Architecture.ZoneManager
         }
 
         /// <summary>
+        /// Every registered service whose implementation is a T (each once, in registration
+        /// order), e.g. the services that take part in the application's scope
+        /// </summary>
+        public List<T> FindAll<T>() where T : class
+        {
+            List<Lazy<object>> lstMatches = new List<Lazy<object>>();
+            lock (_dicServices)
+            {
+                foreach (KeyValuePair<Type, Lazy<object>> entry in _dicServices)
+                {
+                    if (typeof(T).IsAssignableFrom(_dicImplementations[entry.Key]))
+                    {
+                        lstMatches.Add(entry.Value);
+                    }
+                }
+            }
+
+            List<T> lstServices = new List<T>();
+            foreach (Lazy<object> service in lstMatches)
+            {
+                T item = (T)service.Value;
+                if (!lstServices.Contains(item))
+                {
+                    lstServices.Add(item);
+                }
+            }
+            return lstServices;
+        }
+
+        /// <summary>
         /// The registered service; throws when there is none
         /// </summary>
         public T Locate<T>() where T : class
@@ -67,6 +100,7 @@ namespace WelmeLio.Core.Architecture.ZoneManager
             lock (_dicServices)
             {
                 _dicServices.Remove(typeof(T));
+                _dicImplementations.Remove(typeof(T));
             }
         }
 

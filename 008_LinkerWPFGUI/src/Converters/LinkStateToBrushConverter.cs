@@ -8,7 +8,6 @@ using System.Globalization;
 
 using Linker.Engine.Constant;
 using Linker.Engine.Model;
-using Linker.Storage.Contract.Model.LinkEdit;
 
 namespace Linker.WPFGUI.Converters
 {

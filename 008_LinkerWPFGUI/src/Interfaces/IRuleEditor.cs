@@ -1,7 +1,4 @@
-using Linker.Engine.AutoFile.Rules.Named.Literal;
-using Linker.Engine.AutoFile.Rules.Static;
 using Linker.Engine.Constant;
-using Linker.Engine.Establisher;
 using Linker.Engine.Model;
 
 

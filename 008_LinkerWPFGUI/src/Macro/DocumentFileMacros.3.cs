@@ -1,6 +1,4 @@
 using Linker.Engine.Constant;
-using Linker.Engine.Datasets.General.Import.Exchange;
-using Linker.Engine.Document.Events;
 using Linker.WPFGUI.WindowView.Import;
 using Linker.WPFGUI.WindowView.Main;
 using Linker.WPFGUI.WindowViewModel.Import;
@@ -220,8 +218,8 @@ namespace Linker.WPFGUI.Macro
             document.AsyncUpdate.StartImportExtractDirect(new string[] {
                     Environment.GetFolderPath(Environment.SpecialFolder.Favorites)
                 },
-                    importSource: Linker.Engine.Exchange.ImportSource.FolderFavourites,
-                    importUriRoot: @"Import\Favorites");
+                    strSourceText: null, importSource: Linker.Engine.Exchange.ImportSource.Favorites,
+                    targetPath: @"Import\Favorites", useSourcePath: true, actComplete: null);
 
             // Attempt to import build-in browser favourites
             // Firefox Favourites
@@ -232,8 +230,8 @@ namespace Linker.WPFGUI.Macro
                 if (arrayFirefoxFavourites.Length > 0)
                 {
                     document.AsyncUpdate.StartImportExtractDirect(arrayFirefoxFavourites,
-                        importSource: Engine.Exchange.ImportSource.FirefoxLinks,
-                        importUriRoot: @"Import\Firefox");
+                        strSourceText: null, importSource: Engine.Exchange.ImportSource.Firefox,
+                        targetPath: @"Import\Firefox", useSourcePath: true, actComplete: null);
                 }
             }
 
@@ -245,24 +243,24 @@ namespace Linker.WPFGUI.Macro
                 if (arrayChromeFavourites.Length > 0)
                 {
                     document.AsyncUpdate.StartImportExtractDirect(arrayChromeFavourites,
-                        importSource: Engine.Exchange.ImportSource.Chrome,
-                        importUriRoot: @"Import\Chrome");
+                        strSourceText: null, importSource: Engine.Exchange.ImportSource.Chrome,
+                        targetPath: @"Import\Chrome", useSourcePath: true, actComplete: null);
                 }
 
                 string[] arrayBraveFavourites = Linker.Storage.Chrome.Persistence.ChromeStorage.GetLinkFiles(Linker.Storage.Chrome.Contract.Constants.BrowserClass.Brave).ToArray();
                 if (arrayBraveFavourites.Length > 0)
                 {
                     document.AsyncUpdate.StartImportExtractDirect(arrayBraveFavourites,
-                        importSource: Engine.Exchange.ImportSource.Brave,
-                        importUriRoot: @"Import\Brave");
+                        strSourceText: null, importSource: Engine.Exchange.ImportSource.Brave,
+                        targetPath: @"Import\Brave", useSourcePath: true, actComplete: null);
                 }
 
                 string[] arrayEdgeFavourites = Linker.Storage.Chrome.Persistence.ChromeStorage.GetLinkFiles(Linker.Storage.Chrome.Contract.Constants.BrowserClass.Edge).ToArray();
                 if (arrayEdgeFavourites.Length > 0)
                 {
                     document.AsyncUpdate.StartImportExtractDirect(arrayEdgeFavourites,
-                        importSource: Engine.Exchange.ImportSource.Edge,
-                        importUriRoot: @"Import\Edge");
+                        strSourceText: null, importSource: Engine.Exchange.ImportSource.Edge,
+                        targetPath: @"Import\Edge", useSourcePath: true, actComplete: null);
                 }
             }
         }

@@ -1,5 +1,3 @@
-using Linker.Engine.Document.Events;
-using Linker.Engine.Establisher;
 using Linker.WPFGUI.WindowView.Import;
 using Linker.WPFGUI.WindowView.Main;
 using Linker.WPFGUI.WindowViewModel.Import;

@@ -1,5 +1,3 @@
-using Linker.Engine.Datasets.General.Import.Exchange;
-using Linker.Engine.Document.Events;
 using WelmeLio.ApplicationCore.WPF.Banner.Helper;
 using WelmeLio.Core.Text.Serialisation;
 using WelmeLio.Core.WPFGUI.Interfaces;

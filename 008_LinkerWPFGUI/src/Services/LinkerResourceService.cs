@@ -19,11 +19,9 @@ using WelmeLio.Core.WPFGUI.Setting;
 using WelmeLio.Core.WPFGUI.SettingsSpecialised;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Tasks;
-using WelmeLio.Core.Architecture.Background;
+using static WelmeLio.Core.Architecture.Background;
 using Linker.Engine.AsyncOperation.OnlineAquisition;
 using Linker.Engine.Document;
-using Linker.Engine.Document.Interface;
-using Linker.Engine.Document.AsyncOperation;
 using Linker.WPFGUI.Services;
 using Linker.WPFGUI.Tasks.Messages;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using Linker.Engine.AutoFile.Rules.Helper;
-using Linker.WPFGUI.WindowParams.AutoFile;
 using Linker.Engine.AutoFile;
 using Linker.Engine.AutoFile.Rules.Shared;
 using Linker.WPFGUI.WindowViewModel.AutoFile.Params;

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-using Linker.Engine.Actions.REST;
 using Linker.Engine.AsyncOperation.OnlineAquisition.Result;
 using Linker.Engine.Navigation;
 using Linker.Engine.Mapper;
@@ -33,7 +32,6 @@ using WelmeLio.Core.Collections.Interfaces;
 using WelmeLio.Core.WPFGUI.Events;
 
 using Linker.Engine.AsyncOperation.GUIOperation;
-using Linker.Engine.Interface;
 using Linker.Engine.Model;
 using Linker.Storage.Contract.Interface.Storage.ListView;
 
@@ -43,20 +41,13 @@ using WelmeLio.Core.Text.Helper;
 using WelmeLio.Core.WPFGUI.Indentity.Events;
 
 using Linker.Engine.Helper;
-using Linker.Engine.Resource;
 using Linker.WPFGUI.ComponentViewModel;
 using Linker.WPFGUI.Constant;
-using Linker.WPFGUI.Constant.Command;
-using Linker.WPFGUI.Constant.Command.Operative;
-using Linker.WPFGUI.Constant.Components;
-using Linker.WPFGUI.Html.ViewModels;
 using Linker.WPFGUI.Messages;
 using Linker.WPFGUI.Model.DataBind;
 using Linker.WPFGUI.Services;
 using Linker.WPFGUI.WindowViewModel.Shared;
 using Linker.WPFGUI.WindowViewModel.EditLink.Params;
-using Linker.WPFGUI.WindowViewModel.Model;
-using Linker.WPFGUI.WindowViewModel.OptionSelect;
 
 namespace Linker.WPFGUI.WindowViewModel.EditLink
 {
@@ -1032,7 +1023,7 @@ namespace Linker.WPFGUI.WindowViewModel.EditLink
       // once written so the next save does not write them again.
       if (!String.IsNullOrEmpty(_linkEdit?.SiteOnline?.IconPath) && _abIcon != null)
       {
-        IStorageTree storageTreeDoc = _linkEditSource.Document;
+        Linker.Engine.Document.LinkerDocument storageTreeDoc = _linkEditSource.Document;
         var iconExchange = storageTreeDoc.OpenIconStorage();
 
         iconExchange.UpdateIcon(_linkEdit.SiteOnline.IconPath, _abIcon);

@@ -15,7 +15,6 @@ using Linker.Engine.Document;
 using Linker.Engine.Helper;
 using Linker.Engine.Interfaces;
 using Linker.Engine.Services;
-using Linker.Storage.Contract.Dto;
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Model.Composite;
 using Linker.Storage.Contract.Structure;

@@ -1,7 +1,6 @@
 using Linker.Engine.AutoFile;
 using Linker.Engine.AutoFilerStore.Interface;
 using Linker.Engine.Document;
-using Linker.WPFGUI.WindowViewModel.Interface;
 using Linker.Storage.Contract.Model;
 using WelmeLio.Core.IO.WPFGUI.Areas.ManageFiles.Model;
 

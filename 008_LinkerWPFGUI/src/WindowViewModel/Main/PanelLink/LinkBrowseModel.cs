@@ -5,7 +5,6 @@ using Linker.Storage.Contract.Model;
 using Linker.Storage.Contract.Structure;
 using Linker.WPFGUI.Messages;
 using Linker.WPFGUI.Services;
-using Linker.WPFGUI.ViewServices;
 using Linker.WPFGUI.WindowViewModel.AutoFile;
 using Linker.WPFGUI.WindowViewModel.AutoFile.Params;
 using Linker.WPFGUI.WindowViewModel.Main.Model;

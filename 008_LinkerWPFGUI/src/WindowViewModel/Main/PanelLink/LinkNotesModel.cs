@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Linker.Engine.Actions.Read;
 using Linker.Engine.Actions.Update.LinksContent;
-using Linker.Engine.Documents;
 using Linker.Engine.Exchange;
 using Linker.Engine.Helper;
 using Linker.Storage.Contract.Model.Composite;

@@ -4,7 +4,6 @@ using Linker.Engine.AutoFile.Rules.Shared;
 using Linker.Engine.AutoFilerStore.Interface;
 using Linker.Engine.Constant;
 using Linker.Engine.Document;
-using Linker.Engine.Document.Element;
 using Linker.Storage.Contract.Common;
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Model;

@@ -830,19 +830,19 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
                 switch (objParams.GetParameter<string>("-"))
                 {
                     case "tag":
-                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksTags(linkURLs);
+                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksTags(linkURLs, null);
                         break;
                     case "note":
-                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksNotes(linkURLs);
+                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksNotes(linkURLs, null);
                         break;
                     case "meta":
-                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksMeta(linkURLs);
+                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksMeta(linkURLs, null);
                         break;
                     case "content":
-                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksContent(linkURLs);
+                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksContent(linkURLs, null);
                         break;
                     case "log":
-                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksLog(linkURLs);
+                        LinkerDocumentLZ.AsyncUpdate.StartDeleteLinksLog(linkURLs, null);
                         break;
                 }
             }
@@ -867,7 +867,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
             IList<LinkViewIcon> linkViewIconList = ResolveContextLinks(objParams, out intTopSelected);
             // Pulls landing-zone links into the main document's current location. false keeps them
             // in the landing zone; the move variant passes true.
-            LinkerDocument.AsyncUpdate.StartConstructLinksPull(_sourceSelection.SelectionPath, linkViewIconList.Select(l => new LinkURL(l.Model)), false);
+            LinkerDocument.AsyncUpdate.StartConstructLinksPull(_sourceSelection.SelectionPath, linkViewIconList.Select(l => new LinkURL(l.Model)), false, null);
         }
 
         private bool CanAddToLocation(object objParams)
@@ -887,7 +887,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
         {
             int intTopSelected;
             IList<LinkViewIcon> linkViewIconList = ResolveContextLinks(objParams, out intTopSelected);
-            LinkerDocument.AsyncUpdate.StartConstructLinksPull(_sourceSelection.SelectionPath, linkViewIconList.Select(l => new LinkURL(l.Model)), true);
+            LinkerDocument.AsyncUpdate.StartConstructLinksPull(_sourceSelection.SelectionPath, linkViewIconList.Select(l => new LinkURL(l.Model)), true, null);
         }
 
         private bool CanMoveToLocation(object objParams)

@@ -9,11 +9,9 @@ using System.Windows.Threading;
 using Linker.Engine.Constant;
 using Linker.Engine.Exchange;
 using Linker.Engine.Exchange.Model;
-using Linker.Engine.Exchange.Source;
 using Linker.Engine.Helper;
 using Linker.Engine.Model;
 using Linker.Engine.Navigation;
-using Linker.Storage.Contract.Helper.Common;
 using Linker.Storage.Contract.Interface.Common;
 using Linker.Storage.Contract.Model.Composite;
 using Linker.Storage.Contract.Structure;
@@ -21,10 +19,10 @@ using Linker.WPFGUI.Constant;
 using Linker.WPFGUI.Interfaces;
 using Linker.WPFGUI.Messages;
 using Linker.WPFGUI.Model.Grouping;
-using Linker.WPFGUI.Model.Tracker;
 using Linker.WPFGUI.Services;
 using Linker.WPFGUI.WindowViewModel.Main.Interface;
 using Linker.WPFGUI.WindowViewModel.Main.PanelMain.LinkListView;
+using Linker.WPFGUI.WindowViewModel.Shared;
 using WelmeLio.Core.Architecture;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
@@ -69,7 +67,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
 
         private readonly DispatcherTimer _timerUpdate;
 
-        private List<Model.DataBind.BrowserSourceAction> _browsersAvailable;
+        private List<WPFGUI.Model.DataBind.BrowserSourceAction> _browsersAvailable;
 
         private RelayCommand _cmdCut;
         private RelayCommand _cmdCopy;
@@ -278,7 +276,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
 
         public LinkViewIconCollection Links => _linkViewIconCollection;
 
-        public List<Model.DataBind.BrowserSourceAction> BrowsersAvailable
+        public List<WPFGUI.Model.DataBind.BrowserSourceAction> BrowsersAvailable
         {
             get
             {
@@ -795,19 +793,19 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
                 switch (objParams.GetParameter<string>("-"))
                 {
                     case "tag":
-                        LinkerDocument.AsyncUpdate.StartDeleteLinksTags(arrLinks);
+                        LinkerDocument.AsyncUpdate.StartDeleteLinksTags(arrLinks, null);
                         break;
                     case "note":
-                        LinkerDocument.AsyncUpdate.StartDeleteLinksNotes(arrLinks);
+                        LinkerDocument.AsyncUpdate.StartDeleteLinksNotes(arrLinks, null);
                         break;
                     case "meta":
-                        LinkerDocument.AsyncUpdate.StartDeleteLinksMeta(arrLinks);
+                        LinkerDocument.AsyncUpdate.StartDeleteLinksMeta(arrLinks, null);
                         break;
                     case "content":
-                        LinkerDocument.AsyncUpdate.StartDeleteLinksContent(arrLinks);
+                        LinkerDocument.AsyncUpdate.StartDeleteLinksContent(arrLinks, null);
                         break;
                     case "log":
-                        LinkerDocument.AsyncUpdate.StartDeleteLinksLog(arrLinks);
+                        LinkerDocument.AsyncUpdate.StartDeleteLinksLog(arrLinks, null);
                         break;
                 }
             }
@@ -919,7 +917,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
                     var notifyLinkSourceChanging = SourceSelection.SourceType != ViewType.Folder && SourceSelection.SourceType != ViewType.Tag;
 
                     var links = ResolveContextLinks(objParams, out _);
-                    LinkerDocument.AsyncUpdate.StartMoveLinks(SourceSelection.SelectionPath, editSource.FolderSelected, links.Select(l => new LinkURL(l.Model)), false, notifyLinkSourceChanging);
+                    LinkerDocument.AsyncUpdate.StartMoveLinks(SourceSelection.SelectionPath, editSource.FolderSelected, links.Select(l => new LinkURL(l.Model)), false, notifyLinkSourceChanging, null);
                 }
             }
         }
@@ -955,7 +953,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
                             break;
                     }
 
-                    LinkerDocument.AsyncUpdate.StartMoveLinks(SourceSelection.SelectionPath, editSource.FolderSelected, links.Select(l => new LinkURL(l.Model)), true, notifyLinkSourceChanging);
+                    LinkerDocument.AsyncUpdate.StartMoveLinks(SourceSelection.SelectionPath, editSource.FolderSelected, links.Select(l => new LinkURL(l.Model)), true, notifyLinkSourceChanging, null);
                 }
             }
         }
@@ -999,7 +997,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
         private void ActionAddToConstruct(object objParams)
         {
             var links = ResolveContextLinks(objParams, out var _);
-            LinkerDocument.AsyncUpdate.StartConstructLinksPush(SourceSelection.SelectionPath, links.Select(l => new LinkURL(l.Model)), false);
+            LinkerDocument.AsyncUpdate.StartConstructLinksPush(SourceSelection.SelectionPath, links.Select(l => new LinkURL(l.Model)), false, null);
         }
         private bool CanAddToConstruct(object objParams)
         {
@@ -1013,7 +1011,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
         private void ActionMoveToConstruct(object objParams)
         {
             var links = ResolveContextLinks(objParams, out int intTopSelected);
-            LinkerDocument.AsyncUpdate.StartConstructLinksPush(SourceSelection.SelectionPath, links.Select(l => new LinkURL(l.Model)), true);
+            LinkerDocument.AsyncUpdate.StartConstructLinksPush(SourceSelection.SelectionPath, links.Select(l => new LinkURL(l.Model)), true, null);
         }
         private bool CanMoveToConstruct(object objParams)
         {

@@ -316,7 +316,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
     /// Search filter for the source panel: text, online state, rating range and included or
     /// excluded tags, sending a filter-changed message when the result can differ.
     /// </summary>
-    public class LinkSourceViewModelFilter : LinkerDocumentViewModel, ISourceLinkFilter
+    public class LinkSourceViewModelFilter : LinkerDocumentViewModel, ISourceLinkFilter, IRefreshable
     {
         private readonly HoldState _holdUpdate = new HoldState();
         private readonly LinkSourceViewModel _linkSourceViewModel;

@@ -385,7 +385,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
 
             if (folderDest != null)
             {
-                LinkerDocument.AsyncUpdate.StartFolderMove(treeItemMove.Model, folderDest);
+                LinkerDocument.AsyncUpdate.StartFolderMove(treeItemMove.Model, folderDest, null);
             }
         }
 
@@ -412,7 +412,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
 
             if (folderDest != null)
             {
-                LinkerDocument.AsyncUpdate.StartFolderCopy(treeItemMove.Model, folderDest);
+                LinkerDocument.AsyncUpdate.StartFolderCopy(treeItemMove.Model, folderDest, null);
             }
         }
 
@@ -439,7 +439,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
 
             if (folderDest != null)
             {
-                LinkerDocument.AsyncUpdate.StartFolderMove(treeItemMove.Model, folderDest);
+                LinkerDocument.AsyncUpdate.StartFolderMove(treeItemMove.Model, folderDest, null);
             }
         }
 
@@ -460,7 +460,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
         {
             var treeItem = ResolveContextFolder(objParams);
 
-            LinkerDocument.AsyncUpdate.StartConstructLocationPush(treeItem.GetPath(true));
+            LinkerDocument.AsyncUpdate.StartConstructLocationPush(treeItem.GetPath(true), false, null);
         }
 
         private bool CanCopyLocationToConstruct(object objParams)
@@ -492,7 +492,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             if (!msgMsgActionConfirmSingle.Proceed) return;
 
             // Dependent on selected
-            LinkerDocument.AsyncUpdate.StartConstructLocationPush(treeItem.GetPath(true), true);
+            LinkerDocument.AsyncUpdate.StartConstructLocationPush(treeItem.GetPath(true), true, null);
         }
 
         private bool CanMoveLocationToConstruct(object objParams)

@@ -37,7 +37,7 @@ using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
 
 namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
 {
-    public class LinkSourceViewModelTags : LinkerDocumentViewModel, ISourceLinkTags
+    public class LinkSourceViewModelTags : LinkerDocumentViewModel, ISourceLinkTags, IRefreshable
     {
         private readonly LinkSourceViewModel _linkSourceViewModel;
         private TagSource _tagSource;
@@ -472,7 +472,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             var bindTagsSync = ResolveContextTags(objParams);
 
             // Construct a pathway to the tags.
-            Location location = TagCollectionHelper.MakeTagPath(bindTagsSync.Select(item => item.Model));
+            string location = TagCollectionHelper.MakeTagPath(bindTagsSync.Select(item => item.Model));
 
             // Push the links to construct.
             LinkerDocument.AsyncUpdate.StartConstructLocationPush(location, false, null);
@@ -507,7 +507,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             if (confirmMulti.Proceed)
             {
                 // Construct a pathway to the tags.
-                Location location = TagCollectionHelper.MakeTagPath(bindTagsSync.Select(item => item.Model));
+                string location = TagCollectionHelper.MakeTagPath(bindTagsSync.Select(item => item.Model));
 
                 // Push the links to construct.
                 LinkerDocument.AsyncUpdate.StartConstructLocationPush(location, true, null);

@@ -22,9 +22,7 @@ namespace WelmeLio.ApplicationCore.Boot.Tasks
     {
       IAppFacilitiesService systemHelper = ZoneApplication.Current.Services.Locate<IAppFacilitiesService>();
 
-      // The file name is appended with a backslash, so FilePath is expected without a trailing
-      // separator.
-      LinkerDocument zone = DocumentMacrosLZ.CheckDocument(monitor.Parameter.FilePath + "\\Shared.linker");
+      LinkerDocument zone = DocumentMacrosLZ.CheckDocument(System.IO.Path.Combine(monitor.Parameter.FilePath, "Shared.linker"));
       // Settings come from the "LandingZone" branch of the user settings.
       DocumentMacros.ApplySettings(zone, systemHelper.UserSettings.AddPath("LandingZone"));
       zone.StartServices(false);

@@ -3,7 +3,6 @@ using Linker.Storage.Contract.Model.Composite;
 using Linker.WPFGUI.Interfaces;
 using Linker.WPFGUI.Messages;
 using Linker.WPFGUI.WindowViewModel.Main.Model;
-using Linker.WPFGUI.WindowViewModel.Modals;
 using Linker.WPFGUI.WindowViewModel.Shared;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.ApplicationCore.WPF.ViewModel;

@@ -58,8 +58,8 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 
 		#region Settings Variables
 		
-		private ExportSource _exportSource = ExportSource.ViewLinks;
-		private ExportFormat _exportFormat = ExportFormat.ExchangeFile;
+		private ExportSource _exportSource = ExportSource.View;
+		private ExportFormat _exportFormat = ExportFormat.Linker;
 		private ExportTarget _exportTarget = ExportTarget.File;
 
 		private bool _bIncludeSubFolders = true;
@@ -133,7 +133,7 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 					if (SourceSelectionEnabled)
 						ExportSource = ExportSource.Selection;
 					else if (SourceViewEnabled)
-						ExportSource = ExportSource.ViewLinks;
+						ExportSource = ExportSource.View;
 					else
 						ExportSource = ExportSource.Folder;
 
@@ -419,7 +419,7 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 
 			switch (_exportFormat)
 			{
-				case ExportFormat.ExchangeFile:
+				case ExportFormat.Linker:
 					strFilter = "WebLynx Exchange File (*.lnkxch)|*.lnkxch|" + strFilter;
 					break;
 				case ExportFormat.HTML:
@@ -470,16 +470,16 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 					// Back retraces the route ActionNext took, based on the current source.
 					switch (_exportSource)
 					{
-						case ExportSource.ViewLinks:
+						case ExportSource.View:
 						case ExportSource.Selection:
-						case ExportSource.All:
-						case ExportSource.LandingZone:
+						case ExportSource.Document:
+						case ExportSource.Construct:
 							CurrentPage = ExportPage.SelectSource;
 							break;
 						case ExportSource.Folder:
 							CurrentPage = ExportPage.SelectFolder;
 							break;
-						case ExportSource.Tag:
+						case ExportSource.Tags:
 							CurrentPage = ExportPage.SelectTags;
 							break;
 					}
@@ -509,16 +509,16 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 				case ExportPage.SelectSource:
 					switch (_exportSource)
 					{
-						case ExportSource.ViewLinks:
+						case ExportSource.View:
 						case ExportSource.Selection:
-						case ExportSource.All:
-						case ExportSource.LandingZone:
+						case ExportSource.Document:
+						case ExportSource.Construct:
 							CurrentPage = ExportPage.SelectTarget;
 							break;
 						case ExportSource.Folder:
 							CurrentPage = ExportPage.SelectFolder;
 							break;
-						case ExportSource.Tag:
+						case ExportSource.Tags:
 							CurrentPage = ExportPage.SelectTags;
 							break;
 					}
@@ -571,7 +571,7 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 						return false;
 					}
 					break;
-				case ExportSource.Tag:
+				case ExportSource.Tags:
 					if (_tagSelect.Parameters.TagsSelected.Count == 0)
 					{
 						ExportMessage = "At least one tag needs to be selected";
@@ -671,11 +671,11 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 					sbExportFile.Append(" - Selection");
 					break;
 
-				case ExportSource.ViewLinks:
+				case ExportSource.View:
 					sbExportFile.Append(" - View");
 					break;
 
-				case ExportSource.LandingZone:
+				case ExportSource.Construct:
 					sbExportFile.Append(" - Landing Zone");
 					break;
 
@@ -698,7 +698,7 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 
 					break;
 
-				case ExportSource.Tag:
+				case ExportSource.Tags:
 
 					foreach (string strFolder in _tagSelect.Parameters.TagsSelected)
 					{
@@ -730,8 +730,8 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 		#region Settings Methods
 		private void SettingsLoad()
 		{
-			_exportSource = ViewSettings.GetValue<ExportSource>("Source", ExportSource.ViewLinks);
-			_exportFormat = ViewSettings.GetValue<ExportFormat>("Format", ExportFormat.ExchangeFile);
+			_exportSource = ViewSettings.GetValue<ExportSource>("Source", ExportSource.View);
+			_exportFormat = ViewSettings.GetValue<ExportFormat>("Format", ExportFormat.Linker);
 			_exportTarget = ViewSettings.GetValue<ExportTarget>("Target", ExportTarget.File);
 
 			_strFilePath = ViewSettings.GetValue<string>("FilePath", string.Empty);
@@ -769,7 +769,7 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 
 			switch (_exportSource)
 			{
-				case ExportSource.All:
+				case ExportSource.Document:
 				
 					_exportParams.SelectedLinks = null;
 					_exportParams.SourcePath = null;
@@ -783,7 +783,7 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 					_exportParams.SourcePath = null;
 					break;
 				
-				case ExportSource.ViewLinks:
+				case ExportSource.View:
 				
 					_exportParams.SelectedLinks = _exportParams.Selection.GetAllLinks().Select(l => new LinkURL(l)).ToList();
 					_exportParams.SourcePath = null;
@@ -795,7 +795,7 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 					_exportParams.SourcePath = _folderSelectMulti.Parameters.MakeFolderPath();
 					break;
 
-				case ExportSource.Tag:
+				case ExportSource.Tags:
 
 					_exportParams.SelectedLinks = null;
 					_exportParams.SourcePath = _tagSelect.Parameters.MakeTagPath();

@@ -1077,7 +1077,7 @@ namespace Linker.WPFGUI.WindowViewModel.Import
 
         private void StartImportExtract(String[] strSourcePaths)
         {
-            this.TaskTrack = AsyncExchangeShared.StartImportExtract(strSourcePaths, null, ImportSource.Exchange, this.AsyncImportExtractComplete);
+            this.TaskTrack = AsyncExchangeShared.StartImportExtract(strSourcePaths, null, ImportSource.File, this.AsyncImportExtractComplete);
         }
 
         private void AsyncImportExtractComplete(ITracker<ImportExtractResult> tracker)

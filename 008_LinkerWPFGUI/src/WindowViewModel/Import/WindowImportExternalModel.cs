@@ -309,7 +309,7 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
       }
       public bool FilePathEnabled {
          get {
-            return _importSource == ImportSource.FileImportPath;
+            return _importSource == ImportSource.File;
          }
       }
       public string DirectoryPath {
@@ -326,7 +326,7 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
       }
       public bool DirectoryPathEnabled {
          get {
-            return _importSource == ImportSource.DirectoryImportPath;
+            return _importSource == ImportSource.Directory;
          }
       }
       public bool OutlookEnabled {
@@ -365,9 +365,9 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
          get {
             // The link path is used only for file imports whose path resolves as an internet
             // location.
-            if (_importSource == ImportSource.FileImportPath) {
+            if (_importSource == ImportSource.File) {
                switch (_pathType) {
-                  case PathType.Internet:
+                  case PathType.WEBPage:
                      return true;
                }
             }
@@ -532,7 +532,7 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
       }
       // file
       private void ActionBrowseFile(object objParams) {
-         if (_importSource == ImportSource.FileImportPath) {
+         if (_importSource == ImportSource.File) {
             MsgShowOpenFile msgParams = new MsgShowOpenFile {
                Title = "Open Import File",
                Filter = "WebLynx Exchange File (*.lnkxch)|*.lnkxch|HTML Documents (*.htm,*.html)|*.htm;*.html|XML Document (*.xml)|*.xml|Outertech Linkman (*.lmd)|*.lmd|All Files (*.*)|*.*",
@@ -544,11 +544,11 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
          }
       }
       private bool ActionCanBrowseFile(object objParam) {
-         return _importSource == ImportSource.FileImportPath;
+         return _importSource == ImportSource.File;
       }
       // directory
       private void ActionBrowseDirectory(object objParams) {
-         if (_importSource == ImportSource.DirectoryImportPath) {
+         if (_importSource == ImportSource.Directory) {
             MsgShowOpenFolder msgParams = new MsgShowOpenFolder() {
                Description = "Select a folder to import files from",
                SelectedPath = DirectoryPath
@@ -559,11 +559,11 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
          }
       }
       private bool ActionCanBrowseDirectory(object objParam) {
-         return _importSource == ImportSource.DirectoryImportPath;
+         return _importSource == ImportSource.Directory;
       }
       // outlook
       private void ActionBrowseOutlook(object objParams) {
-         if (_importSource == ImportSource.OutlookFolder) {
+         if (_importSource == ImportSource.Outlook) {
             Application appOutlook = Outlook_Ensure();
             if (appOutlook != null) {
                string strSelectedFolder = appOutlook.SelectFolder();
@@ -574,7 +574,7 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
          }
       }
       private bool ActionCanBrowseOutlook(object objParam) {
-         return _importSource == ImportSource.OutlookFolder && OUT_Inst.IsAvailable();
+         return _importSource == ImportSource.Outlook && OUT_Inst.IsAvailable();
       }
       // navigation
       private void ActionPrevious(object objParams) {
@@ -711,13 +711,13 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
             return;
          }
          switch (importSource) {
-            case ImportSource.FileImportPath:
+            case ImportSource.File:
                FilePath = strInitialPath;
                break;
-            case ImportSource.DirectoryImportPath:
+            case ImportSource.Directory:
                DirectoryPath = strInitialPath;
                break;
-            case ImportSource.OutlookFolder:
+            case ImportSource.Outlook:
                OutlookPath = strInitialPath;
                break;
          }
@@ -725,12 +725,12 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
       }
       private bool Source_IsValid() {
          switch (_importSource) {
-            case ImportSource.ClipboardData:
+            case ImportSource.Clipboard:
                return InteractiveExchange.HasClipboardData();
-            case ImportSource.FileImportPath:
-            case ImportSource.DirectoryImportPath:
-               return _pathType != PathType.None;
-            case ImportSource.OutlookFolder:
+            case ImportSource.File:
+            case ImportSource.Directory:
+               return _pathType != PathType.Unknown;
+            case ImportSource.Outlook:
                // Validating an Outlook source starts Outlook if it is available and keeps the
                // instance for later calls. Without Outlook the source is invalid.
                Application appOutlook = Outlook_Ensure();
@@ -748,7 +748,7 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
             return; // short circuit
          }
          switch (_importSource) {
-            case ImportSource.ClipboardData:
+            case ImportSource.Clipboard:
                FetchClipboard();
                break;
             case ImportSource.WebPage:
@@ -758,32 +758,32 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
                WebPage = URLHelper.CleanURL(_strWebPage);
                StartFetchLink(_strWebPage);
                break;
-            case ImportSource.FileImportPath:
+            case ImportSource.File:
                StartImportExtract(_strFilePath, null);
                break;
-            case ImportSource.DirectoryImportPath:
+            case ImportSource.Directory:
                StartImportExtract(_strDirectoryPath, null);
                break;
-            case ImportSource.OutlookFolder:
+            case ImportSource.Outlook:
                StartImportExtract(_strOutlookPath, null);
                break;
-            case ImportSource.IEFavourites:
+            case ImportSource.Favorites:
                // The favourites source reads the user's special Favorites folder, not any path
                // typed into the wizard.
                StartImportExtract(Environment.GetFolderPath(Environment.SpecialFolder.Favorites), null);
                break;
-            case ImportSource.FirefoxBookmarks:
+            case ImportSource.Firefox:
                // Browser sources can yield several bookmark files, so they use the array overload
                // and are extracted as one job.
                StartImportExtract(FirefoxStorage.GetLinkFiles().ToArray(), null);
                break;
-            case ImportSource.ChromeBookmarks:
+            case ImportSource.Chrome:
                StartImportExtract(ChromeStorage.GetLinkFiles(BrowserClass.Chrome).ToArray(), null);
                break;
-            case ImportSource.BraveBookmarks:
+            case ImportSource.Brave:
                StartImportExtract(ChromeStorage.GetLinkFiles(BrowserClass.Brave).ToArray(), null);
                break;
-            case ImportSource.EdgeBookmarks:
+            case ImportSource.Edge:
                StartImportExtract(ChromeStorage.GetLinkFiles(BrowserClass.Edge).ToArray(), null);
                break;
          }
@@ -796,7 +796,7 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
             }
          }
          switch (_importSource) {
-            case ImportSource.ClipboardData:
+            case ImportSource.Clipboard:
                if (InteractiveExchange.HasClipboardData() == false) {
                   // Each problem goes on its own line, so the destination and source messages can
                   // appear together.
@@ -807,30 +807,30 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
                }
                break;
             case ImportSource.WebPage:
-               if (_pathType != PathType.Internet) {
+               if (_pathType != PathType.WEBPage) {
                   if (sb.Length > 0) {
                      sb.AppendLine();
                   }
                   sb.Append("Please select a source web page");
                }
                break;
-            case ImportSource.FileImportPath:
-               if (_pathType != PathType.ExtractFile) {
+            case ImportSource.File:
+               if (_pathType != PathType.File) {
                   if (sb.Length > 0) {
                      sb.AppendLine();
                   }
                   sb.Append("Please select an existing source file");
                }
                break;
-            case ImportSource.DirectoryImportPath:
-               if (_pathType != PathType.ExtractDirectory) {
+            case ImportSource.Directory:
+               if (_pathType != PathType.Directory) {
                   if (sb.Length > 0) {
                      sb.AppendLine();
                   }
                   sb.Append("Please select an existing source directory");
                }
                break;
-            case ImportSource.OutlookFolder:
+            case ImportSource.Outlook:
                Application appOutlook = Outlook_Ensure();
                // When Outlook is unavailable no message is added, even though the source is still
                // invalid for Next.
@@ -864,15 +864,15 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
       private void UpdatePathType() {
          switch (_importSource) {
             case ImportSource.WebPage:
-            case ImportSource.FileImportPath:
+            case ImportSource.File:
                _pathType = ExchangeProcessor.GetImportPathType(_importSource, _strFilePath);
                break;
-            case ImportSource.DirectoryImportPath:
-            case ImportSource.IEFavourites:
+            case ImportSource.Directory:
+            case ImportSource.Favorites:
                _pathType = ExchangeProcessor.GetImportPathType(_importSource, _strDirectoryPath);
                break;
             default:
-               _pathType = PathType.None;
+               _pathType = PathType.Unknown;
                break;
          }
       }
@@ -1017,7 +1017,7 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
       // settings
       private void SettingsLoad() {
          _strDocumentFilePath = ViewSettings.GetValue("DocumentPath", string.Empty);
-         _importSource = ViewSettings.GetValue("Source", ImportSource.ClipboardData);
+         _importSource = ViewSettings.GetValue("Source", ImportSource.Clipboard);
          _strWebPage = ViewSettings.GetValue("WebPage", string.Empty);
          _strFilePath = ViewSettings.GetValue("FilePath", string.Empty);
          _strDirectoryPath = ViewSettings.GetValue("DirectoryPath", string.Empty);

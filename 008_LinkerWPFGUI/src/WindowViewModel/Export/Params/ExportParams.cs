@@ -25,12 +25,12 @@ namespace Linker.WPFGUI.WindowViewModel.Export.Params
 
 		private List<LinkURL> _listSelected;
 
-		private ExportSource	_exportSource = ExportSource.ViewLinks;
+		private ExportSource	_exportSource = ExportSource.View;
 		private string			_strSourcePath = string.Empty;
 
 		private string			_strTargetPath = string.Empty;
 
-		private ExportFormat	_exportFormat = ExportFormat.ExchangeFile;
+		private ExportFormat	_exportFormat = ExportFormat.Linker;
 
 		private bool			_bIncludeFolders = true;
 		private bool			_bIncludeTags = true;

@@ -20,5 +20,6 @@ namespace Linker.WPFGUI.Constant
         Folder,
         Tags,
         View,
+        Construct,
     }
 }

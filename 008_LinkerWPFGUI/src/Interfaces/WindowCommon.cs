@@ -24,6 +24,7 @@ namespace Linker.WPFGUI.Interfaces
         Status,
         Rating,
         Site,
+        Undefined,
     }
 
     /// <summary>

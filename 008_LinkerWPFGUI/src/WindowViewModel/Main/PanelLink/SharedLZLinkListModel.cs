@@ -1365,7 +1365,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
                     {
                         displayElements &= ~DisplayElements.Housekeeping;
                     }
-                    _refreshManager.MarkForRefresh(null, displayElements);
+                    _refreshManager.MarkForRefresh(null, displayElements, null);
                 }
             }
         }

@@ -27,7 +27,7 @@ namespace Linker.WPFGUI.WindowViewModel.Options.Params
             _linkerDocument = linkerDocument;
             if (_linkerDocument != null)
             {
-                _documentSettings = new OptionCacheDB(_linkerDocument.LinkerStorage.SettingsStorage, Constant.SettingType.General);
+                _documentSettings = new OptionCacheDB(_linkerDocument.LinkerStorage.SettingsStorage, Storage.Contract.Constant.SettingType.General);
             }
             _applicationSettings = new OptionCacheSetting(applicationSettings);
             _userSettings = new OptionCacheSetting(userSettings);

@@ -8,6 +8,7 @@ using System.Globalization;
 
 using Linker.Engine.Constant;
 using Linker.Engine.Model;
+using static Linker.Storage.Contract.Model.LinkEdit;
 
 namespace Linker.WPFGUI.Converters
 {

@@ -112,6 +112,25 @@ namespace Linker.WPFGUI.WindowView.Main.PanelLink
         #region Browser Methods
 
         /// <summary>
+        /// Attaches (bHook) or detaches the click, context menu and selection handlers on the
+        /// document's events; a document that raises none is left alone.
+        /// </summary>
+        private void HookBrowserEvents(IHTMLDocument2 htmlDocument, bool bHook)
+        {
+            HTMLDocumentEvents2_Event documentEvents = htmlDocument as HTMLDocumentEvents2_Event;
+            if (documentEvents == null) return;
+
+            documentEvents.onclick -= documentEvents_onClick;
+            documentEvents.oncontextmenu -= documentEvents_onContextMenu;
+            documentEvents.onselectionchange -= documentEvents_onselectionchange;
+            if (!bHook) return;
+
+            documentEvents.onclick += documentEvents_onClick;
+            documentEvents.oncontextmenu += documentEvents_onContextMenu;
+            documentEvents.onselectionchange += documentEvents_onselectionchange;
+        }
+
+        /// <summary>
         /// Returns false to stop the browser's default handling and keep navigation in the view
         /// model; returning true leaves the click to the browser.
         /// </summary>

@@ -131,6 +131,24 @@ namespace Linker.WPFGUI.WindowView.Main.PanelLink {
 
 
 
+		/// <summary>
+		/// Attaches (bHook) or detaches the click, context menu and selection handlers on the
+		/// document's events; a document that raises none is left alone.
+		/// </summary>
+		private void HookBrowserEvents(mshtml.IHTMLDocument2 htmlDocument, bool bHook) {
+			mshtml.HTMLDocumentEvents2_Event documentEvents = htmlDocument as mshtml.HTMLDocumentEvents2_Event;
+			if (documentEvents == null) return;
+
+			documentEvents.onclick -= documentEvents_onClick;
+			documentEvents.oncontextmenu -= documentEvents_onContextMenu;
+			documentEvents.onselectionchange -= documentEvents_onselectionchange;
+			if (!bHook) return;
+
+			documentEvents.onclick += documentEvents_onClick;
+			documentEvents.oncontextmenu += documentEvents_onContextMenu;
+			documentEvents.onselectionchange += documentEvents_onselectionchange;
+		}
+
 		private bool documentEvents_onClick(mshtml.IHTMLEventObj e) {
 
 			// Need to focus our own usercontol if it isn't yet focused, as it may not be the parent!

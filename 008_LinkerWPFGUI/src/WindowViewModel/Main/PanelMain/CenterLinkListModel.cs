@@ -283,7 +283,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
                 if (_browsersAvailable == null)
                 {
                     var resourceService = ZoneApplication.Current.Services.Locate<ILinkerResourceService>();
-                    _browsersAvailable = resourceService.InstalledBrowsers.Select(brw => new Model.DataBind.BrowserSourceAction(brw, ActionLinkOpen, CanLinkOpen)).ToList();
+                    _browsersAvailable = resourceService.InstalledBrowsers.Select(brw => new WPFGUI.Model.DataBind.BrowserSourceAction(brw, ActionLinkOpen, CanLinkOpen)).ToList();
                 }
 
                 return _browsersAvailable;

@@ -1,4 +1,5 @@
 using Linker.Engine.Constant;
+using Linker.Engine.Document;
 using Linker.Engine.Model;
 using Linker.Engine.Navigation;
 using Linker.Storage.Contract.Constant;

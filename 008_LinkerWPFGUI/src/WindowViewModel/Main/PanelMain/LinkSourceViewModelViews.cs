@@ -1,3 +1,4 @@
+using Linker.Engine.Document;
 using Linker.Storage.Contract.Interface.Storage;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.WPFGUI.Collection;

@@ -1,4 +1,5 @@
 using Linker.Engine.Constant;
+using Linker.Engine.Document;
 using Linker.Engine.Model;
 using Linker.Engine.Navigation;
 using Linker.Storage.Contract.Constant;
@@ -316,7 +317,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
     /// Search filter for the source panel: text, online state, rating range and included or
     /// excluded tags, sending a filter-changed message when the result can differ.
     /// </summary>
-    public class LinkSourceViewModelFilter : LinkerDocumentViewModel, ISourceLinkFilter
+    public class LinkSourceViewModelFilter : LinkerDocumentViewModel, ISourceLinkFilter, IRefreshable
     {
         private readonly HoldState _holdUpdate = new HoldState();
         private readonly LinkSourceViewModel _linkSourceViewModel;

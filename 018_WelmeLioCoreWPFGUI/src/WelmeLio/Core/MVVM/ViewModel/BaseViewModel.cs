@@ -1,24 +1,18 @@
 using System;
-using System.ComponentModel;
-using System.Linq.Expressions;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using WelmeLio.Core.Common;
+using WelmeLio.Core.MVVM.Interface;
 
 namespace WelmeLio.Core.MVVM.ViewModel
 {
   /// <summary>
   /// Base of every view model: property change notification and a dispose hook.
   /// </summary>
-  public abstract class BaseViewModel : INotifyPropertyChanged, IDisposable
+  public abstract class BaseViewModel : NotificationObject, IViewModel
   {
     #region Data Members
     private bool _bDisposed = false;
-    #endregion
-
-    #region Events
-    /// <summary>
-    /// Raised when a bound property changes.
-    /// </summary>
-    public event PropertyChangedEventHandler PropertyChanged;
     #endregion
 
     #region Constructors
@@ -27,35 +21,21 @@ namespace WelmeLio.Core.MVVM.ViewModel
     }
     #endregion
 
-    #region Properties
-    /// <summary>
-    /// True once the view model has been disposed.
-    /// </summary>
-    public bool IsDisposed => _bDisposed;
-    #endregion
-
     #region Protected Functions
     /// <summary>
-    /// Raises PropertyChanged for the named property (the caller's name when omitted).
+    /// Assigns a changed value, disposes the value it replaces (when disposable) and raises
+    /// PropertyChanged; false when the value is unchanged.
     /// </summary>
-    protected void RaisePropertyChanged([CallerMemberName] string strPropertyName = null)
+    protected bool SetAndNotifyDispose<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
     {
-      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(strPropertyName));
-    }
+      if (EqualityComparer<T>.Default.Equals(field, value))
+        return false;
 
-    /// <summary>
-    /// Raises PropertyChanged for the property named by the expression.
-    /// </summary>
-    protected void RaisePropertyChanged<T>(Expression<Func<T>> expProperty)
-    {
-      MemberExpression expMember = expProperty.Body as MemberExpression;
-      if (expMember == null && expProperty.Body is UnaryExpression expUnary)
-        expMember = expUnary.Operand as MemberExpression;
-
-      if (expMember == null)
-        throw new ArgumentException("The expression does not name a property.", nameof(expProperty));
-
-      RaisePropertyChanged(expMember.Member.Name);
+      T valueOld = field;
+      field = value;
+      (valueOld as IDisposable)?.Dispose();
+      RaisePropertyChanged(propertyName);
+      return true;
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using HtmlAgilityPack;
 using WelmeLio.Core.WEB.Common;
 using WelmeLio.Core.WEB.Markup.HTML.Elements;
@@ -12,14 +13,33 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Parsing
     internal static class HTMLNodeWalker
     {
         /// <summary>
-        /// Sends the events of the children of a node; false when keepGoing stopped the walk
+        /// Sends the events of the children of a node; false when keepGoing stopped the walk. The
+        /// walk keeps its own stack, so deeply nested pages cannot exhaust the thread's stack.
         /// </summary>
         internal static bool WalkChildren(HtmlNode node, IHTMLParser htmlParser, HTMLTagStack tagStack, IHTMLProcessor[] aProcessors, Func<bool> funcKeepGoing)
         {
-            foreach (HtmlNode child in node.ChildNodes)
+            Stack<HtmlNode> stackOpen = new Stack<HtmlNode>();
+            HtmlNode child = node.FirstChild;
+            while (true)
             {
+                if (child == null)
+                {
+                    if (stackOpen.Count == 0)
+                    {
+                        return true;
+                    }
+                    HtmlNode nodeClosed = stackOpen.Pop();
+                    SendClose(nodeClosed, htmlParser, tagStack, aProcessors);
+                    child = nodeClosed.NextSibling;
+                    continue;
+                }
                 if (!funcKeepGoing())
                 {
+                    // The open elements are still closed, so processors see balanced tags
+                    while (stackOpen.Count > 0)
+                    {
+                        SendClose(stackOpen.Pop(), htmlParser, tagStack, aProcessors);
+                    }
                     return false;
                 }
                 switch (child.NodeType)
@@ -44,18 +64,23 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Parsing
                         }
                     case HtmlNodeType.Element:
                         {
-                            if (!WalkElement(child, htmlParser, tagStack, aProcessors, funcKeepGoing))
+                            if (SendOpen(child, htmlParser, tagStack, aProcessors))
                             {
-                                return false;
+                                stackOpen.Push(child);
+                                child = child.FirstChild;
+                                continue;
                             }
                             break;
                         }
                 }
+                child = child.NextSibling;
             }
-            return true;
         }
 
-        private static bool WalkElement(HtmlNode node, IHTMLParser htmlParser, HTMLTagStack tagStack, IHTMLProcessor[] aProcessors, Func<bool> funcKeepGoing)
+        /// <summary>
+        /// Sends the opening tag; true when the element has content and a close to follow
+        /// </summary>
+        private static bool SendOpen(HtmlNode node, IHTMLParser htmlParser, HTMLTagStack tagStack, IHTMLProcessor[] aProcessors)
         {
             ParameterBag bagParameters = new ParameterBag();
             foreach (HtmlAttribute attribute in node.Attributes)
@@ -74,18 +99,23 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Parsing
             }
             if (bSingle)
             {
-                return true;
+                return false;
             }
-
             tagStack.Push(elementOpen);
-            bool bGoing = WalkChildren(node, htmlParser, tagStack, aProcessors, funcKeepGoing);
+            return true;
+        }
+
+        /// <summary>
+        /// Sends the closing tag while the element is still on the tag stack, then takes it off
+        /// </summary>
+        private static void SendClose(HtmlNode node, IHTMLParser htmlParser, HTMLTagStack tagStack, IHTMLProcessor[] aProcessors)
+        {
             HTMLElementClose elementClose = new HTMLElementClose(node.Name);
             foreach (IHTMLProcessor processor in aProcessors)
             {
                 processor.OnCloseTag(htmlParser, elementClose);
             }
             tagStack.Pop();
-            return bGoing;
         }
 
         /// <summary>

@@ -81,9 +81,15 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Parsing
 
         #region Implementation
 
+        /// <summary>
+        /// Deeper nesting (pages full of unclosed tags) stops the parse with an exception rather
+        /// than overflowing the thread's stack inside HtmlAgilityPack
+        /// </summary>
+        private const int MaxNesting = 2000;
+
         private static HtmlDocument Load(string strHtml)
         {
-            HtmlDocument htmlDocument = new HtmlDocument();
+            HtmlDocument htmlDocument = new HtmlDocument { OptionMaxNestedChildNodes = MaxNesting };
             htmlDocument.LoadHtml(strHtml);
             return htmlDocument;
         }

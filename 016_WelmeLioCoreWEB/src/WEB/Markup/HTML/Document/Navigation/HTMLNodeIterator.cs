@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using WelmeLio.Core.WEB.Markup.HTML.Elements;
 using WelmeLio.Core.WEB.Markup.HTML.Interface;
 using WelmeLio.Core.WEB.Markup.HTML.Parsing;
@@ -63,14 +64,42 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Document.Navigation
 
         #region Implementation
 
-        private bool PumpChildren(HTMLNode node, IHTMLProcessor htmlProcessor, Func<bool> funcKeepGoing)
+        /// <summary>
+        /// Walks the tree with its own stack, so deeply nested pages cannot exhaust the thread's
+        /// stack; a stop still closes the open elements
+        /// </summary>
+        private void PumpChildren(HTMLNode node, IHTMLProcessor htmlProcessor, Func<bool> funcKeepGoing)
         {
-            foreach (HTMLNode child in node.Children)
+            Stack<KeyValuePair<HTMLNode, int>> stackOpen = new Stack<KeyValuePair<HTMLNode, int>>();
+            HTMLNode nodeParent = node;
+            int iIndex = 0;
+            bool bGoing = true;
+            while (true)
             {
+                if (!bGoing || iIndex >= nodeParent.Children.Count)
+                {
+                    if (stackOpen.Count == 0)
+                    {
+                        return;
+                    }
+                    HTMLNode nodeClosed = nodeParent;
+                    if (nodeClosed == _htmlDocument.ContentNode)
+                    {
+                        _iContentDepth--;
+                    }
+                    htmlProcessor.OnCloseTag(this, new HTMLElementClose(nodeClosed.Element.Name));
+                    _tagStack.Pop();
+                    KeyValuePair<HTMLNode, int> kvpParent = stackOpen.Pop();
+                    nodeParent = kvpParent.Key;
+                    iIndex = kvpParent.Value;
+                    continue;
+                }
                 if (!funcKeepGoing())
                 {
-                    return false;
+                    bGoing = false;
+                    continue;
                 }
+                HTMLNode child = nodeParent.Children[iIndex++];
                 switch (child.NodeKind)
                 {
                     case HTMLNode.Kind.Text:
@@ -83,34 +112,21 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Document.Navigation
                         htmlProcessor.OnDirective(this, child.Text);
                         break;
                     case HTMLNode.Kind.Element:
+                        htmlProcessor.OnOpenTag(this, child.Element, child.Single);
+                        if (!child.Single)
                         {
-                            htmlProcessor.OnOpenTag(this, child.Element, child.Single);
-                            if (child.Single)
-                            {
-                                break;
-                            }
-                            bool bContent = child == _htmlDocument.ContentNode;
                             _tagStack.Push(child.Element);
-                            if (bContent)
+                            if (child == _htmlDocument.ContentNode)
                             {
                                 _iContentDepth++;
                             }
-                            bool bGoing = PumpChildren(child, htmlProcessor, funcKeepGoing);
-                            if (bContent)
-                            {
-                                _iContentDepth--;
-                            }
-                            htmlProcessor.OnCloseTag(this, new HTMLElementClose(child.Element.Name));
-                            _tagStack.Pop();
-                            if (!bGoing)
-                            {
-                                return false;
-                            }
-                            break;
+                            stackOpen.Push(new KeyValuePair<HTMLNode, int>(nodeParent, iIndex));
+                            nodeParent = child;
+                            iIndex = 0;
                         }
+                        break;
                 }
             }
-            return true;
         }
 
         #endregion

@@ -31,15 +31,15 @@ namespace Linker.WPFGUI.Converters
         ViewType enSource = entitySource.SourceType;
         switch (enSource)
         {
-          case ViewType.History: strSource = "imageHelicopter"; break;
-          case ViewType.Direct:
+          case ViewType.Construct: strSource = "imageHelicopter"; break;
+          case ViewType.Folder:
             // Direct views on the home folder get the home icon; any other folder gets the plain
             // folder.
             if (entitySource.Folder.ID == Storage.Contract.Constant.KnownFolder.Home)
               strSource = "imageHome";
             else
               strSource = "imageFolder"; break;
-          case ViewType.Tagged: strSource = "imageTag"; break;
+          case ViewType.Tags: strSource = "imageTag"; break;
           // The open-type table matches ViewToImageConverter and must be kept in step with it.
           case ViewType.Open:
             switch (entitySource.OpenType)

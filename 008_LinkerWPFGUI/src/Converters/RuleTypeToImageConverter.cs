@@ -23,10 +23,10 @@ namespace Linker.WPFGUI.Converters
       {
         switch ((RuleType)value)
         {
-          case RuleType.Folder: strResource = "imageFolder"; break;
-          case RuleType.Tag: strResource = "imageTag"; break;
-          // Filter rules use the delete icon.
-          case RuleType.Filter: strResource = "imageDelete"; break;
+          case RuleType.LinkMove: strResource = "imageFolder"; break;
+          case RuleType.LinkTag: strResource = "imageTag"; break;
+          // Delete rules use the delete icon.
+          case RuleType.LinkDelete: strResource = "imageDelete"; break;
         }
       }
 

@@ -4,7 +4,7 @@ namespace Linker.WPFGUI.Messages {
   public class MsgAddLinksText {
     public MsgAddLinksText() {
       // New messages default to updating online links.
-      Disposition = TextDisposition.UpdateOnlineLinks;
+      Disposition = TextDisposition.HTML;
     }
 
     public string SourceText { get; set; }

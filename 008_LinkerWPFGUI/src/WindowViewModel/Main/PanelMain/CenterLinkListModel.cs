@@ -914,7 +914,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
                 if (editSource.FolderSelected != null)
                 {
                     // Notify that link source is changing if source is same as the selected link due to add or move
-                    var notifyLinkSourceChanging = SourceSelection.SourceType != ViewType.Folder && SourceSelection.SourceType != ViewType.Tag;
+                    var notifyLinkSourceChanging = SourceSelection.SourceType != ViewType.Folder && SourceSelection.SourceType != ViewType.Tags;
 
                     var links = ResolveContextLinks(objParams, out _);
                     LinkerDocument.AsyncUpdate.StartMoveLinks(SourceSelection.SelectionPath, editSource.FolderSelected, links.Select(l => new LinkURL(l.Model)), false, notifyLinkSourceChanging, null);

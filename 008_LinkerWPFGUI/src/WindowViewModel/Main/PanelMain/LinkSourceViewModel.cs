@@ -250,7 +250,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             // Location kinds other than folders, tags and views leave the page as it was.
             switch (locationPathReader.Content)
             {
-                case ViewType.Folders:
+                case ViewType.Folder:
                     _linkSourceViewModelFolders.MoveTo(locationPathReader.FolderPaths.FirstOrDefault());
                     NavigatedLocation = SourcePage.Folders;
                     break;
@@ -258,7 +258,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
                     _linkSourceViewModelTags.MoveTo(locationPathReader.Tags);
                     NavigatedLocation = SourcePage.Tags;
                     break;
-                case ViewType.Views:
+                case ViewType.Open:
                     _linkSourceViewModelViews.MoveTo(locationPathReader.OpenTypes.FirstOrDefault());
                     NavigatedLocation = SourcePage.Views;
                     break;

@@ -256,7 +256,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelPopup
             // The address goes into the anchor unencoded, while the page name is HTML-encoded. A
             // missing edit link or page gives a null name.
             outMessage.SourceText = "<a href=\"" + LinkLocation + "\">" + HTMLText.HtmlEncode(LinkEdit?.Page?.Name) + "</a>";
-            outMessage.Disposition = TextDisposition.ReplaceCompleteLines;
+            outMessage.Disposition = TextDisposition.HTML;
             Zone.Mediator.SendAll(this, outMessage);
             // Clearing the address afterwards resets the panel through the LinkLocation setter.
             LinkLocation = string.Empty;

@@ -39,7 +39,7 @@ namespace Linker.WPFGUI.WindowViewModel.Options.ViewModelShared
 
         public CheckPeriod CheckPeriodNew
         {
-            get { return OptionCache.GetValue(MakePath("LinkCheck/NewPeriod"), CheckPeriod.OnActivate); }
+            get { return OptionCache.GetValue(MakePath("LinkCheck/NewPeriod"), CheckPeriod.Always); }
             set
             {
                 // EnableNewPeriod is true only while the period is AtTime, so it has to be
@@ -123,7 +123,7 @@ namespace Linker.WPFGUI.WindowViewModel.Options.ViewModelShared
 
         public CheckPeriod CheckPeriodExisting
         {
-            get { return OptionCache.GetValue(MakePath("LinkCheck/BackgroundPeriod"), CheckPeriod.OnActivate); }
+            get { return OptionCache.GetValue(MakePath("LinkCheck/BackgroundPeriod"), CheckPeriod.Always); }
             set
             {
                 if (OptionCache.SetValue(MakePath("LinkCheck/BackgroundPeriod"), value))
@@ -186,9 +186,9 @@ namespace Linker.WPFGUI.WindowViewModel.Options.ViewModelShared
         /// setters above, so any new dependency must be raised there too.
         /// </summary>
         public bool EnableNew { get { return CheckNewLinks; } }
-        public bool EnableNewPeriod { get { return CheckNewLinks && (CheckPeriodNew == CheckPeriod.AtTime); } }
+        public bool EnableNewPeriod { get { return CheckNewLinks && (CheckPeriodNew == CheckPeriod.BetweenTimes); } }
         public bool EnableExisting { get { return CheckExistingLinks; } }
-        public bool EnableExistingPeriod { get { return CheckExistingLinks && (CheckPeriodExisting == CheckPeriod.AtTime); } }
+        public bool EnableExistingPeriod { get { return CheckExistingLinks && (CheckPeriodExisting == CheckPeriod.BetweenTimes); } }
 
         #endregion
 

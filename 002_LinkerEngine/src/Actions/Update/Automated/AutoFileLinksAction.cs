@@ -10,8 +10,6 @@ using Linker.Storage.Contract.Model;
 using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using WelmeLio.Core.Architecture.Text;
-using WelmeLio.Core.Text.Builder;
 
 namespace Linker.Engine.Actions.Update.Automated
 {
@@ -66,7 +64,7 @@ namespace Linker.Engine.Actions.Update.Automated
                 // Fetch all if none are provided.
                 if (linkList == null)
                 {
-                    linkList = linkerStorage.CreateLinkViewFetchOpen(OpenType.Links, null).FetchAllURLs().ToList();
+                    linkList = linkerStorage.CreateLinkViewFetchOpen(OpenType.All, null).FetchAllURLs().ToList();
                 }
 
                 var location = new ContextLocation(linkerStorage);

@@ -30,7 +30,7 @@ namespace Linker.WPFGUI.Services
 	/// <summary>
 	/// Service for customisation in the application
 	/// </summary>
-	public class LinkerResourceService : ILinkerResourceService
+	public class LinkerResourceService : ILinkerResourceService, IScopeApplication
 	{
 		private MRUFileCollection _mruFiles = null;
 		private List<BrowserEntry> _installedBrowsers = null;

@@ -2047,7 +2047,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main
                         if (IsWebLink(linkURL))
                         {
                             strBuilder.Append(linkURL);
-                            System.Diagnostics.Process.Start(strBuilder.ToString());
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strBuilder.ToString()) { UseShellExecute = true });
                         }
                     }
                     else

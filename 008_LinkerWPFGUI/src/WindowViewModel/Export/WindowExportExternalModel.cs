@@ -804,7 +804,7 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 			
 			switch (_exportTarget)
 			{
-				case ExportTarget.AnchorLinks:
+				case ExportTarget.Clipboard:
 					
 					_exportParams.TargetPath = null;
 					break;

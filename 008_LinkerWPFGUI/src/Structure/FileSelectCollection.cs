@@ -9,7 +9,7 @@ namespace Linker.WPFGUI.Structure
   public class FileSelectCollection : BoundItemCollectionCheck<string, ItemCheck<string>>
   {
     public FileSelectCollection()
-      : base(strPath => new ItemCheck<string>(strPath), System.StringComparer.OrdinalIgnoreCase)
+      : base(strPath => new ItemCheck<string>(strPath))
     {
     }
   }

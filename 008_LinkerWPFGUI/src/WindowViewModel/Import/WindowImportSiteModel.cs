@@ -12,6 +12,7 @@ using Linker.WPFGUI.WindowViewModel.Shared;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Collections;
+using WelmeLio.Core.MVVM.Extensions;
 using WelmeLio.Core.MVVM.Helper;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Fetch;
 

@@ -124,8 +124,8 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
 
                 // TimedOut
                 case ResponseStatus.TimedOut:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Timeout;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Timeout;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.TimeOut;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.TimeOut;
                     break;
 
                 // NameResolutionFailure

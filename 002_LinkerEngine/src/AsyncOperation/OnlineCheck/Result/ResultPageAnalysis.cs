@@ -79,7 +79,7 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
         }
 
         /// <summary>
-        /// Reaching here means the fetch succeeded, so site and page are both marked Reachable.
+        /// Reaching here means the fetch succeeded, so site and page are both marked Online.
         /// </summary>
         protected override void OnFetchComplete()
         {
@@ -89,8 +89,8 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
             // Extract or finalise the Content Document
             _pageInfo.ContentHTML = ContentExtractComplete();
 
-            _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
-            _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
+            _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
+            _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
 
             _pageInfo.DateLastCheck = DateTime.Now;
             _pageInfo.ContentType = ContentType;

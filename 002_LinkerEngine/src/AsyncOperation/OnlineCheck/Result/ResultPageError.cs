@@ -74,51 +74,51 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
         private void ProcessError(ResponseStatus responseStatus)
         {
             // Site and page are judged separately: a server that answered but refused the page is
-            // Reachable with the page Down or Error, while connection and name failures mark both
-            // Down.
+            // Online with the page Offline or Error, while connection and name failures mark both
+            // Offline.
             switch (responseStatus)
             {
                 // RemoveUnsupported
                 case ResponseStatus.RemoveUnsupported:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
                     break;
 
                 // MessageLengthLimitExceeded
                 case ResponseStatus.MessageLengthLimitExceeded:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
                     break;
 
                 // KeepAliveFailure
                 case ResponseStatus.KeepAliveFailure:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
                     break;
 
                 // ProtocolError
                 case ResponseStatus.ProtocolError:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Down;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
                     break;
 
                 // ConnectionClosed
                 case ResponseStatus.ConnectionClosed:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Down;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Down;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
                     break;
 
                 // NotSuccess
                 case ResponseStatus.NotSuccess:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Down;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
                     break;
 
                 // TrustFailure
                 case ResponseStatus.TrustFailure:
                     // A certificate or TLS failure means the host answered, so only the page is
                     // marked Error.
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
                     _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Error;
                     break;
 
@@ -131,19 +131,19 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
                 // NameResolutionFailure
                 // UnknownOrUnnamedHost
                 case ResponseStatus.NameOrAddressFailure:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Down;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Down;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
                     break;
 
                 // SecureChannelFailure
                 case ResponseStatus.SecureChannelFailure:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Reachable;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
                     _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Error;
                     break;
 
                 // Unknown
                 case ResponseStatus.Unknown:
-                    // Unknown marks both as Error rather than Down, since no specific failure was
+                    // Unknown marks both as Error rather than Offline, since no specific failure was
                     // identified.
                     _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Error;
                     _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Error;
@@ -151,8 +151,8 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
 
                 // NoResponse
                 case ResponseStatus.NoResponse:
-                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Down;
-                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Down;
+                    _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
+                    _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
                     break;
             }
 

@@ -59,17 +59,17 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
                 }
             }
 
-            // A null image, either from no data or from a failed conversion, is recorded as Error
+            // A null image, either from no data or from a failed conversion, is recorded as ProcessFailed
             // rather than left unchanged.
             if (_iconInfo.Image != null)
             {
-                _iconInfo.IconStatus = Linker.Storage.Contract.Constant.IconOnlineState.Updated;
+                _iconInfo.IconStatus = Linker.Storage.Contract.Constant.IconOnlineState.OnlineSucceeded;
 
                 AppLog.Output.WriteInformation("Downloaded icon '" + _iconInfo.IconUrl + "'.", "Icon Update");
             }
             else
             {
-                _iconInfo.IconStatus = Linker.Storage.Contract.Constant.IconOnlineState.Error;
+                _iconInfo.IconStatus = Linker.Storage.Contract.Constant.IconOnlineState.ProcessFailed;
 
                 AppLog.Output.WriteInformation("Invalid icon '" + _iconInfo.IconUrl + "'.", "Icon Update");
             }

@@ -59,8 +59,8 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
                 }
             }
 
-            // A null image, either from no data or from a failed conversion, is recorded as ProcessFailed
-            // rather than left unchanged.
+            // A null image, either from no data or from a failed conversion, is recorded as
+            // ProcessFailed rather than left unchanged.
             if (_iconInfo.Image != null)
             {
                 _iconInfo.IconStatus = Linker.Storage.Contract.Constant.IconOnlineState.OnlineSucceeded;

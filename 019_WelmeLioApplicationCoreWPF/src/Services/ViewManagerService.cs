@@ -2,14 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.WPFGUI.Interfaces;
 
 namespace WelmeLio.ApplicationCore.WPF.Services
 {
   /// <summary>
-  /// Opens the window registered for a view model, keeps the open windows, and disposes a window's
-  /// view model when the window closes.
+  /// Opens the window registered for a view model, keeps the open windows, tells a window's view
+  /// model when the window is activated, and disposes it when the window closes.
   /// </summary>
   public class ViewManagerService : IViewManagerService
   {
@@ -104,6 +105,7 @@ namespace WelmeLio.ApplicationCore.WPF.Services
       if (windowOwner != null && windowOwner != window)
         window.Owner = windowOwner;
 
+      window.Activated += View_Activated;
       window.Closed += View_Closed;
       _lstWindows.Add(window);
 
@@ -118,9 +120,15 @@ namespace WelmeLio.ApplicationCore.WPF.Services
       return _lstWindows.FirstOrDefault(w => ReferenceEquals(w.DataContext, model));
     }
 
+    private void View_Activated(object sender, EventArgs e)
+    {
+      (((Window)sender).DataContext as IViewActivation)?.ViewActivated();
+    }
+
     private void View_Closed(object sender, EventArgs e)
     {
       Window window = (Window)sender;
+      window.Activated -= View_Activated;
       window.Closed -= View_Closed;
       _lstWindows.Remove(window);
 

@@ -7,7 +7,6 @@ using WelmeLio.Core.IO;
 using WelmeLio.Core.IO.Bulk;
 using WelmeLio.Core.IO.Extentions;
 using WelmeLio.Core.Text.Common;
-using WelmeLio.Core.Text.Serialisation.Utility;
 using FileSystemExtentions=WelmeLio.Core.IO.Extentions.FileSystemExtentions;
 
 namespace Linker.Engine.Document.FileCache
@@ -47,7 +46,7 @@ namespace Linker.Engine.Document.FileCache
       get { return _cacheDirectory; }
       set
       {
-        // Leading and trailing separators are trimmed, because one is added again when names are
+        // Trailing separators are trimmed, because one is added again when names are
         // built.
         value = _CleanPath(value);
         if (!Directory.Exists(value))
@@ -385,7 +384,7 @@ namespace Linker.Engine.Document.FileCache
 
     private static String _CleanPath(String strSource)
     {
-      return strSource.Trim(LocalPath.DirSeps);
+      return strSource.TrimEnd(LocalPath.DirSeps);
     }
     #endregion
   }

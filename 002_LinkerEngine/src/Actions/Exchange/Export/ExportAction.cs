@@ -16,7 +16,6 @@ using Linker.Storage.Contract.Model;
 using Linker.Storage.Contract.Structure;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
-using WelmeLio.Core.Collections.Extention;
 using WelmeLio.Core.Collections.TreeNamed;
 using System;
 using System.Collections.Generic;
@@ -192,7 +191,7 @@ namespace Linker.Engine.Actions.Exchange.Export
             switch (exportParams.ExportSource)
             {
                 case ExportSource.Document:
-                    internalSource = ExchangeProcessor.ResolveDataSource(linkerStorage, string.Format("[{0}]", OpenType.Document));
+                    internalSource = ExchangeProcessor.ResolveDataSource(linkerStorage, string.Format("[{0}]", OpenType.All));
                     break;
 
                 case ExportSource.Selection:

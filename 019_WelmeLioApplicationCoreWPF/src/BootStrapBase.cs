@@ -64,12 +64,14 @@ namespace WelmeLio.ApplicationCore.WPF
 
     #region Sequence
     /// <summary>
-    /// Runs the boot steps in order.
+    /// Runs the boot steps in order; funcFirstInstance, asked once the services are registered,
+    /// tells whether no other instance of the product runs.
     /// </summary>
-    internal void Boot(bool bFirstInstance, string[] astrArguments)
+    internal void Boot(Func<bool> funcFirstInstance, string[] astrArguments)
     {
       RegisterStartupServices();
       RegisterServices();
+      bool bFirstInstance = funcFirstInstance();
 
       IViewManagerService viewManager = ZoneApplication.Current.Services.Locate<IViewManagerService>();
       RegisterViews(viewManager);

@@ -46,7 +46,7 @@ namespace WelmeLio.ApplicationCore.WPF
 
       ShutdownMode = ShutdownMode.OnExplicitShutdown;
       _bootStrap = CreateBootStrap();
-      _bootStrap.Boot(ClaimFirstInstance(), e.Args);
+      _bootStrap.Boot(ClaimFirstInstance, e.Args);
       ShutdownMode = ShutdownMode.OnLastWindowClose;
 
       // Nothing opened: nothing keeps the application running.

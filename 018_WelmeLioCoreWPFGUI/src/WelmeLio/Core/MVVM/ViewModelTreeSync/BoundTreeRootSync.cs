@@ -102,14 +102,23 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
           continue;
         }
 
+        string strNameOld = leafHeld.Name;
         if (actUpdate != null)
           actUpdate(tModel, leafHeld.Model);
         TreeChanged?.Invoke(this, new BoundTreeSyncChangeEventArgs<TKey, T>(CollectionChangeAction.Update, leafHeld));
+        if (leafHeld == this)
+          continue;
 
-        // A node whose parent changed moves, with the nodes below it.
+        // A node whose parent changed moves, with the nodes below it; a renamed node takes its
+        // place in name order.
         BoundTreeLeafSync<TKey, T> leafParent = LocateID(leafHeld.Model.ParentID);
-        if (leafHeld != this && leafParent != null && leafParent != leafHeld.Parent && !leafHeld.AllSubItems().Contains(leafParent))
+        if (leafParent != null && leafParent != leafHeld.Parent && !leafHeld.AllSubItems().Contains(leafParent))
           MoveLeaf(leafHeld, leafParent);
+        else if (!string.Equals(strNameOld, leafHeld.Name, StringComparison.Ordinal))
+        {
+          leafHeld.RaisePropertyChanged(nameof(Name));
+          MoveLeaf(leafHeld, leafHeld.Parent);
+        }
       }
 
       // Parents may come after their children: add in rounds until no more can be placed.

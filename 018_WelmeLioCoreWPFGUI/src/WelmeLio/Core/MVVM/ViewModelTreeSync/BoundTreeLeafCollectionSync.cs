@@ -52,15 +52,27 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
       Add(leaf);
       return leaf;
     }
+
+    /// <summary>
+    /// Moves the node to its place in name order (after a rename).
+    /// </summary>
+    public void Reposition(BoundTreeLeafSync<TKey, T> leaf)
+    {
+      int intOld = IndexOf(leaf);
+      if (intOld < 0)
+        return;
+
+      int intNew = NamePosition(leaf.Name, leaf);
+      if (intNew != intOld)
+        Move(intOld, intNew);
+    }
     #endregion
 
     #region Overrides
     protected override void InsertItem(int index, BoundTreeLeafSync<TKey, T> item)
     {
       // Nodes keep name order whatever position is asked for.
-      index = 0;
-      while (index < Count && string.Compare(this[index].Name, item.Name, _leafOwner.Root.NameComparison) <= 0)
-        index++;
+      index = NamePosition(item.Name, null);
 
       item.Parent = _leafOwner;
       base.InsertItem(index, item);
@@ -84,6 +96,23 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
         _leafOwner.Root.OnLeafRemoved(item);
         item.Parent = null;
       }
+    }
+
+    /// <summary>
+    /// Position of a name among the other nodes (leafSkip left out).
+    /// </summary>
+    private int NamePosition(string strName, BoundTreeLeafSync<TKey, T> leafSkip)
+    {
+      int intIndex = 0;
+      foreach (BoundTreeLeafSync<TKey, T> leaf in this)
+      {
+        if (leaf == leafSkip)
+          continue;
+        if (string.Compare(leaf.Name, strName, _leafOwner.Root.NameComparison) > 0)
+          break;
+        intIndex++;
+      }
+      return intIndex;
     }
 
     protected override void SetItem(int index, BoundTreeLeafSync<TKey, T> item)

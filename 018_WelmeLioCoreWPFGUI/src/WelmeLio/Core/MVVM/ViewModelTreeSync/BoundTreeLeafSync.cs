@@ -44,6 +44,9 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
       _treeRoot = treeRoot ?? (BoundTreeRootSync<TKey, T>)this;
       _tModel = tModel;
       _colChildren = new BoundTreeLeafCollectionSync<TKey, T>(this);
+
+      if (tModel is INotifyPropertyChanged notifyModel)
+        notifyModel.PropertyChanged += Model_PropertyChanged;
     }
     #endregion
 
@@ -194,6 +197,16 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
     public override string ToString()
     {
       return Name ?? string.Empty;
+    }
+    #endregion
+
+    #region Event Handlers
+    private void Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+      // The node shows the model's properties; a rename also moves it to its place.
+      RaisePropertyChanged(e.PropertyName);
+      if (e.PropertyName == nameof(Name))
+        _leafParent?.Children.Reposition(this);
     }
     #endregion
 

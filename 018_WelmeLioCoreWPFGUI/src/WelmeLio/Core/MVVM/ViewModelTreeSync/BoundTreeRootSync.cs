@@ -115,10 +115,7 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
         if (leafParent != null && leafParent != leafHeld.Parent && !leafHeld.AllSubItems().Contains(leafParent))
           MoveLeaf(leafHeld, leafParent);
         else if (!string.Equals(strNameOld, leafHeld.Name, StringComparison.Ordinal))
-        {
-          leafHeld.RaisePropertyChanged(nameof(Name));
-          MoveLeaf(leafHeld, leafHeld.Parent);
-        }
+          leafHeld.Parent.Children.Reposition(leafHeld);
       }
 
       // Parents may come after their children: add in rounds until no more can be placed.

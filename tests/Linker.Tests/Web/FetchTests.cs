@@ -97,7 +97,7 @@ namespace Linker.Tests.Web
                 switch (context.Request.Url.AbsolutePath)
                 {
                     case "/page":
-                        Write(response, "text/html; charset=iso-8859-1", Encoding.Latin1.GetBytes("<html><head><title>Caf\u00e9</title></head><body><a href=\"next\">Next</a></body></html>"));
+                        Write(response, "text/html; charset=windows-1252", Encoding.Latin1.GetBytes("<html><head><title>Caf\u00e9 \u0080</title></head><body><a href=\"next\">Next</a></body></html>"));
                         break;
                     case "/moved":
                         response.Redirect(_strBase + "page");
@@ -141,7 +141,7 @@ namespace Linker.Tests.Web
             ResultFetchTextBuffer result = Assert.IsType<ResultFetchTextBuffer>(_manager.Fetch(_strBase + "moved"));
             Assert.Equal(_strBase + "moved", result.URL);
             Assert.Equal(_strBase + "page", result.ResponseURL);
-            Assert.Contains("<title>Caf\u00e9</title>", result.TextBuffer.ToString());
+            Assert.Contains("<title>Caf\u00e9 \u20ac</title>", result.TextBuffer.ToString());
             Assert.True(result.Duration >= 0);
         }
 

@@ -11,6 +11,12 @@ namespace WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Fetch
     /// </summary>
     internal static class BodyText
     {
+        static BodyText()
+        {
+            // Legacy code pages (windows-1252, shift_jis ...) that many pages still declare
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         private static readonly Regex _regexMetaCharset = new Regex(@"<meta[^>]+charset\s*=\s*[""']?\s*([A-Za-z0-9_\-:.]+)", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         internal static string Read(Stream streamBody, string strCharset)

@@ -15,7 +15,6 @@ using WelmeLio.Core.Architecture.ZoneManager.Enum;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Common;
 using WelmeLio.Core.WPFGUI.Common;
-using WelmeLio.Core.WPFGUI.Setting;
 using WelmeLio.Core.WPFGUI.SettingsSpecialised;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Tasks;

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Linker.Engine.Helper;
 using WelmeLio.Core.MVVM.Helper;
-using WelmeLio.WPFGUI.Visual.Binding;
 using WelmeLio.Windows.API.Helper;
 
 

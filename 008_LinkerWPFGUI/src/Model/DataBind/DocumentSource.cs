@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Linker.Engine.Document;
 using WelmeLio.Core.MVVM.Helper;
-using WelmeLio.WPFGUI.Visual.Binding;
 using WelmeLio.Windows.API.Helper;
 
 

@@ -29,16 +29,13 @@ using WelmeLio.Core.Collections;
 using WelmeLio.Core.Collections.Events;
 using WelmeLio.Core.Collections.Interfaces;
 
-using WelmeLio.Core.WPFGUI.Events;
 
 using Linker.Engine.AsyncOperation.GUIOperation;
 using Linker.Engine.Model;
 using Linker.Storage.Contract.Interface.Storage.ListView;
 
 using WelmeLio.Core.WEB.Extensions;
-using WelmeLio.Core.WPFGUI.Events.CollectionChange;
 using WelmeLio.Core.Text.Helper;
-using WelmeLio.Core.WPFGUI.Indentity.Events;
 
 using Linker.Engine.Helper;
 using Linker.WPFGUI.ComponentViewModel;

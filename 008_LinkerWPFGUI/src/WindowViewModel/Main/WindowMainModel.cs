@@ -49,7 +49,6 @@ using WelmeLio.Core.Extensions;
 using WelmeLio.Core.IO.Common;
 using WelmeLio.Core.MVVM.Extensions;
 using WelmeLio.Core.MVVM.Helper;
-using WelmeLio.Core.MVVM.Messages.Model;
 using WelmeLio.Core.WEB.Interface;
 using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
 using WelmeLio.Core.WPFGUI.Common;

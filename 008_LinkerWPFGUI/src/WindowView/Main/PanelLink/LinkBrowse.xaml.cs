@@ -2,7 +2,6 @@ using mshtml;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.WEB.Common;
 using WelmeLio.Core.WPFGUI.AttachedProperties.Interfaces;
-using WelmeLio.Core.WPFGUI.Helpers.DependencyPropertyHelplers.Casting;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -8,7 +8,6 @@ using System.Windows.Navigation;
 using WelmeLio.ApplicationCore.WPF.Commands;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.WEB.Common;
-using WelmeLio.Core.WPF.Extends.Converters.Interfaces;
 using WelmeLio.Core.WPFGUI.AttachedProperties.Interfaces;
 using Linker.WPFGUI.WindowViewModel.Main.PanelLink;
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WelmeLio.ApplicationCore.WPF.Commands;
-using WelmeLio.ApplicationCore.WPF.Extensions;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.WPFGUI.AttachedProperties.Interfaces;
 using Linker.WPFGUI.Commands;

@@ -12,7 +12,6 @@ using System.Windows.Input;
 using Linker.WPFGUI.WindowView.Main.PanelLink;
 using WelmeLio.ApplicationCore.WPF.Commands;
 using WelmeLio.Core.MVVM.ViewModel.BoundTypesSync;
-using WelmeLio.Core.WPFGUI.Events;
 using mshtml;
 
 namespace Linker.WPFGUI.WindowView.Main.PanelLink

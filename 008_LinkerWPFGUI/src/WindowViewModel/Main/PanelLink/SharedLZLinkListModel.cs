@@ -33,7 +33,6 @@ using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Data.Model.Common;
 using WelmeLio.Core.Data.Model.Interfaces.StorageList;
 using WelmeLio.Core.Extensions;
-using WelmeLio.Core.MVVM.Events;
 using WelmeLio.Core.MVVM.Extensions;
 using WelmeLio.Core.MVVM.Helper;
 using WelmeLio.Core.MVVM.Interface.DragDrop;

@@ -10,7 +10,6 @@ using Linker.WPFGUI.Messages;
 using Linker.WPFGUI.Model.Collection;
 using Linker.WPFGUI.Model.DataBind;
 using Linker.WPFGUI.WindowViewModel.Shared;
-using WelmeLio.ApplicationCore.WPF.Messages;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Data.Model.Interfaces.StorageList;

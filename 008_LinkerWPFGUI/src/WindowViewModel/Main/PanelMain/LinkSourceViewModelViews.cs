@@ -2,7 +2,6 @@ using Linker.Engine.Document;
 using Linker.Storage.Contract.Interface.Storage;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.WPFGUI.Collection;
-using WelmeLio.Core.WPFGUI.ViewModel;
 using WelmeLio.Core.Text.Common;
 using WelmeLio.Core.MVVM.ViewModel.BoundTypes;
 using Linker.WPFGUI.Interfaces;

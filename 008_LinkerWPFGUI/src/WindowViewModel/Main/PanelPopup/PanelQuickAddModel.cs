@@ -6,7 +6,6 @@ using Linker.WPFGUI.Messages;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.MVVM.Helper;
-using WelmeLio.Core.MVVM.Model.Id;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Error;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Shared;
 using Linker.WPFGUI.WindowViewModel.Main.Interface;

@@ -12,7 +12,7 @@ namespace WelmeLio.Core.MVVM.ViewModelList
   /// A bindable list of models, each wrapped in an item that carries its view state; kept in
   /// SortComparer order when one is set.
   /// </summary>
-  public class BoundItemCollection<T, TItem> : ObservableCollection<TItem> where TItem : ItemSelect<T>
+  public class BoundItemCollection<T, TItem> : ObservableCollection<TItem>, IBoundItemCollection<T> where TItem : ItemSelect<T>
   {
     #region Data Members
     private readonly Func<T, TItem> _funcCreate;
@@ -122,6 +122,25 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     {
       Remove(tModel);
       return Add(tModel);
+    }
+
+    /// <summary>
+    /// Adds the model at the position, or at its sort position when SortComparer is set.
+    /// </summary>
+    public void InsertModel(int intIndex, T tModel)
+    {
+      int intPosition = _comparerSort == null ? System.Math.Max(0, System.Math.Min(intIndex, Count)) : SortPosition(tModel);
+      InsertItem(intPosition, _funcCreate(tModel));
+    }
+
+    /// <summary>
+    /// Moves the model at one position to another; nothing when SortComparer keeps the order.
+    /// </summary>
+    public void MoveModel(int intFrom, int intTo)
+    {
+      if (_comparerSort != null || intFrom < 0 || intFrom >= Count || intTo < 0 || intTo >= Count)
+        return;
+      Move(intFrom, intTo);
     }
 
     /// <summary>

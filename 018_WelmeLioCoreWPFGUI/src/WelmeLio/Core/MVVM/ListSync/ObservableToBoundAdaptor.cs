@@ -30,6 +30,17 @@ namespace WelmeLio.Core.MVVM.ListSync
     }
     #endregion
 
+    #region Public Functions
+    /// <summary>
+    /// Copies the source's models into the target again.
+    /// </summary>
+    public void Refresh()
+    {
+      if (_colSource != null)
+        _colTarget.Load(_colSource);
+    }
+    #endregion
+
     #region IDisposable
     /// <summary>
     /// Stops following the source.

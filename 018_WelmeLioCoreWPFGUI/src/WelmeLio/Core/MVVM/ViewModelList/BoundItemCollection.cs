@@ -99,7 +99,7 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     /// <summary>
     /// Every model, in list order.
     /// </summary>
-    public IEnumerable<T> GetItems()
+    public IEnumerable<T> GetAllItems()
     {
       return this.Select(item => item.Model);
     }
@@ -155,6 +155,31 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     }
 
     /// <summary>
+    /// Removes the models that match; returns how many went.
+    /// </summary>
+    public int RemoveAll(Func<T, bool> funcMatch)
+    {
+      List<TItem> lstGone = this.Where(item => funcMatch(item.Model)).ToList();
+      foreach (TItem item in lstGone)
+        Remove(item);
+      return lstGone.Count;
+    }
+
+    /// <summary>
+    /// Removes the models listed; returns how many went.
+    /// </summary>
+    public int RemoveAll(IEnumerable<T> enumModels)
+    {
+      int intCount = 0;
+      foreach (T tModel in enumModels.ToList())
+      {
+        if (Remove(tModel))
+          intCount++;
+      }
+      return intCount;
+    }
+
+    /// <summary>
     /// Replaces the contents with the models.
     /// </summary>
     public virtual void Load(IEnumerable<T> enumModels)
@@ -190,6 +215,45 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     public TItem FirstSelectedEntry()
     {
       return this.FirstOrDefault(item => item.IsSelected);
+    }
+
+    /// <summary>
+    /// The model of the first selected item, or the default.
+    /// </summary>
+    public T FirstSelectedItem()
+    {
+      TItem item = FirstSelectedEntry();
+      return item == null ? default(T) : item.Model;
+    }
+
+    /// <summary>
+    /// Follows a list view's selection change into the items (a virtualising view does not reach
+    /// the items it has not drawn): the added models become selected, the removed ones not.
+    /// </summary>
+    public void UpdateVirtualisedItems(IEnumerable<T> enumAdded, IEnumerable<T> enumRemoved)
+    {
+      foreach (T tModel in enumRemoved ?? Enumerable.Empty<T>())
+      {
+        TItem item = FindEntry(tModel);
+        if (item != null)
+          item.IsSelected = false;
+      }
+      foreach (T tModel in enumAdded ?? Enumerable.Empty<T>())
+      {
+        TItem item = FindEntry(tModel);
+        if (item != null)
+          item.IsSelected = true;
+      }
+    }
+
+    /// <summary>
+    /// Sets the selection of every item whose model is not listed.
+    /// </summary>
+    public void UpdateItemsNotIn(IEnumerable<T> enumModels, bool bSelected)
+    {
+      HashSet<T> setListed = new HashSet<T>(enumModels ?? Enumerable.Empty<T>(), _comparerEquality);
+      foreach (TItem item in this.Where(entry => !setListed.Contains(entry.Model)).ToList())
+        item.IsSelected = bSelected;
     }
 
     /// <summary>

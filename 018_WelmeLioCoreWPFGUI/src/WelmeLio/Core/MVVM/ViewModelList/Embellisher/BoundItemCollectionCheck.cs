@@ -35,12 +35,26 @@ namespace WelmeLio.Core.MVVM.ViewModelList.Embellisher
     }
 
     /// <summary>
+    /// Number of ticked items.
+    /// </summary>
+    public int CheckedCount => this.Count(item => item.IsChecked == true);
+
+    /// <summary>
     /// Ticks the models that match and clears the others.
     /// </summary>
     public void SetCheckedItems(Func<T, bool> funcCheck)
     {
       foreach (TItem item in this.ToList())
         item.IsChecked = funcCheck(item.Model);
+    }
+
+    /// <summary>
+    /// Ticks (bCheck) or clears the models that match, leaving the others.
+    /// </summary>
+    public void SetCheckedItems(Func<T, bool> funcMatch, bool bCheck)
+    {
+      foreach (TItem item in this.Where(entry => funcMatch(entry.Model)).ToList())
+        item.IsChecked = bCheck;
     }
     #endregion
 

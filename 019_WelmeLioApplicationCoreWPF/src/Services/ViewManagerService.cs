@@ -33,7 +33,7 @@ namespace WelmeLio.ApplicationCore.WPF.Services
     /// </summary>
     public TModel ShowView<TModel>(BaseViewModel modelOwner, Action<TModel> actInitialise) where TModel : BaseViewModel
     {
-      Window window = CreateView(modelOwner, actInitialise, out TModel model);
+      Window window = CreateView(modelOwner, actInitialise, false, out TModel model);
       window.Show();
       return model;
     }
@@ -43,7 +43,7 @@ namespace WelmeLio.ApplicationCore.WPF.Services
     /// </summary>
     public bool? ShowViewInline<TModel>(BaseViewModel modelOwner, Action<TModel> actInitialise) where TModel : BaseViewModel
     {
-      Window window = CreateView(modelOwner, actInitialise, out TModel _);
+      Window window = CreateView(modelOwner, actInitialise, true, out TModel _);
       return window.ShowDialog();
     }
 
@@ -89,7 +89,7 @@ namespace WelmeLio.ApplicationCore.WPF.Services
     #endregion
 
     #region Private Functions
-    private Window CreateView<TModel>(BaseViewModel modelOwner, Action<TModel> actInitialise, out TModel model) where TModel : BaseViewModel
+    private Window CreateView<TModel>(BaseViewModel modelOwner, Action<TModel> actInitialise, bool bDialog, out TModel model) where TModel : BaseViewModel
     {
       if (!_dicViewFactories.TryGetValue(typeof(TModel), out Func<Window> funcView))
         throw new InvalidOperationException("No window is registered for " + typeof(TModel).FullName + ".");
@@ -100,8 +100,11 @@ namespace WelmeLio.ApplicationCore.WPF.Services
       Window window = funcView();
       window.DataContext = model;
 
-      // Owned by the owner's window, else by the active window, so dialogs open in front.
-      Window windowOwner = FindWindow(modelOwner) ?? Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
+      // Owned by the owner's window; a dialog without one by the active window, so it opens in
+      // front. A window shown alone stays independent.
+      Window windowOwner = FindWindow(modelOwner);
+      if (windowOwner == null && bDialog)
+        windowOwner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
       if (windowOwner != null && windowOwner != window)
         window.Owner = windowOwner;
 

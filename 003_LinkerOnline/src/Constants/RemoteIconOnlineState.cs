@@ -9,5 +9,12 @@ namespace Linker.Online.Constants
         Missing,
         Invalid,
         Available,
+        Offline,
+        Online,
+        Warning,
+        Broken,
+        NotSupported,
+        Ok,
+        UpdatedError,
     }
 }

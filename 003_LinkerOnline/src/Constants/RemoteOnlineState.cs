@@ -11,5 +11,13 @@ namespace Linker.Online.Constants
 
         Missing,
         Valid,
+        Online,
+        Offline,
+        Unknown,
+        ClickError,
+        ClientError,
+        MultiRedirect,
+        Ok,
+        RedirectToMain,
     }
 }

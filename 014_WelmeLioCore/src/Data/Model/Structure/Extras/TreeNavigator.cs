@@ -134,6 +134,14 @@ namespace WelmeLio.Core.Data.Model.Structure.Extras
         }
 
         /// <summary>
+        /// Whether the path from home to the location holds this item (by key)
+        /// </summary>
+        public bool Contains(T item)
+        {
+            return _lstPath != null && item != null && _lstPath.Any(o => EqualityComparer<TKey>.Default.Equals(o.ID, item.ID));
+        }
+
+        /// <summary>
         /// Names from below home to the location joined by '/'; empty at home
         /// </summary>
         public string MakePath()

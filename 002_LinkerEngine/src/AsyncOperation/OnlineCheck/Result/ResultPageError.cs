@@ -96,8 +96,12 @@ namespace Linker.Engine.AsyncOperation.OnlineCheck.Result
                     _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
                     break;
 
-                // ProtocolError
+                // ProtocolError, and the HTTP answers the engine names
                 case ResponseStatus.ProtocolError:
+                case ResponseStatus.BadRequest:
+                case ResponseStatus.NotFound:
+                case ResponseStatus.Forbidden:
+                case ResponseStatus.NotSupported:
                     _pageInfo.SiteStatus = Linker.Storage.Contract.Constant.OnlineState.Online;
                     _pageInfo.PageStatus = Linker.Storage.Contract.Constant.OnlineState.Offline;
                     break;

@@ -17,7 +17,7 @@ namespace Linker.Engine.Collections
         }
 
         /// <summary>
-        /// Only name and colour edits count; description edits return false.
+        /// Only name and colour edits count; other edits return false.
         /// </summary>
         protected override bool OnEntryEdited(Tag item, string strChangedProperty)
         {
@@ -27,7 +27,6 @@ namespace Linker.Engine.Collections
                 case nameof(Tag.DisplayColor):
                     return (true);
 
-                case nameof(Tag.Description):
                 default:
                     return (false);
             }

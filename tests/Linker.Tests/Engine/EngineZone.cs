@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Threading;
+using Linker.Engine.Document;
+using Linker.Engine.Document.FileCache;
+using Linker.Engine.Services;
+using WelmeLio.ApplicationCore.Boot.Interfaces;
+using WelmeLio.ApplicationCore.Boot.Services;
+using WelmeLio.Core.Architecture.Interface;
+using WelmeLio.Core.Architecture.ZoneManager;
+using WelmeLio.Core.WEB.Interface;
+using WelmeLio.Core.WEB.Service;
+using Xunit;
+
+namespace Linker.Tests.Engine
+{
+    /// <summary>
+    /// Engine tests share the application zone and the landing zone, so they run one at a time
+    /// </summary>
+    [CollectionDefinition("Engine", DisableParallelization = true)]
+    public class EngineCollection
+    {
+    }
+
+    /// <summary>
+    /// The zone as the program's boot registers its non-WPF services (BootStrapBase, BootStrapLinker),
+    /// with the user's and temporary folders in a temporary folder
+    /// </summary>
+    public static class EngineZone
+    {
+        public class TestProduct : AppProductService
+        {
+            public override StartupType StartupMode => StartupType.Cli;
+            public override string ProductCode => "LINKR";
+            public override string LicenseRolesRequired => "PRO_FULL,LITE";
+            public override string GetAboutText() => string.Empty;
+        }
+
+        public static readonly string Root = Directory.CreateTempSubdirectory("linker-engine-").FullName;
+
+        static EngineZone()
+        {
+            Environment.SetEnvironmentVariable("HOME", Root);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, ".config"));
+            Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(Root, "tmp"));
+            Directory.CreateDirectory(Path.Combine(Root, "tmp"));
+
+            ServiceRegistry services = ZoneApplication.Current.Services;
+            services.RegisterService<IAppProductService, TestProduct>(false);
+            services.RegisterService<IAppFacilitiesService, AppFacilitiesService>(false);
+            services.RegisterService<IAppEnvironmentService, AppEnvironmentLocalService>(false);
+            services.RegisterService<ITrafficMonitorService, TrafficMonitorService>(false);
+            services.RegisterService<ILinkerIdentityService, LinkerIdentityService>(false);
+            LocalFileHandle.CacheDirectory = EnvironmentService.MakeApplicationTempDirectory("Cache");
+        }
+
+        public static IAppEnvironmentService EnvironmentService => ZoneApplication.Current.Services.Locate<IAppEnvironmentService>();
+
+        /// <summary>
+        /// A new document file path in its own folder
+        /// </summary>
+        public static string NewPath(string strName = "doc.linker")
+        {
+            return Path.Combine(Directory.CreateTempSubdirectory("doc-").FullName, strName);
+        }
+
+        /// <summary>
+        /// Runs a job the way the window does: started on a thread with a SynchronizationContext,
+        /// its completion posted back; waits for it and throws the job's error
+        /// </summary>
+        public static T Run<T>(Func<Action<ITracker<T>>, ITracker<T>> funcStart)
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            using ManualResetEventSlim done = new ManualResetEventSlim(false);
+            ITracker<T> finished = null;
+            funcStart(tracker => { finished = tracker; done.Set(); });
+            Assert.True(done.Wait(30000), "the job did not complete");
+            Exception error = finished.GetType().GetProperty("Error")?.GetValue(finished) as Exception;
+            if (error != null)
+                throw new Exception("job failed", error);
+            return finished.Result;
+        }
+
+        /// <summary>
+        /// Counts the document's links as the window does on opening; the count decides LargeStart
+        /// </summary>
+        public static int? FetchCount(LinkerDocument document)
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            using ManualResetEventSlim counted = new ManualResetEventSlim(false);
+            EventHandler handler = (s, e) => counted.Set();
+            document.LinkCountChanged += handler;
+            document.StartFetchLinkCount();
+            counted.Wait(30000);
+            document.LinkCountChanged -= handler;
+            return document.LinkCount;
+        }
+    }
+}

@@ -10,14 +10,14 @@ namespace Linker.Tests.Engine.Check
     /// The document's LinkCheckManager checks pages of the local site and the update stores what
     /// it found
     /// </summary>
-    [Collection("Engine check")]
-    public class LinkCheckTests
+    [Collection("Engine")]
+    public class LinkCheckTests : IClassFixture<CheckSite>
     {
-        private readonly CheckEngine _engine;
+        private readonly CheckSite _site;
 
-        public LinkCheckTests(CheckEngine engine)
+        public LinkCheckTests(CheckSite site)
         {
-            _engine = engine;
+            _site = site;
         }
 
         /// <summary>
@@ -33,20 +33,20 @@ namespace Linker.Tests.Engine.Check
         [Fact]
         public void CheckPage_StoresOnlineWithTitleDescriptionIconAndMeta()
         {
-            using (LinkerDocument doc = _engine.CreateDocument())
+            using (LinkerDocument doc = CheckEngine.CreateDocument())
             {
-                string strURL = _engine.Site.Root + "/page.html";
+                string strURL = _site.Root + "/page.html";
                 LinkEdit link = Check(doc, strURL);
 
                 Assert.Equal((OnlineState.Online, OnlineState.Online), (link.PageOnline.OnlineStatus, link.SiteOnline.OnlineStatus));
                 Assert.Equal(("Test Page", "A page to check"), (link.PageOnline.Name, link.PageOnline.Description));
                 Assert.Equal(("Test Page", "A page to check"), (link.Page.Name, link.Page.Description));
-                Assert.Equal(_engine.Site.Root + "/icon.png", link.SiteOnline.IconPath);
+                Assert.Equal(_site.Root + "/icon.png", link.SiteOnline.IconPath);
                 Assert.Equal("/page.html", link.PageOnline.Path);
 
                 var meta = doc.LinkerStorage.LinkEditStorage.FetchMeta(link).ToDictionary(m => m.MetaID, m => m.Value);
-                Assert.Equal(_engine.Site.Root + "/canonical.html", meta["Original"]);
-                Assert.Equal(_engine.Site.Root + "/feed.xml", meta["Rss"]);
+                Assert.Equal(_site.Root + "/canonical.html", meta["Original"]);
+                Assert.Equal(_site.Root + "/feed.xml", meta["Rss"]);
                 string strContent = CheckEngine.WaitFor(() => doc.LinkerStorage.LinkEditStorage.FetchContent(link)?.ContentHTML, s => s != null);
                 Assert.Contains("Some text of the page", strContent);
                 Assert.DoesNotContain("<script", strContent);
@@ -56,9 +56,9 @@ namespace Linker.Tests.Engine.Check
         [Fact]
         public void CheckPage_RedirectChain_KeepsFinalAddress()
         {
-            using (LinkerDocument doc = _engine.CreateDocument())
+            using (LinkerDocument doc = CheckEngine.CreateDocument())
             {
-                LinkEdit link = Check(doc, _engine.Site.Root + "/redirect1");
+                LinkEdit link = Check(doc, _site.Root + "/redirect1");
 
                 Assert.Equal(OnlineState.Online, link.PageOnline.OnlineStatus);
                 Assert.Equal("/page.html", link.PageOnline.Path);
@@ -69,11 +69,11 @@ namespace Linker.Tests.Engine.Check
         [Fact]
         public void CheckPage_FailedAnswers_StoreTheirStates()
         {
-            using (LinkerDocument doc = _engine.CreateDocument())
+            using (LinkerDocument doc = CheckEngine.CreateDocument())
             {
-                LinkEdit linkMissing = Check(doc, _engine.Site.Root + "/missing");
-                LinkEdit linkForbidden = Check(doc, _engine.Site.Root + "/forbidden");
-                LinkEdit linkError = Check(doc, _engine.Site.Root + "/error");
+                LinkEdit linkMissing = Check(doc, _site.Root + "/missing");
+                LinkEdit linkForbidden = Check(doc, _site.Root + "/forbidden");
+                LinkEdit linkError = Check(doc, _site.Root + "/error");
                 LinkEdit linkClosed = Check(doc, CheckSite.ClosedPort());
 
                 Assert.Equal((OnlineState.Online, OnlineState.Offline), (linkMissing.SiteOnline.OnlineStatus, linkMissing.PageOnline.OnlineStatus));
@@ -86,10 +86,10 @@ namespace Linker.Tests.Engine.Check
         [Fact]
         public void CheckPage_SlowAnswer_IsReportedAsTimeOut()
         {
-            using (LinkerDocument doc = _engine.CreateDocument())
+            using (LinkerDocument doc = CheckEngine.CreateDocument())
             {
                 doc.LinkCheckManager.RequestTimeout = System.TimeSpan.FromSeconds(1);
-                LinkEdit link = Check(doc, _engine.Site.Root + "/slow");
+                LinkEdit link = Check(doc, _site.Root + "/slow");
 
                 Assert.Equal((OnlineState.TimeOut, OnlineState.TimeOut), (link.SiteOnline.OnlineStatus, link.PageOnline.OnlineStatus));
             }

@@ -171,6 +171,8 @@ namespace Linker.Engine.Document
 
       // Sync is always turned on for a new document, whatever the application settings say.
       linkerStorage.UpdateSetting("Sync/Enabled", true);
+      // The managers took their settings when the document opened; they take the written ones.
+      linkerStorage.LoadSettings();
     }
 
 

@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using Linker.Engine.AsyncOperation.OnlineAquisition;
 using Linker.Engine.AsyncOperation.OnlineAquisition.Result;
 using Linker.Storage.Contract.Constant;
@@ -18,16 +17,6 @@ namespace Linker.Tests.Engine.Check
         public AquisitionTests(CheckSite site)
         {
             _site = site;
-            _ = EngineZone.EnvironmentService;
-        }
-
-        private static object Fetch(System.Func<System.Action<ITracker>, ITracker> funcFetch)
-        {
-            TaskCompletionSource<ITracker> tcsDone = new TaskCompletionSource<ITracker>();
-            ITracker tracker = funcFetch(t => tcsDone.TrySetResult(t));
-            Assert.True(tcsDone.Task.Wait(15000), "Timed out waiting");
-            Assert.Same(tracker, tcsDone.Task.Result);
-            return tracker.Result;
         }
 
         [Fact]
@@ -37,14 +26,14 @@ namespace Linker.Tests.Engine.Check
             {
                 string strURL = _site.Root + "/redirect1";
 
-                ResultDisplayPageAquired display = Assert.IsType<ResultDisplayPageAquired>(Fetch(act => manager.FetchDisplayPage(strURL, act)));
+                ResultDisplayPageAquired display = Assert.IsType<ResultDisplayPageAquired>(CheckEngine.Fetch(act => manager.FetchDisplayPage(strURL, act)));
                 string strPage = display.TextBuffer.ToString();
                 Assert.Equal(_site.Root + "/page.html", display.ResponseURL);
                 Assert.Contains("Some text of the page", strPage);
                 Assert.DoesNotContain("<script", strPage);
                 Assert.Contains(_site.Root + "/icon.png", strPage);
 
-                ResultAnalysisAquired analysis = Assert.IsType<ResultAnalysisAquired>(Fetch(act => manager.FetchAnalysis(strURL, act)));
+                ResultAnalysisAquired analysis = Assert.IsType<ResultAnalysisAquired>(CheckEngine.Fetch(act => manager.FetchAnalysis(strURL, act)));
                 Assert.Equal((OnlineState.Online, "Test Page", "A page to check"), (analysis.PageInfo.PageStatus, analysis.PageInfo.PageName, analysis.PageInfo.MetaData["description"]));
                 Assert.Equal(_site.Root + "/icon.png", analysis.PageInfo.LinkData["icon"]);
             }

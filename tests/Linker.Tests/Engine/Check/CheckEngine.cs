@@ -1,6 +1,8 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using Linker.Engine.Document;
+using WelmeLio.Core.Architecture.Interface;
 using Xunit;
 
 namespace Linker.Tests.Engine.Check
@@ -18,6 +20,18 @@ namespace Linker.Tests.Engine.Check
         {
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             return DocumentMacros.CreateDocument(EngineZone.NewPath());
+        }
+
+        /// <summary>
+        /// Runs a fetch of an AquisitionManager and gives its result once the callback has it
+        /// </summary>
+        public static object Fetch(Func<Action<ITracker>, ITracker> funcFetch)
+        {
+            TaskCompletionSource<ITracker> tcsDone = new TaskCompletionSource<ITracker>();
+            ITracker tracker = funcFetch(t => tcsDone.TrySetResult(t));
+            Assert.True(tcsDone.Task.Wait(15000), "Timed out waiting");
+            Assert.Same(tracker, tcsDone.Task.Result);
+            return tracker.Result;
         }
 
         /// <summary>

@@ -30,6 +30,8 @@ namespace Linker.Tests.Engine.Check
 
         public CheckSite()
         {
+            // The zone the engine's managers look their services up in
+            _ = EngineZone.EnvironmentService;
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls("http://127.0.0.1:0");
@@ -100,7 +102,7 @@ namespace Linker.Tests.Engine.Check
                     await context.Response.Body.WriteAsync(Ico);
                     return;
                 case "/site/index.html":
-                    await Html(context, "<html><head><title>Site</title></head><body><a href=\"a.html\">A</a> <a href=\"/site/b.html\">B</a> <a href=\"http://other.invalid/x.html\">Away</a></body></html>");
+                    await Html(context, "<html><head><title>Site</title></head><body><a href=\"a.html\">Page A</a> <a href=\"/site/b.html\">Page B</a> <a href=\"http://other.invalid/x.html\">Away</a></body></html>");
                     return;
                 case "/site/a.html":
                     await Html(context, "<html><head><title>A</title></head><body><a href=\"c.html\">C</a> <a href=\"index.html\">Home</a></body></html>");

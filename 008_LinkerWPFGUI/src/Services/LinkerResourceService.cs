@@ -15,7 +15,6 @@ using WelmeLio.Core.Architecture.ZoneManager.Enum;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Common;
 using WelmeLio.Core.WPFGUI.Common;
-using WelmeLio.Core.WPFGUI.Setting;
 using WelmeLio.Core.WPFGUI.SettingsSpecialised;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Tasks;
@@ -30,7 +29,7 @@ namespace Linker.WPFGUI.Services
 	/// <summary>
 	/// Service for customisation in the application
 	/// </summary>
-	public class LinkerResourceService : ILinkerResourceService
+	public class LinkerResourceService : ILinkerResourceService, IScopeApplication
 	{
 		private MRUFileCollection _mruFiles = null;
 		private List<BrowserEntry> _installedBrowsers = null;

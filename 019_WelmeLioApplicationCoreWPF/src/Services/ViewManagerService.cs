@@ -2,14 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.WPFGUI.Interfaces;
 
 namespace WelmeLio.ApplicationCore.WPF.Services
 {
   /// <summary>
-  /// Opens the window registered for a view model, keeps the open windows, and disposes a window's
-  /// view model when the window closes.
+  /// Opens the window registered for a view model, keeps the open windows, tells a window's view
+  /// model when the window is activated, and disposes it when the window closes.
   /// </summary>
   public class ViewManagerService : IViewManagerService
   {
@@ -32,7 +33,7 @@ namespace WelmeLio.ApplicationCore.WPF.Services
     /// </summary>
     public TModel ShowView<TModel>(BaseViewModel modelOwner, Action<TModel> actInitialise) where TModel : BaseViewModel
     {
-      Window window = CreateView(modelOwner, actInitialise, out TModel model);
+      Window window = CreateView(modelOwner, actInitialise, false, out TModel model);
       window.Show();
       return model;
     }
@@ -42,7 +43,7 @@ namespace WelmeLio.ApplicationCore.WPF.Services
     /// </summary>
     public bool? ShowViewInline<TModel>(BaseViewModel modelOwner, Action<TModel> actInitialise) where TModel : BaseViewModel
     {
-      Window window = CreateView(modelOwner, actInitialise, out TModel _);
+      Window window = CreateView(modelOwner, actInitialise, true, out TModel _);
       return window.ShowDialog();
     }
 
@@ -88,7 +89,7 @@ namespace WelmeLio.ApplicationCore.WPF.Services
     #endregion
 
     #region Private Functions
-    private Window CreateView<TModel>(BaseViewModel modelOwner, Action<TModel> actInitialise, out TModel model) where TModel : BaseViewModel
+    private Window CreateView<TModel>(BaseViewModel modelOwner, Action<TModel> actInitialise, bool bDialog, out TModel model) where TModel : BaseViewModel
     {
       if (!_dicViewFactories.TryGetValue(typeof(TModel), out Func<Window> funcView))
         throw new InvalidOperationException("No window is registered for " + typeof(TModel).FullName + ".");
@@ -99,11 +100,15 @@ namespace WelmeLio.ApplicationCore.WPF.Services
       Window window = funcView();
       window.DataContext = model;
 
-      // Owned by the owner's window, else by the active window, so dialogs open in front.
-      Window windowOwner = FindWindow(modelOwner) ?? Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
+      // Owned by the owner's window; a dialog without one by the active window, so it opens in
+      // front. A window shown alone stays independent.
+      Window windowOwner = FindWindow(modelOwner);
+      if (windowOwner == null && bDialog)
+        windowOwner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
       if (windowOwner != null && windowOwner != window)
         window.Owner = windowOwner;
 
+      window.Activated += View_Activated;
       window.Closed += View_Closed;
       _lstWindows.Add(window);
 
@@ -118,9 +123,15 @@ namespace WelmeLio.ApplicationCore.WPF.Services
       return _lstWindows.FirstOrDefault(w => ReferenceEquals(w.DataContext, model));
     }
 
+    private void View_Activated(object sender, EventArgs e)
+    {
+      (((Window)sender).DataContext as IViewActivation)?.ViewActivated();
+    }
+
     private void View_Closed(object sender, EventArgs e)
     {
       Window window = (Window)sender;
+      window.Activated -= View_Activated;
       window.Closed -= View_Closed;
       _lstWindows.Remove(window);
 

@@ -49,7 +49,6 @@ using WelmeLio.Core.Extensions;
 using WelmeLio.Core.IO.Common;
 using WelmeLio.Core.MVVM.Extensions;
 using WelmeLio.Core.MVVM.Helper;
-using WelmeLio.Core.MVVM.Messages.Model;
 using WelmeLio.Core.WEB.Interface;
 using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
 using WelmeLio.Core.WPFGUI.Common;
@@ -2047,7 +2046,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main
                         if (IsWebLink(linkURL))
                         {
                             strBuilder.Append(linkURL);
-                            System.Diagnostics.Process.Start(strBuilder.ToString());
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strBuilder.ToString()) { UseShellExecute = true });
                         }
                     }
                     else

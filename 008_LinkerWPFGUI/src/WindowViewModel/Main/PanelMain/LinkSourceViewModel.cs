@@ -10,7 +10,6 @@ using Linker.WPFGUI.Messages;
 using Linker.WPFGUI.Model.Collection;
 using Linker.WPFGUI.Model.DataBind;
 using Linker.WPFGUI.WindowViewModel.Shared;
-using WelmeLio.ApplicationCore.WPF.Messages;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Data.Model.Interfaces.StorageList;
@@ -250,7 +249,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             // Location kinds other than folders, tags and views leave the page as it was.
             switch (locationPathReader.Content)
             {
-                case ViewType.Folders:
+                case ViewType.Folder:
                     _linkSourceViewModelFolders.MoveTo(locationPathReader.FolderPaths.FirstOrDefault());
                     NavigatedLocation = SourcePage.Folders;
                     break;
@@ -258,7 +257,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
                     _linkSourceViewModelTags.MoveTo(locationPathReader.Tags);
                     NavigatedLocation = SourcePage.Tags;
                     break;
-                case ViewType.Views:
+                case ViewType.Open:
                     _linkSourceViewModelViews.MoveTo(locationPathReader.OpenTypes.FirstOrDefault());
                     NavigatedLocation = SourcePage.Views;
                     break;

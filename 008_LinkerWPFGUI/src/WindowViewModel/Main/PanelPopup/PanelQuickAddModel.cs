@@ -6,7 +6,6 @@ using Linker.WPFGUI.Messages;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.MVVM.Helper;
-using WelmeLio.Core.MVVM.Model.Id;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Error;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Shared;
 using Linker.WPFGUI.WindowViewModel.Main.Interface;
@@ -256,7 +255,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelPopup
             // The address goes into the anchor unencoded, while the page name is HTML-encoded. A
             // missing edit link or page gives a null name.
             outMessage.SourceText = "<a href=\"" + LinkLocation + "\">" + HTMLText.HtmlEncode(LinkEdit?.Page?.Name) + "</a>";
-            outMessage.Disposition = TextDisposition.ReplaceCompleteLines;
+            outMessage.Disposition = TextDisposition.HTML;
             Zone.Mediator.SendAll(this, outMessage);
             // Clearing the address afterwards resets the panel through the LinkLocation setter.
             LinkLocation = string.Empty;

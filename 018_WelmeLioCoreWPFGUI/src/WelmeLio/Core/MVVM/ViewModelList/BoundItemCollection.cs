@@ -12,7 +12,7 @@ namespace WelmeLio.Core.MVVM.ViewModelList
   /// A bindable list of models, each wrapped in an item that carries its view state; kept in
   /// SortComparer order when one is set.
   /// </summary>
-  public class BoundItemCollection<T, TItem> : ObservableCollection<TItem> where TItem : ItemSelect<T>
+  public class BoundItemCollection<T, TItem> : ObservableCollection<TItem>, IBoundItemCollection<T> where TItem : ItemSelect<T>
   {
     #region Data Members
     private readonly Func<T, TItem> _funcCreate;
@@ -99,7 +99,7 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     /// <summary>
     /// Every model, in list order.
     /// </summary>
-    public IEnumerable<T> GetItems()
+    public IEnumerable<T> GetAllItems()
     {
       return this.Select(item => item.Model);
     }
@@ -125,6 +125,25 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     }
 
     /// <summary>
+    /// Adds the model at the position, or at its sort position when SortComparer is set.
+    /// </summary>
+    public void InsertModel(int intIndex, T tModel)
+    {
+      int intPosition = _comparerSort == null ? System.Math.Max(0, System.Math.Min(intIndex, Count)) : SortPosition(tModel);
+      InsertItem(intPosition, _funcCreate(tModel));
+    }
+
+    /// <summary>
+    /// Moves the model at one position to another; nothing when SortComparer keeps the order.
+    /// </summary>
+    public void MoveModel(int intFrom, int intTo)
+    {
+      if (_comparerSort != null || intFrom < 0 || intFrom >= Count || intTo < 0 || intTo >= Count)
+        return;
+      Move(intFrom, intTo);
+    }
+
+    /// <summary>
     /// Removes the model; false when it is not held.
     /// </summary>
     public virtual bool Remove(T tModel)
@@ -133,6 +152,31 @@ namespace WelmeLio.Core.MVVM.ViewModelList
       if (item == null)
         return false;
       return Remove(item);
+    }
+
+    /// <summary>
+    /// Removes the models that match; returns how many went.
+    /// </summary>
+    public int RemoveAll(Func<T, bool> funcMatch)
+    {
+      List<TItem> lstGone = this.Where(item => funcMatch(item.Model)).ToList();
+      foreach (TItem item in lstGone)
+        Remove(item);
+      return lstGone.Count;
+    }
+
+    /// <summary>
+    /// Removes the models listed; returns how many went.
+    /// </summary>
+    public int RemoveAll(IEnumerable<T> enumModels)
+    {
+      int intCount = 0;
+      foreach (T tModel in enumModels.ToList())
+      {
+        if (Remove(tModel))
+          intCount++;
+      }
+      return intCount;
     }
 
     /// <summary>
@@ -171,6 +215,45 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     public TItem FirstSelectedEntry()
     {
       return this.FirstOrDefault(item => item.IsSelected);
+    }
+
+    /// <summary>
+    /// The model of the first selected item, or the default.
+    /// </summary>
+    public T FirstSelectedItem()
+    {
+      TItem item = FirstSelectedEntry();
+      return item == null ? default(T) : item.Model;
+    }
+
+    /// <summary>
+    /// Follows a list view's selection change into the items (a virtualising view does not reach
+    /// the items it has not drawn): the added models become selected, the removed ones not.
+    /// </summary>
+    public void UpdateVirtualisedItems(IEnumerable<T> enumAdded, IEnumerable<T> enumRemoved)
+    {
+      foreach (T tModel in enumRemoved ?? Enumerable.Empty<T>())
+      {
+        TItem item = FindEntry(tModel);
+        if (item != null)
+          item.IsSelected = false;
+      }
+      foreach (T tModel in enumAdded ?? Enumerable.Empty<T>())
+      {
+        TItem item = FindEntry(tModel);
+        if (item != null)
+          item.IsSelected = true;
+      }
+    }
+
+    /// <summary>
+    /// Sets the selection of every item whose model is not listed.
+    /// </summary>
+    public void UpdateItemsNotIn(IEnumerable<T> enumModels, bool bSelected)
+    {
+      HashSet<T> setListed = new HashSet<T>(enumModels ?? Enumerable.Empty<T>(), _comparerEquality);
+      foreach (TItem item in this.Where(entry => !setListed.Contains(entry.Model)).ToList())
+        item.IsSelected = bSelected;
     }
 
     /// <summary>

@@ -1,14 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
-using Linker.Storage.FireFox.Contract.Model;
-using Linker.Storage.FireFox.Persistence;
+using System.Threading;
+using Linker.Engine.Actions.Exchange.Import.General;
+using Linker.Engine.AsyncOperation.GUIOperation;
+using Linker.Engine.Exchange;
+using Linker.Engine.Exchange.Model;
+using WelmeLio.Core.Architecture.Interface;
 using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace Linker.Tests.FireFox
 {
-    public class FirefoxStorageTests
+    public class FirefoxImportTests
     {
         /// <summary>
         /// A places.sqlite in Firefox's layout: roots, a folder, a bookmark, a tag and a description.
@@ -39,7 +43,7 @@ namespace Linker.Tests.FireFox
         }
 
         [Fact]
-        public void ReadsBookmarksWithFoldersTagsAndDescription()
+        public void FirefoxImportGivesBookmarksWithFoldersTagsAndDescription()
         {
             string strDirectory = Path.Combine(Path.GetTempPath(), "linker-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(strDirectory);
@@ -48,22 +52,21 @@ namespace Linker.Tests.FireFox
                 string strFile = Path.Combine(strDirectory, "places.sqlite");
                 MakePlaces(strFile);
 
-                using (FirefoxStorage storage = FirefoxStorage.Open(strFile))
-                {
-                    FirefoxLink[] links = storage.Links.FetchAll().ToArray();
+                using ManualResetEventSlim done = new ManualResetEventSlim(false);
+                ITracker<ImportExtractResult> tracker = AsyncExchangeShared.StartImportExtract(new[] { strFile }, null, ImportSource.Firefox, t => done.Set());
+                Assert.True(done.Wait(10000));
+                Assert.True(tracker.IsSucessful());
+                LinkEx[] links = tracker.Result.Links.OrderBy(l => l.PageURL).ToArray();
 
-                    // The entry below the tag folder marks a tag and is no link.
-                    Assert.Equal(new[] { "https://example.org/page", "https://example.net/" }, links.Select(l => l.URL));
-                    Assert.Equal("Example page", links[0].Title);
-                    Assert.Equal("menu/News", storage.Folders.GetPath(links[0].ID));
-                    Assert.Equal("toolbar", storage.Folders.GetPath(links[1].ID));
-                    Assert.Equal(new[] { "reading" }, storage.Tags.FetchNames(links[0].ID));
-                    Assert.Empty(storage.Tags.FetchNames(links[1].ID));
-
-                    FirefoxAttribute attribute = Assert.Single(storage.Attributes.Fetch(links[0].ID));
-                    Assert.Equal("description", attribute.Name);
-                    Assert.Equal("About the example", attribute.Value);
-                }
+                // The entry below the tag folder marks a tag and is no link.
+                Assert.Equal(new[] { "https://example.net/", "https://example.org/page" }, links.Select(l => l.PageURL));
+                LinkEx linkPage = links[1];
+                Assert.Equal("Example page", linkPage.Name);
+                Assert.Equal(new[] { "menu/News" }, linkPage.Folders);
+                Assert.Equal(new[] { "reading" }, linkPage.Tags);
+                Assert.Equal("About the example", linkPage.MetaData.GetValue(MetaID.PageDescription, string.Empty));
+                Assert.Equal(new[] { "toolbar" }, links[0].Folders);
+                Assert.Empty(links[0].Tags);
             }
             finally
             {

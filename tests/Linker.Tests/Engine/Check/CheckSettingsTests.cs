@@ -64,6 +64,32 @@ namespace Linker.Tests.Engine.Check
         }
 
         [Fact]
+        public void BackgroundCheck_RechecksLinksCheckedLongerAgoThanTheLapse()
+        {
+            using (LinkerDocument doc = CheckEngine.CreateDocument())
+            {
+                string strURL = _site.Root + "/plain.html";
+                LinkEdit link = doc.OpenLinkStorage().OpenCreateLink(strURL, out _);
+                link.EnsureOnline();
+                link.PageOnline.DateLastCheck = DateTime.Now.AddDays(-20);
+                doc.OpenLinkStorage().SaveLink(link);
+
+                doc.UpdateSetting("LinkCheck/NewEnabled", false);
+                doc.UpdateSetting("LinkCheck/BackgroundEnabled", true);
+                doc.UpdateSetting("LinkCheck/BackgroundLapse", 30);
+                doc.LoadSettings();
+                doc.StartServices(false);
+                Thread.Sleep(1500);
+                Assert.True(LastCheck(doc, strURL) < DateTime.Now.AddDays(-19));
+
+                doc.UpdateSetting("LinkCheck/BackgroundLapse", 15);
+                doc.LoadSettings();
+                doc.StartServices(false);
+                CheckEngine.WaitFor(() => LastCheck(doc, strURL), dt => dt > DateTime.Now.AddMinutes(-1));
+            }
+        }
+
+        [Fact]
         public void NewDocument_TakesTheDefaultCheckSettings()
         {
             using (LinkerDocument doc = CheckEngine.CreateDocument())

@@ -1,13 +1,6 @@
-using WelmeLio.ApplicationCore.WPF.Areas;
-using WelmeLio.ApplicationCore.WPF.Areas.About.Messages;
-using WelmeLio.ApplicationCore.WPF.Areas.CheckLicense.Messages;
-using WelmeLio.ApplicationCore.WPF.Areas.CheckVersion.Messages;
-using WelmeLio.ApplicationCore.WPF.Areas.ManageLicense.Messages;
 using WelmeLio.ApplicationCore.WPF.Services;
 using WelmeLio.Core.Architecture.ZoneManager;
-using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
 using WelmeLio.Core.WPFGUI.Interfaces;
-using WelmeLio.Core.WPFGUI.Messages;
 
 namespace WelmeLio.ApplicationCore.WPF
 {
@@ -16,7 +9,7 @@ namespace WelmeLio.ApplicationCore.WPF
   /// application-wide messages (message boxes, questions, dialogs, links, about, version,
   /// licences).
   /// </summary>
-  public abstract class BootStrapWPF : BootStrapBase
+  public abstract partial class BootStrapWPF : BootStrapBase
   {
     #region Boot Steps
     /// <summary>
@@ -26,18 +19,7 @@ namespace WelmeLio.ApplicationCore.WPF
     public override void RegisterServices()
     {
       ZoneApplication.Current.Services.RegisterService<IViewManagerService, ViewManagerService>(false);
-
-      ZoneApplication.Current.Mediator.Register<MsgShowMessage>(this, AreaMessageHandlers.ShowMessage);
-      ZoneApplication.Current.Mediator.Register<MsgActionConfirmSingle>(this, AreaMessageHandlers.ConfirmSingle);
-      ZoneApplication.Current.Mediator.Register<MsgActionConfirmMultiple>(this, AreaMessageHandlers.ConfirmMultiple);
-      ZoneApplication.Current.Mediator.Register<MsgShowOpenFile>(this, AreaMessageHandlers.ShowOpenFile);
-      ZoneApplication.Current.Mediator.Register<MsgShowSaveFile>(this, AreaMessageHandlers.ShowSaveFile);
-      ZoneApplication.Current.Mediator.Register<MsgShowOpenFolder>(this, AreaMessageHandlers.ShowOpenFolder);
-      ZoneApplication.Current.Mediator.Register<MsgOpenLink>(this, AreaMessageHandlers.OpenLink);
-      ZoneApplication.Current.Mediator.Register<MsgShowAbout>(this, AreaMessageHandlers.ShowAbout);
-      ZoneApplication.Current.Mediator.Register<MsgShowCheckVersion>(this, AreaMessageHandlers.ShowCheckVersion);
-      ZoneApplication.Current.Mediator.Register<MsgShowCheckLicense>(this, AreaMessageHandlers.ShowCheckLicense);
-      ZoneApplication.Current.Mediator.Register<MsgShowManageLicenses>(this, AreaMessageHandlers.ShowManageLicenses);
+      RegisterAreaHandlers();
     }
 
     /// <summary>
@@ -46,6 +28,13 @@ namespace WelmeLio.ApplicationCore.WPF
     public override void RegisterViews(IViewManagerService viewManager)
     {
     }
+    #endregion
+
+    #region Areas
+    /// <summary>
+    /// Registers the handlers of the application-wide messages (BootStrapWPF.Areas.cs).
+    /// </summary>
+    partial void RegisterAreaHandlers();
     #endregion
   }
 }

@@ -639,7 +639,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             return true;
         }
 
-        private void _viewTagsInclude_CheckChanged(BoundItemCollectionSync<Guid, Tag, BoundTypesSync.ItemCheckSync<Guid, Tag>> sender, BoundCheckChangeSyncEventArgs<Guid, Tag> args)
+        private void _viewTagsInclude_CheckChanged(BoundItemCollectionSync<Guid, Tag, WelmeLio.Core.MVVM.ViewModel.BoundTypesSync.ItemCheckSync<Guid, Tag>> sender, BoundCheckChangeSyncEventArgs<Guid, Tag> args)
         {
             // Checking a tag in one list unchecks the same position in the other, so a tag is
             // never both included and excluded; this relies on both collections holding the same
@@ -653,7 +653,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             SendFilterChangedMessage();
         }
 
-        private void _viewTagsExclude_CheckChanged(BoundItemCollectionSync<Guid, Tag, BoundTypesSync.ItemCheckSync<Guid, Tag>> sender, BoundCheckChangeSyncEventArgs<Guid, Tag> args)
+        private void _viewTagsExclude_CheckChanged(BoundItemCollectionSync<Guid, Tag, WelmeLio.Core.MVVM.ViewModel.BoundTypesSync.ItemCheckSync<Guid, Tag>> sender, BoundCheckChangeSyncEventArgs<Guid, Tag> args)
         {
             if (args.Item.IsChecked == true)
             {

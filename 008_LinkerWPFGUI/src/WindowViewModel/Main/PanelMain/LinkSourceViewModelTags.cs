@@ -33,6 +33,7 @@ using WelmeLio.Core.MVVM.Interface.DragDrop;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.MVVM.ViewModel.BoundTypesSync;
 using WelmeLio.Core.MVVM.ViewModelListSync;
+using WelmeLio.Core.MVVM.ViewModelListSync.Events;
 using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
 
 namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain

@@ -9,9 +9,10 @@ using WelmeLio.Core.MVVM.ViewModelList;
 namespace WelmeLio.Core.MVVM.ViewModelListSync
 {
   /// <summary>
-  /// A bound list of keyed models, matched by key and kept in step with storage.
+  /// A bound list of keyed models, matched by key and kept in step with storage (Load, Update,
+  /// Remove, RemoveNot, Clear: the members of the storage side's IListCollectionSync).
   /// </summary>
-  public class BoundItemCollectionSync<TKey, T, TItem> : BoundItemCollection<T, TItem>, IListCollectionSync<TKey, T>
+  public class BoundItemCollectionSync<TKey, T, TItem> : BoundItemCollection<T, TItem>
     where T : IIdenifiable<TKey>
     where TItem : ItemSelectSync<TKey, T>
   {

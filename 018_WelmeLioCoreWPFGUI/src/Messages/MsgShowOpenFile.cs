@@ -1,7 +1,7 @@
 namespace WelmeLio.Core.WPFGUI.Messages
 {
   /// <summary>
-  /// Asks the user for a file to open.
+  /// Asks the user for a file (or files, with Multiselect) to open.
   /// </summary>
   public class MsgShowOpenFile : MsgShowFileDialog
   {
@@ -9,5 +9,15 @@ namespace WelmeLio.Core.WPFGUI.Messages
     {
       CheckFileExists = true;
     }
+
+    /// <summary>
+    /// Whether several files may be chosen.
+    /// </summary>
+    public bool Multiselect { get; set; }
+
+    /// <summary>
+    /// The files chosen.
+    /// </summary>
+    public string[] FileNames { get; set; } = new string[0];
   }
 }

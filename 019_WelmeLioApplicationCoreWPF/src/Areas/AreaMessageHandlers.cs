@@ -75,8 +75,11 @@ namespace WelmeLio.ApplicationCore.WPF.Areas
     /// </summary>
     public static bool ShowOpenFile(object sender, MsgShowOpenFile message)
     {
-      OpenFileDialog dialog = new OpenFileDialog();
-      return ShowFileDialog(dialog, message);
+      OpenFileDialog dialog = new OpenFileDialog { Multiselect = message.Multiselect };
+      ShowFileDialog(dialog, message);
+      if (message.Proceed)
+        message.FileNames = dialog.FileNames;
+      return true;
     }
 
     /// <summary>

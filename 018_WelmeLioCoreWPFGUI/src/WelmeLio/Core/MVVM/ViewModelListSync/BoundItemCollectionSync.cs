@@ -65,15 +65,28 @@ namespace WelmeLio.Core.MVVM.ViewModelListSync
 
     /// <summary>
     /// Updates the models already held (actUpdate(source, held), then re-sorted) and adds the
-    /// others.
+    /// others; true when any model was given.
     /// </summary>
-    public void Update(IEnumerable<T> enumModels, Action<T, T> actUpdate)
+    public bool Update(IEnumerable<T> enumModels, Action<T, T> actUpdate)
     {
-      if (enumModels == null)
-        return;
+      return Update(enumModels, tModel => tModel, actUpdate);
+    }
 
-      foreach (T tModel in enumModels)
+    /// <summary>
+    /// Updates from source objects: funcNew makes the model of each (its key finds the one held);
+    /// a held model is updated with actUpdate(source, held) and re-sorted, a new one added. True
+    /// when any source was given.
+    /// </summary>
+    public bool Update<TSource>(IEnumerable<TSource> enumSource, Func<TSource, T> funcNew, Action<TSource, T> actUpdate)
+    {
+      if (enumSource == null)
+        return false;
+
+      bool bChanged = false;
+      foreach (TSource tSource in enumSource)
       {
+        bChanged = true;
+        T tModel = funcNew(tSource);
         TItem item = FindEntry(tModel.ID);
         if (item == null)
         {
@@ -81,7 +94,7 @@ namespace WelmeLio.Core.MVVM.ViewModelListSync
           continue;
         }
 
-        actUpdate(tModel, item.Model);
+        actUpdate(tSource, item.Model);
         if (SortComparer == null)
           continue;
 
@@ -93,6 +106,7 @@ namespace WelmeLio.Core.MVVM.ViewModelListSync
         if (intNew != intOld)
           Move(intOld, intNew);
       }
+      return bChanged;
     }
 
     /// <summary>
@@ -105,27 +119,46 @@ namespace WelmeLio.Core.MVVM.ViewModelListSync
     }
 
     /// <summary>
-    /// Removes the models with the keys.
+    /// Removes the models with the keys; returns how many went.
     /// </summary>
-    public void Remove(IEnumerable<TKey> enumKeys)
+    public int Remove(IEnumerable<TKey> enumKeys)
     {
       if (enumKeys == null)
-        return;
+        return 0;
+
+      int intCount = 0;
       foreach (TKey key in enumKeys.ToList())
-        Remove(key);
+      {
+        if (Remove(key))
+          intCount++;
+      }
+      return intCount;
     }
 
     /// <summary>
-    /// Removes every model whose key is not listed; nothing when the list is null.
+    /// Removes every model whose key is not listed (nothing when the list is null); returns how
+    /// many went.
     /// </summary>
-    public void RemoveNot(IEnumerable<TKey> enumKeys)
+    public int RemoveNot(IEnumerable<TKey> enumKeys)
     {
       if (enumKeys == null)
-        return;
+        return 0;
 
       HashSet<TKey> setKeep = new HashSet<TKey>(enumKeys);
-      foreach (TItem item in this.Where(entry => !setKeep.Contains(entry.Model.ID)).ToList())
+      List<TItem> lstGone = this.Where(entry => !setKeep.Contains(entry.Model.ID)).ToList();
+      foreach (TItem item in lstGone)
         Remove(item);
+      return lstGone.Count;
+    }
+
+    /// <summary>
+    /// Removes every model; true when there were any.
+    /// </summary>
+    public new bool Clear()
+    {
+      bool bHad = Count > 0;
+      base.Clear();
+      return bHad;
     }
     #endregion
 

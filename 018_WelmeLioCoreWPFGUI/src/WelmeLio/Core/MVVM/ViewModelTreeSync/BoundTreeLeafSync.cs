@@ -163,6 +163,19 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
     }
 
     /// <summary>
+    /// Whether this node is the node given or one below it.
+    /// </summary>
+    public bool IsUnder(BoundTreeLeafSync<TKey, T> leaf)
+    {
+      for (BoundTreeLeafSync<TKey, T> leafAbove = this; leafAbove != null; leafAbove = leafAbove.Parent)
+      {
+        if (leafAbove == leaf)
+          return true;
+      }
+      return false;
+    }
+
+    /// <summary>
     /// Every node below this one, depth first.
     /// </summary>
     public IEnumerable<BoundTreeLeafSync<TKey, T>> AllSubItems()

@@ -19,6 +19,13 @@ namespace WelmeLio.Core.MVVM.ViewModel.BoundTypesSync
     }
     #endregion
 
+    #region Properties
+    /// <summary>
+    /// Key of the model.
+    /// </summary>
+    public TKey ID => Model.ID;
+    #endregion
+
     #region Protected Functions
     /// <summary>
     /// A property of the model changed; by default the change is raised on the item too.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using WelmeLio.Core.Collections.Interfaces;
 using WelmeLio.Core.MVVM.ViewModel.BoundTypesSync;
 using WelmeLio.Core.MVVM.ViewModelListSync.Events;
@@ -27,6 +28,22 @@ namespace WelmeLio.Core.MVVM.ViewModelListSync.Embellisher
     #region Constructors
     public BoundItemCollectionEditSync(Func<T, TItem> funcCreate) : base(funcCreate)
     {
+    }
+    #endregion
+
+    #region Public Functions
+    /// <summary>
+    /// Ends every edit in the list, dropping them when bCancel.
+    /// </summary>
+    public void CloseEdit(bool bCancel)
+    {
+      foreach (TItem item in this.Where(entry => entry.IsEditing).ToList())
+      {
+        if (bCancel)
+          item.CancelEdit();
+        else
+          item.IsEditing = false;
+      }
     }
     #endregion
 

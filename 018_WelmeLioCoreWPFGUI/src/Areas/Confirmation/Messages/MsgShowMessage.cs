@@ -1,4 +1,4 @@
-namespace WelmeLio.Core.WPFGUI.Messages
+namespace WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages
 {
   /// <summary>
   /// Asks for a message to be shown to the user.

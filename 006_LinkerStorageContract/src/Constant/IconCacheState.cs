@@ -11,6 +11,12 @@ namespace Linker.Storage.Contract.Constant
         DownloadPending,
         Available,
         NotAvailable,
-        InCache
+        InCache,
+        CacheMiss,
+        IconDataReady,
+        IconCreateSuccess,
+        IconCreateFailed,
+        FetchFailed,
+        InvalidLink
     }
 }

@@ -23,6 +23,7 @@ namespace Linker.Storage.Contract.Constant
         Broken,
         NotSupported,
         Ok,
-        UpdatedError
+        UpdatedError,
+        None
     }
 }

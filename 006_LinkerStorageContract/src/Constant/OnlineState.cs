@@ -35,6 +35,7 @@ namespace Linker.Storage.Contract.Constant
         ClientError,
         MultiRedirect,
         Ok,
-        RedirectToMain
+        RedirectToMain,
+        Warning
     }
 }

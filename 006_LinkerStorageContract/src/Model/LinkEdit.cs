@@ -20,6 +20,16 @@ namespace Linker.Storage.Contract.Model
 		/// </summary>
 		public static TimeSpan RecentWindow = new TimeSpan(30,0,0,0);
 		
+		/// <summary>
+		/// The values LinkView.LinkState takes besides a link's age in days: Expired for a page that
+		/// failed its check, New for one not checked yet.
+		/// </summary>
+		public enum LinkPropertyValue
+		{
+			Expired = -2,
+			New = -1
+		}
+		
 		private readonly SiteLE _linkSite;
 		private readonly PageLE _linkPage;
 		private SiteOnlineLE _linkSiteOnline;

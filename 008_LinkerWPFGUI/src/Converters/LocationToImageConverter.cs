@@ -44,16 +44,16 @@ namespace Linker.WPFGUI.Converters
           case ViewType.Open:
             switch (entitySource.OpenType)
             {
-              case OpenType.InBox: strSource = "imageFolderDocument2"; break;
+              case OpenType.No_Folders: strSource = "imageFolderDocument2"; break;
               case OpenType.Garbage: strSource = "imageFolderGray"; break;
-              case OpenType.Tagless: strSource = "imageTagGray"; break;
+              case OpenType.No_Tags: strSource = "imageTagGray"; break;
               case OpenType.Deleted: strSource = "imageGarbage"; break;
               case OpenType.All: strSource = "imageTextTree"; break;
 
-              case OpenType.Retired: strSource = "imageCloudRefresh"; break;
-              case OpenType.BrokenLibrary: strSource = "imageLinkBroken"; break;
+              case OpenType.Expired: strSource = "imageCloudRefresh"; break;
+              case OpenType.Missing: strSource = "imageLinkBroken"; break;
               case OpenType.DeletedLibrary: strSource = "imageLinkError"; break;
-              case OpenType.Pending: strSource = "imageHourGlass"; break;
+              case OpenType.New: strSource = "imageHourGlass"; break;
               case OpenType.Other: strSource = "imageFolderDocument2"; break;
             }
             break;

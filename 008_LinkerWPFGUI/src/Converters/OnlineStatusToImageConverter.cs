@@ -44,11 +44,11 @@ namespace Linker.WPFGUI.Converters
                         resourceKey = "imageUnknown";
                         break;
 
-                    case OnlineState.Verified:
+                    case OnlineState.Online:
                         resourceKey = "imageLinkValid";
                         break;
 
-                    case OnlineState.NotFound:
+                    case OnlineState.Offline:
                         resourceKey = "imageLinkBroken";
                         break;
 

@@ -23,6 +23,16 @@ namespace Linker.Storage.Contract.Interface.Storage
         FileOrFolder,
         Perminent_Delete,
         Links,
-        Document
+        Document,
+        Folder,
+        FolderAll,
+        FolderUnread,
+        Construct,
+        ConstructAll,
+        ConstructUnread,
+        FavoriteView,
+        Garbage,
+        DeletedLibrary,
+        Other
     }
 }

@@ -182,7 +182,7 @@ namespace Linker.WPFGUI.Model.DataBind
                     _folderTree.Children.Clear();
                     break;
                     }
-                case DeltaChange.Initial:
+                case DeltaChange.Reload:
                     {
                     _folderTree.Load(result.FoldersUpdate, null);
                     break;
@@ -190,7 +190,7 @@ namespace Linker.WPFGUI.Model.DataBind
                 // Applies the delta in order: merge new and changed folders into existing nodes,
                 // drop deleted ones, then, when a sync list came back, drop every folder not in
                 // it.
-                case DeltaChange.Update:
+                case DeltaChange.Partial:
                     {
                     _folderTree.Load(result.FoldersUpdate, (Folder s, Folder d) => { d.UpdateFrom(s); });
                     _folderTree.Remove(result.FoldersDelete);

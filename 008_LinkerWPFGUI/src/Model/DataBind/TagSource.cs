@@ -206,7 +206,7 @@ namespace Linker.WPFGUI.Model.DataBind
                     _tagCollection.Clear();
                     break;
                     }
-                case DeltaChange.Initial:
+                case DeltaChange.Reload:
                     {
                     _initialLoad = true;
                     _tagCollection.Load(result.TagsUpdate);
@@ -214,7 +214,7 @@ namespace Linker.WPFGUI.Model.DataBind
                     }
                 // Order matters: merge updates into existing items, remove deleted tags, then,
                 // when a sync list came back, drop any tag not in it.
-                case DeltaChange.Update:
+                case DeltaChange.Partial:
                     {
                     _tagCollection.Update(result.TagsUpdate, (Tag s, Tag d) => { d.UpdateFrom(s); });
                     _tagCollection.Remove(result.TagsDelete);

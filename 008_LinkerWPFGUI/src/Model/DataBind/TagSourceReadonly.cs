@@ -136,7 +136,7 @@ namespace Linker.WPFGUI.Model.DataBind
                         }
                     break;
                     }
-                case DeltaChange.Initial:
+                case DeltaChange.Reload:
                     {
                     foreach (IListCollectionSync<Guid, Tag> tagCollection in _tagCollection)
                         {
@@ -144,7 +144,7 @@ namespace Linker.WPFGUI.Model.DataBind
                         }
                     break;
                     }
-                case DeltaChange.Update:
+                case DeltaChange.Partial:
                     {
                     // Every collection gets the same steps in the same order: merge, remove
                     // deleted tags, then remove tags not in the sync list.

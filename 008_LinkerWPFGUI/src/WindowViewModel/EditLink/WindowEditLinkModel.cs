@@ -342,7 +342,7 @@ namespace Linker.WPFGUI.WindowViewModel.EditLink
         }
         else
         {
-          if (_linkEdit?.PageOnline?.OnlineStatus == OnlineState.Filled)
+          if (_linkEdit?.PageOnline?.OnlineStatus == OnlineState.Online)
             return StoredStatus.Internet;
 
           return StoredStatus.None;
@@ -1373,12 +1373,12 @@ namespace Linker.WPFGUI.WindowViewModel.EditLink
           if (_linkEdit != null)
           {
             _linkEdit.EnsureOnline();
-            _linkEdit.PageOnline.OnlineStatus = OnlineState.Unavailable;
+            _linkEdit.PageOnline.OnlineStatus = OnlineState.Offline;
             _linkEdit.PageOnline.DateLastCheck = DateTime.Now;
 
             if (_linkEdit.SiteOnline.OnlineStatus == OnlineState.Unknown)
             {
-              _linkEdit.SiteOnline.OnlineStatus = OnlineState.Unavailable;
+              _linkEdit.SiteOnline.OnlineStatus = OnlineState.Offline;
             }
           }
         }
@@ -1450,7 +1450,7 @@ namespace Linker.WPFGUI.WindowViewModel.EditLink
             IconImage = AsyncExchangeRead.OpenImage(_abIcon);
 
             _linkEdit.EnsureOnline();
-            _linkEdit.SiteOnline.IconStatus = IconOnlineState.Filled;
+            _linkEdit.SiteOnline.IconStatus = IconOnlineState.OnlineSucceeded;
 
             // The path is replaced with the URL the image was served from.
             _linkEdit.SiteOnline.IconPath = imageResult.ResponseURL;
@@ -1464,7 +1464,7 @@ namespace Linker.WPFGUI.WindowViewModel.EditLink
           // Only NotFound and BadRequest mark the icon as missing and clear its path; every
           // failure drops the bytes and the image.
           _linkEdit.EnsureOnline();
-          _linkEdit.SiteOnline.IconStatus = IconOnlineState.NotFound;
+          _linkEdit.SiteOnline.IconStatus = IconOnlineState.Broken;
           _linkEdit.SiteOnline.IconPath = null;
         }
 

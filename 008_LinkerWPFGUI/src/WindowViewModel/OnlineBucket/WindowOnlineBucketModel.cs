@@ -25,7 +25,6 @@ using Linker.WPFGUI.WindowViewModel.OnlineLogin;
 using Linker.WPFGUI.WindowViewModel.OnlineLogin.Params;
 using Linker.WPFGUI.WindowViewModel.Shared;
 using WelmeLio.Core.Architecture.ZoneManager;
-using WelmeLio.Core.Data.Model.Interface;
 using WelmeLio.Core.Identity.Client.Extensions;
 using WelmeLio.Core.Identity.Client.Interface;
 using WelmeLio.Core.MVVM.Helper;

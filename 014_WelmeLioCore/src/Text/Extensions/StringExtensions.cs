@@ -34,6 +34,25 @@ namespace WelmeLio.Core.Text.Extensions
         }
 
         /// <summary>
+        /// Puts a space before each capital that follows a lower-case letter or digit, e.g.
+        /// "SelectTarget" gives "Select Target"
+        /// </summary>
+        public static string AddSpace(this string strText)
+        {
+            StringBuilder stringBuilder = new StringBuilder(strText.Length + 8);
+            for (int intIndex = 0; intIndex < strText.Length; intIndex++)
+            {
+                char c = strText[intIndex];
+                if (intIndex > 0 && char.IsUpper(c) && char.IsLetterOrDigit(strText[intIndex - 1]) && !char.IsUpper(strText[intIndex - 1]))
+                {
+                    stringBuilder.Append(' ');
+                }
+                stringBuilder.Append(c);
+            }
+            return stringBuilder.ToString();
+        }
+
+        /// <summary>
         /// True when the whole text matches the pattern, where '*' stands for any run of characters
         /// and '?' for one character
         /// </summary>

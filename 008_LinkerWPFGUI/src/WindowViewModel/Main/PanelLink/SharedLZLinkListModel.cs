@@ -1463,16 +1463,16 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
 
             switch (result.Change)
             {
-                case DeltaChange.Reset:
+                case DeltaChange.Cleared:
                     // The value returned by Clear is stored as the tidy flag, so a reset that
                     // removed rows schedules removal of empty tags on the next timer tick.
                     _bTidyTags = _linkViewIconCollection.Clear();
                     break;
-                case DeltaChange.Add:
+                case DeltaChange.Reload:
                     _linkViewIconCollection.Load(result.LinksUpdate);
                     bCheckEmptyRows = _linkViewIconCollection.Count > 0;
                     break;
-                case DeltaChange.Update:
+                case DeltaChange.Partial:
                     // Existing rows are refreshed in place; the return value is treated as a sign
                     // that rows changed and may need checking.
                     bCheckEmptyRows = _linkViewIconCollection.Update(result.LinksUpdate, (s, d) => d.UpdateFrom(s));

@@ -1513,11 +1513,11 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             var result = tracker.Result;
             switch (result.Change)
             {
-                case DeltaChange.Reset:
+                case DeltaChange.Cleared:
                     bChanged = _linkViewIconCollection.Clear();
                     break;
 
-                case DeltaChange.Load:
+                case DeltaChange.Reload:
                     _linkViewIconCollection.Load(result.LinksUpdate);
                     bChanged = true;
                     break;

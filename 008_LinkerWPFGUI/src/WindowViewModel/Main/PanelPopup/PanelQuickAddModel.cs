@@ -214,7 +214,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelPopup
                 {
                     return StoredStatus.LocalData;
                 }
-                else if ((_linkEdit != null) && (_linkEdit.PageOnline?.OnlineStatus == Storage.Contract.Constant.OnlineState.Found))
+                else if ((_linkEdit != null) && (_linkEdit.PageOnline?.OnlineStatus == Storage.Contract.Constant.OnlineState.Online))
                 {
                     return StoredStatus.Internet;
                 }
@@ -570,7 +570,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelPopup
                     {
                         IconImage = AsyncExchangeRead.OpenImage(_abIcon);
                         _linkEdit.EnsureOnline();
-                        _linkEdit.SiteOnline.IconStatus = Storage.Contract.Constant.IconOnlineState.Found;
+                        _linkEdit.SiteOnline.IconStatus = Storage.Contract.Constant.IconOnlineState.OnlineSucceeded;
                         // The response URL is stored as the icon path, so any redirect is
                         // reflected.
                         _linkEdit.SiteOnline.IconPath = xLoaded.ResponseURL;

@@ -7,8 +7,6 @@ namespace WelmeLio.Core.Data.Model.Common
     {
         Reload,
         Partial,
-        Cleared,
-        Initial,
-        Update
+        Cleared
     }
 }

@@ -51,6 +51,22 @@ namespace WelmeLio.Core.Data.Model.Structure
         public TreeLeaf<TKey, T> Parent { get; }
 
         /// <summary>
+        /// Names from below the root to this node joined by '/'; empty for the root
+        /// </summary>
+        public string LeafPath
+        {
+            get
+            {
+                if (Parent == null)
+                {
+                    return string.Empty;
+                }
+                string strParentPath = Parent.LeafPath;
+                return (strParentPath.Length == 0) ? Name : strParentPath + "/" + Name;
+            }
+        }
+
+        /// <summary>
         /// The child nodes
         /// </summary>
         public IReadOnlyList<TreeLeaf<TKey, T>> Children => _lstChildren;

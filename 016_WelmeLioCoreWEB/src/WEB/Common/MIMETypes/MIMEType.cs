@@ -69,6 +69,15 @@ namespace WelmeLio.Core.WEB.Common.MIMETypes
         }
 
         /// <summary>
+        /// True for script (JavaScript, ECMAScript)
+        /// </summary>
+        public bool IsScript()
+        {
+            return (_strMainType == "text" || _strMainType == "application") &&
+                   (_strSubType == "javascript" || _strSubType == "ecmascript" || _strSubType == "x-javascript");
+        }
+
+        /// <summary>
         /// True for content that is not text
         /// </summary>
         public bool IsBinary()

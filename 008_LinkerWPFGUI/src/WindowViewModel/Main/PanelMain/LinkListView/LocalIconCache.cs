@@ -76,7 +76,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain.LinkListView
         if (!_dictIcons.TryGetValue(linkFetch.IconPath, out cahceEntry))
         {
           cahceEntry = new CahceEntry();
-          cahceEntry.CacheState = IconCacheState.FetchingData;
+          cahceEntry.CacheState = IconCacheState.Loading;
           strDownload = linkFetch.IconPath;
           _dictIcons.Add(linkFetch.IconPath, cahceEntry);
         }
@@ -86,7 +86,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain.LinkListView
         }
         else if (cahceEntry.CacheState == IconCacheState.CacheMiss)
         {
-          cahceEntry.CacheState = IconCacheState.FetchingData;
+          cahceEntry.CacheState = IconCacheState.Loading;
           strDownload = linkFetch.IconPath;
         }
       }

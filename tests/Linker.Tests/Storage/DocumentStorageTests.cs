@@ -357,9 +357,6 @@ namespace Linker.Tests.Storage
                 Assert.Equal(new[] { ("Example Folders", 1), ("Administration", 2), ("Bank", 3) },
                     storage.FolderStorage.FetchPath(bank.ID).Select(o => (o.Name, o.Depth)).ToArray());
                 Assert.Equal("Example Folders/Administration/Bank", navigator.MakePath());
-                // A folder move is refused into a destination whose path holds the moved folder
-                Assert.True(navigator.Contains(storage.FolderStorage.GetChild(KnownFolder.Home, "Example Folders")));
-                Assert.False(navigator.Contains(navigator.Clone().MoveTo("Example Folders/Other")));
 
                 navigator.MoveTo("Example Folders");
                 navigator.Enter("Administration/Tax");

@@ -312,6 +312,15 @@ namespace Linker.Tests.Storage
                 storage.SetLoadingStatus(new[] { new LinkURL(URL_B) });
                 storage.CleanOrphanedData(true);
                 Assert.Single(storage.GetUncheckedLinks());
+
+                // a folder's checked links come back only with bIncludeInvalid, once their check failed
+                Folder work = storage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Work"));
+                storage.LinkFolderStorage.UpdateFolders(linkA.Page.ID, new[] { work.ID }, false);
+                Assert.Empty(storage.GetUncheckedFolderLinks(work.ID, true));
+                linkA.PageOnline.OnlineStatus = OnlineState.Offline;
+                storage.LinkEditStorage.SaveLink(linkA);
+                Assert.Empty(storage.GetUncheckedFolderLinks(work.ID, false));
+                Assert.Equal(new[] { URL_A }, storage.GetUncheckedFolderLinks(work.ID, true).Select(o => o.URL).ToArray());
             }
         }
 

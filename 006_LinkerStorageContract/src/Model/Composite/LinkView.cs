@@ -413,7 +413,8 @@ namespace Linker.Storage.Contract.Model.Composite
             }
         }
         /// <summary>
-        /// Cached sort key: -2 for Error, TimeOut or Missing, the age in days for Valid, and -1
+        /// Cached sort key: -2 for Error, TimeOut, Missing or Offline, the age in days for Valid or
+        /// Online (what the link check writes), and -1
         /// otherwise, including an unknown status. The cache is cleared only by Created and
         /// PageStatus changes, so a cached Valid age does not advance with the clock.
         /// </summary>
@@ -428,9 +429,11 @@ namespace Linker.Storage.Contract.Model.Composite
                         case OnlineState.Error:
                         case OnlineState.TimeOut:
                         case OnlineState.Missing:
+                        case OnlineState.Offline:
                             this._intLinkState = -2;
                             break;
                         case OnlineState.Valid:
+                        case OnlineState.Online:
                             this._intLinkState = this.Age;
                             break;
                         default:

@@ -76,7 +76,7 @@ namespace Linker.Storage.Persistence.Storage.Relation
 
         /// <summary>
         /// Live, unlocked links of the folder never checked; with bIncludeInvalid also those whose
-        /// last check failed (error, time-out, missing)
+        /// last check failed (error, time-out, missing, offline)
         /// </summary>
         public IEnumerable<LinkURL> GetUncheckedFolderLinks(Guid guidFolderID, bool bIncludeInvalid)
         {
@@ -89,7 +89,7 @@ namespace Linker.Storage.Persistence.Storage.Relation
                     lockPage = CheckLockConstant.Page,
                     folderID = guidFolderID,
                     includeInvalid = bIncludeInvalid ? 1 : 0,
-                    invalidStates = new[] { (int)OnlineState.Error, (int)OnlineState.TimeOut, (int)OnlineState.Missing }
+                    invalidStates = new[] { (int)OnlineState.Error, (int)OnlineState.TimeOut, (int)OnlineState.Missing, (int)OnlineState.Offline }
                 });
         }
 

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 
 namespace WelmeLio.Core.WEB.Common
 {
@@ -8,11 +9,12 @@ namespace WelmeLio.Core.WEB.Common
     public class HTMLTextDecoder
     {
         /// <summary>
-        /// The decoded text; null stays null
+        /// The decoded text as HTML shows it: runs of white space (line breaks, indents between
+        /// tags) become one space, none at the ends; null stays null
         /// </summary>
         public string Decode(string strHTMLText)
         {
-            return strHTMLText == null ? null : WebUtility.HtmlDecode(strHTMLText);
+            return strHTMLText == null ? null : WebUtility.HtmlDecode(Regex.Replace(strHTMLText, @"[ \t\r\n\f]+", " ").Trim());
         }
     }
 }

@@ -18,6 +18,7 @@ namespace Linker.Engine.Exchange.Import.Target
     {
         private readonly TreeNavigator<Guid, Folder> _treeNavigator;
         private Folder _folderTarget;
+        private readonly string _strRootPath;
 
         public DataTargetFolder(IWebLynxStorage docCurrent, string strRootPath)
             : base(docCurrent)
@@ -27,6 +28,7 @@ namespace Linker.Engine.Exchange.Import.Target
             _treeNavigator = new TreeNavigator<Guid, Folder>(LinkerStorage.FolderStorage, Folder.CreateHome(), CreateFolder, FolderHelper.CleanFolderPath);
             _treeNavigator.MoveTo(strRootPath);
             _folderTarget = _treeNavigator.Location;
+            _strRootPath = _treeNavigator.MakePath();
         }
 
         public DataTargetFolder(IWebLynxStorage docCurrent, TreeNavigator<Guid, Folder> treeNavigator)
@@ -35,6 +37,7 @@ namespace Linker.Engine.Exchange.Import.Target
             // A clone, so navigating here does not move the caller's navigator.
             _treeNavigator = treeNavigator.Clone();
             _folderTarget = _treeNavigator.Location;
+            _strRootPath = _treeNavigator.MakePath();
         }
 
         public Folder FolderTarget
@@ -44,7 +47,8 @@ namespace Linker.Engine.Exchange.Import.Target
 
         public override bool MoveTo(string strFolderPath)
         {
-            Folder folderMoveTo = _treeNavigator.MoveTo(strFolderPath);
+            // The navigator moves from home, so the path is taken below the root folder.
+            Folder folderMoveTo = _treeNavigator.MoveTo(_strRootPath + "/" + strFolderPath);
 
             if (!object.Equals(_folderTarget, folderMoveTo)) // Only close things if something will actually change
             {

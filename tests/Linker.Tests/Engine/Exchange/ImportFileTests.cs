@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Linker.Engine.Actions.Exchange.Import.General;
 using Linker.Engine.AsyncOperation.GUIOperation;
@@ -61,6 +62,79 @@ namespace Linker.Tests.Engine.Exchange
                 Assert.Equal(new[] { "blue", "new", "red" }, storedA.Tags.OrderBy(t => t));
                 Assert.Equal(new[] { "Imported" }, ExchangeFixture.Stored(document, "https://example.net/").Folders);
             }
+        }
+
+        [Fact]
+        public void FilesOfEachKindArePreviewedByTheirExtension()
+        {
+            string strFolder = ExchangeFixture.NewFolder();
+            File.WriteAllText(Path.Combine(strFolder, "page.htm"), "<html>\n<body><p><a href=\"https://example.com/page\">A page</a></p></body></html>\n");
+            File.WriteAllText(Path.Combine(strFolder, "Fav site.url"), "[InternetShortcut]\r\nURL=https://example.com/fav\r\n");
+            File.WriteAllText(Path.Combine(strFolder, "list.lmd"),
+                "<?xml version=\"1.0\"?>\n<linkman>\n <node type=\"folder\">\n  <tit>Work</tit>\n" +
+                "  <node type=\"link\">\n   <tit>Linkman link</tit>\n   <url>https://example.com/lmd</url>\n   <des>Described</des>\n  </node>\n </node>\n</linkman>\n");
+            File.WriteAllText(Path.Combine(strFolder, "exchange.xml"),
+                "<LinkerDataExchange>\n <Folder Name=\"Work\">\n  <Link Name=\"Xml link\" URL=\"https://example.com/xml\">\n" +
+                "   <Tags>red,blue</Tags>\n   <PageRating>4</PageRating>\n  </Link>\n </Folder>\n</LinkerDataExchange>\n");
+            File.WriteAllText(Path.Combine(strFolder, "notes.txt"), "Read https://example.com/text today.\n");
+
+            LinkExCollection links = Extract(ImportSource.File, Directory.GetFiles(strFolder)).Links;
+
+            Assert.Equal(5, links.Count);
+            Assert.Equal(("A page", "page.htm"), (links["https://example.com/page"].Name, links["https://example.com/page"].Folders.Single()));
+            Assert.Equal("Fav site", links["https://example.com/fav"].Name);
+            Assert.False(links["https://example.com/fav"].HasFolders);
+            LinkEx linkLmd = links["https://example.com/lmd"];
+            Assert.Equal(("Linkman link", "Work", "Described"), (linkLmd.Name, linkLmd.Folders.Single(), linkLmd.MetaData.GetValue(MetaID.PageDescription, string.Empty)));
+            LinkEx linkXml = links["https://example.com/xml"];
+            Assert.Equal(("Xml link", "Work", 4), (linkXml.Name, linkXml.Folders.Single(), linkXml.MetaData.GetValue(MetaID.PageRating, 0)));
+            Assert.Equal(new[] { "blue", "red" }, linkXml.Tags);
+            Assert.Equal("notes.txt", links["https://example.com/text"].Folders.Single());
+        }
+
+        [Fact]
+        public void ZipAndFolderTreeAreStoredInOneStepBelowTheTarget()
+        {
+            string strFolder = ExchangeFixture.NewFolder();
+            string strZip = Path.Combine(strFolder, "links.zip");
+            using (ZipArchive zip = ZipFile.Open(strZip, ZipArchiveMode.Create))
+            {
+                using (StreamWriter sw = new StreamWriter(zip.CreateEntry("sub/zipped.url").Open()))
+                    sw.Write("[InternetShortcut]\nURL=https://example.com/zipped\n");
+                using (StreamWriter sw = new StreamWriter(zip.CreateEntry("top.txt").Open()))
+                    sw.Write("https://example.com/ziptext\n");
+            }
+            string strTree = Directory.CreateDirectory(Path.Combine(strFolder, "tree", "Top", "Deeper")).Parent.Parent.FullName;
+            File.WriteAllText(Path.Combine(strTree, "root.url"), "[InternetShortcut]\nURL=https://example.com/root\n");
+            File.WriteAllText(Path.Combine(strTree, "Top", "Deeper", "deep.url"), "[InternetShortcut]\nURL=https://example.com/deep\n");
+
+            using (LinkerDocument document = ExchangeFixture.NewDocument())
+            {
+                ImportExtractDirectResult result = EngineZone.Run<ImportExtractDirectResult>(cb =>
+                    document.AsyncUpdate.StartImportExtractDirect(new[] { strZip }, null, ImportSource.File, "Zip", true, cb));
+                Assert.Equal("2 links imported", result.Message);
+                EngineZone.Run<ImportExtractDirectResult>(cb =>
+                    document.AsyncUpdate.StartImportExtractDirect(new[] { strTree }, null, ImportSource.Directory, "Tree", true, cb));
+
+                Assert.Equal(new[] { "Zip/links.zip/sub" }, ExchangeFixture.Stored(document, "https://example.com/zipped").Folders);
+                Assert.Equal(new[] { "Zip/top.txt" }, ExchangeFixture.Stored(document, "https://example.com/ziptext").Folders);
+                Assert.Equal(new[] { "Tree" }, ExchangeFixture.Stored(document, "https://example.com/root").Folders);
+                Assert.Equal(new[] { "Tree/Top/Deeper" }, ExchangeFixture.Stored(document, "https://example.com/deep").Folders);
+            }
+        }
+
+        [Fact]
+        public void UnknownExtensionIsReadAsTextAndEmptyOrMissingFilesGiveNoLinks()
+        {
+            string strFolder = ExchangeFixture.NewFolder();
+            string strUnknown = Path.Combine(strFolder, "data.xyz");
+            File.WriteAllText(strUnknown, "https://example.com/unknown\n");
+            string strEmpty = Path.Combine(strFolder, "empty.html");
+            File.WriteAllText(strEmpty, string.Empty);
+
+            LinkExCollection links = Extract(ImportSource.File, strUnknown, strEmpty, Path.Combine(strFolder, "missing.url")).Links;
+
+            Assert.Equal("data.xyz", Assert.Single(links).Folders.Single());
         }
     }
 }

@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Linker.Engine.Actions.Update.Construct;
+using Linker.Engine.Document;
+using Linker.Engine.Navigation;
+using Linker.Storage.Contract.Model;
+using Linker.Storage.Contract.Structure;
+using WelmeLio.ApplicationCore.Boot.Interfaces;
+using WelmeLio.Core.Architecture.ZoneManager;
+using Xunit;
+
+namespace Linker.Tests.Engine.Document
+{
+    [Collection("Engine")]
+    public class LandingZoneJobTests
+    {
+        /// <summary>
+        /// The browser extension's message through the message host (001), which files it in the user's "Browser Links"
+        /// </summary>
+        private static void SendToMessageHost(string strMessage)
+        {
+            DirectoryInfo tfm = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            string strHost = Path.Combine(tfm.Parent.Parent.Parent.Parent.Parent.FullName, "001_HTMLCleaner", "bin", tfm.Parent.Name, tfm.Name, "Linker.MessageHost.dll");
+            ProcessStartInfo psi = new ProcessStartInfo("dotnet", $"\"{strHost}\"") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            psi.Environment["HOME"] = EngineZone.Root;
+            psi.Environment["XDG_CONFIG_HOME"] = Path.Combine(EngineZone.Root, ".config");
+            byte[] body = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(strMessage));
+            using Process host = Process.Start(psi);
+            host.StandardInput.BaseStream.Write(BitConverter.GetBytes(body.Length).Concat(body).ToArray());
+            host.StandardInput.Close();
+            host.StandardOutput.ReadToEnd();
+            Assert.True(host.WaitForExit(30000));
+        }
+
+        private static string[] ZoneLinks(LinkerDocument zone)
+        {
+            return zone.LinkerStorage.CreateLinkViewFetchConstruct(null).FetchAllURLs().Select(o => o.URL).OrderBy(o => o).ToArray();
+        }
+
+        [Fact]
+        public void LandingZone_ImportsBrowserLinks_TakesPushedLinks_AndGivesPulledOnes()
+        {
+            string strZone = Path.Combine(EngineZone.EnvironmentService.MakeUserSubDirectory("Landing Zone"), "Shared.linker");
+            LinkerDocument zone = DocumentMacrosLZ.CheckDocument(strZone);
+            DocumentMacrosLZ.LandingZone = zone;
+            try
+            {
+                Assert.True(zone.LandingZone);
+                DocumentMacros.ApplySettings(zone, ZoneApplication.Current.Services.Locate<IAppFacilitiesService>().UserSettings);
+                SendToMessageHost("{\"source\":\"chrome\",\"location\":\"https://site.example/list.html\",\"text\":\"<a href='/one'>One</a> <a href='https://other.example/two'>Two</a>\"}");
+                string strBrowserLinks = EngineZone.EnvironmentService.MakeUserSubDirectory("Browser Links");
+                Assert.Single(Directory.GetFiles(strBrowserLinks, "*.json"));
+
+                ConstructBrowserLinksResult imported = EngineZone.Run<ConstructBrowserLinksResult>(done => zone.AsyncUpdate.StartConstructBrowserLinks(strBrowserLinks, string.Empty, string.Empty, done));
+                Assert.Equal(2, imported.LinkCount);
+                Assert.Empty(Directory.GetFiles(strBrowserLinks));
+                Assert.Equal(new[] { "https://other.example/two", "https://site.example/one" }, ZoneLinks(zone));
+
+                using LinkerDocument document = DocumentMacros.CreateDocument(EngineZone.NewPath());
+                Folder work = new ContextLocation(document.LinkerStorage).GetFolder("Work", true);
+                DocumentJobTests.AddLink(document, "http://example.com/a", "A");
+                document.LinkerStorage.LinkFolderStorage.UpdateFolders(document.OpenLinkStorage().OpenLink("http://example.com/a").Page.ID, new[] { work.ID }, true);
+
+                EngineZone.Run<ConstructLinksPushResult>(done => document.AsyncUpdate.StartConstructLinksPush("Work", new[] { new LinkURL("http://example.com/a") }, false, done));
+                Assert.Contains("http://example.com/a", ZoneLinks(zone));
+                EngineZone.Run<ConstructLinksPullResult>(done => document.AsyncUpdate.StartConstructLinksPull("Inbox", new[] { new LinkURL("https://other.example/two") }, true, done));
+                Assert.Equal(new[] { "http://example.com/a", "https://site.example/one" }, ZoneLinks(zone));
+                Folder inbox = new ContextLocation(document.LinkerStorage).GetFolder("Inbox", false);
+                Assert.Equal(new[] { inbox.ID }, document.LinkerStorage.LinkFolderStorage.FetchFolderIDs(document.OpenLinkStorage().OpenLink("https://other.example/two").Page.ID));
+
+                zone.Dispose();
+                zone = DocumentMacrosLZ.CheckDocument(strZone);
+                Assert.Equal(2, ZoneLinks(zone).Length);
+            }
+            finally
+            {
+                DocumentMacrosLZ.LandingZone = null;
+                zone?.Dispose();
+            }
+        }
+    }
+}

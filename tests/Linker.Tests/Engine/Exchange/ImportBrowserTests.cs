@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Linker.Engine.Actions.Exchange.Import.General;
-using Linker.Engine.AsyncOperation.GUIOperation;
 using Linker.Engine.Document;
 using Linker.Engine.Exchange;
 using Linker.Engine.Exchange.Model;
@@ -10,13 +9,12 @@ using Linker.Storage.Chrome.Contract.Constants;
 using Linker.Storage.Chrome.Persistence;
 using Microsoft.Data.Sqlite;
 using Xunit;
-using OL = Microsoft.Office.Interop.Outlook;
 
 namespace Linker.Tests.Engine.Exchange
 {
     /// <summary>
-    /// Imports from the browsers, Internet Explorer favourites and Outlook, as the import dialog
-    /// (preview) and a new document's seeding (stored in one step below "Import\...") start them.
+    /// Imports from the browsers and Internet Explorer favourites, as a new document's seeding
+    /// starts them (stored in one step below "Import\..."); the previews are tested with 020/022.
     /// </summary>
     [Collection("Engine")]
     public class ImportBrowserTests
@@ -57,7 +55,7 @@ namespace Linker.Tests.Engine.Exchange
         }
 
         [Fact]
-        public void FirefoxPlacesArePreviewedWithFoldersTagsAndDescription()
+        public void FirefoxPlacesAreStoredBelowImportFirefoxWithTagsAndDescription()
         {
             string strFile = Path.Combine(ExchangeFixture.NewFolder(), "places.sqlite");
             using (SqliteConnection connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = strFile, Pooling = false }.ToString()))
@@ -80,12 +78,17 @@ namespace Linker.Tests.Engine.Exchange
                 }
             }
 
-            LinkExCollection links = EngineZone.Run<ImportExtractResult>(cb =>
-                AsyncExchangeShared.StartImportExtract(new[] { strFile }, null, ImportSource.Firefox, cb)).Links;
+            using (LinkerDocument document = ExchangeFixture.NewDocument("reading"))
+            {
+                ImportExtractDirectResult result = EngineZone.Run<ImportExtractDirectResult>(cb =>
+                    document.AsyncUpdate.StartImportExtractDirect(new[] { strFile }, null, ImportSource.Firefox, @"Import\Firefox", true, cb));
 
-            LinkEx link = Assert.Single(links);
-            Assert.Equal(("Example page", "menu/News", "reading"), (link.Name, link.Folders.Single(), link.Tags.Single()));
-            Assert.Equal("About the example", link.MetaData.GetValue(MetaID.PageDescription, string.Empty));
+                // The place: query is no web address and is left out.
+                Assert.Equal("1 links imported", result.Message);
+                LinkEx link = ExchangeFixture.Stored(document, "https://example.org/page");
+                Assert.Equal(("Example page", "Import/Firefox/menu/News", "reading"), (link.Name, link.Folders.Single(), link.Tags.Single()));
+                Assert.Equal("About the example", link.MetaData.GetValue(MetaID.PageDescription, string.Empty));
+            }
         }
 
         [Fact]
@@ -105,26 +108,6 @@ namespace Linker.Tests.Engine.Exchange
                 Assert.Equal(("Home page", "Import/Favorites"), (ExchangeFixture.Stored(document, "https://example.com/").Name, ExchangeFixture.Stored(document, "https://example.com/").Folders.Single()));
                 Assert.Equal(("Docs", "Import/Favorites/Links"), (ExchangeFixture.Stored(document, "https://example.com/docs").Name, ExchangeFixture.Stored(document, "https://example.com/docs").Folders.Single()));
             }
-        }
-
-        [Fact]
-        public void OutlookMailLinksArePreviewedInFolderAndSubjectFolders()
-        {
-            string strStore = "Store " + Guid.NewGuid().ToString("N");
-            OL.MAPIFolder olInbox = new OL.ApplicationClass().GetNamespace("MAPI").Folders.Add(strStore).Folders.Add("Inbox");
-            OL.MailItem olHtml = (OL.MailItem)olInbox.Items.Add(OL.OlItemType.olMailItem);
-            olHtml.Subject = "Reading";
-            olHtml.HTMLBody = "<p>See <a href=\"https://example.org/mail\">this</a></p>";
-            olHtml.BodyFormat = OL.OlBodyFormat.olFormatHTML;
-            OL.MailItem olPlain = (OL.MailItem)olInbox.Folders.Add("Work").Items.Add(OL.OlItemType.olMailItem);
-            olPlain.Body = "Plan at https://example.net/plan";
-
-            LinkExCollection links = EngineZone.Run<ImportExtractResult>(cb =>
-                AsyncExchangeShared.StartImportExtract(new[] { "\\\\" + strStore + "\\Inbox" }, null, ImportSource.Outlook, cb)).Links;
-
-            Assert.Equal(2, links.Count);
-            Assert.Equal("Inbox/Reading", links["https://example.org/mail"].Folders.Single());
-            Assert.Equal("Inbox/Work/[No Subject]", links["https://example.net/plan"].Folders.Single());
         }
     }
 }

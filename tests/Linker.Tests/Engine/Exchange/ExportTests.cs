@@ -104,6 +104,10 @@ namespace Linker.Tests.Engine.Exchange
                 LinkEx linkB = ExchangeFixture.Stored(document, "https://example.com/b");
                 Assert.Equal(("Beta", "Work/Deep"), (linkB.Name, linkB.Folders.Single()));
                 Assert.Null(ExchangeFixture.Stored(document, "https://example.com/c"));
+
+                // Importing again updates the links: the note is appended to.
+                EngineZone.Run<ImportUpdateResult>(cb => document.AsyncUpdate.StartImportUpdate(new ReadOnlySet<LinkEx>(links, true), string.Empty, null, cb));
+                Assert.Equal("Note A\n\nNote A", ExchangeFixture.Stored(document, "https://example.com/a").MetaData.GetValue(MetaID.PageNote, string.Empty));
             }
         }
     }

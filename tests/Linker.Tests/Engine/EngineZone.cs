@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Linker.Engine.Document;
@@ -65,16 +67,44 @@ namespace Linker.Tests.Engine
         }
 
         /// <summary>
-        /// Runs a job the way the window does: started on a thread with a SynchronizationContext,
-        /// its completion posted back; waits for it and throws the job's error
+        /// The window's thread: completions posted to it run on it, one after the other, while it waits
+        /// </summary>
+        private sealed class WindowContext : SynchronizationContext
+        {
+            private readonly BlockingCollection<(SendOrPostCallback, object)> _queuePosted = new BlockingCollection<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) => _queuePosted.Add((d, state));
+
+            public void RunUntil(Func<bool> funcDone)
+            {
+                Stopwatch watch = Stopwatch.StartNew();
+                while (!funcDone())
+                {
+                    int intLeft = 30000 - (int)watch.ElapsedMilliseconds;
+                    (SendOrPostCallback, object) posted = default;
+                    Assert.True(intLeft > 0 && _queuePosted.TryTake(out posted, intLeft), "the job did not complete");
+                    posted.Item1(posted.Item2);
+                }
+            }
+        }
+
+        private static WindowContext StartOnWindow()
+        {
+            WindowContext context = new WindowContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            return context;
+        }
+
+        /// <summary>
+        /// Runs a job the way the window does: started on the window's thread, its completion posted
+        /// back to it; waits for it and throws the job's error
         /// </summary>
         public static T Run<T>(Func<Action<ITracker<T>>, ITracker<T>> funcStart)
         {
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-            using ManualResetEventSlim done = new ManualResetEventSlim(false);
+            WindowContext context = StartOnWindow();
             ITracker<T> finished = null;
-            funcStart(tracker => { finished = tracker; done.Set(); });
-            Assert.True(done.Wait(30000), "the job did not complete");
+            funcStart(tracker => finished = tracker);
+            context.RunUntil(() => finished != null);
             Exception error = finished.GetType().GetProperty("Error")?.GetValue(finished) as Exception;
             if (error != null)
                 throw new Exception("job failed", error);
@@ -86,12 +116,12 @@ namespace Linker.Tests.Engine
         /// </summary>
         public static int? FetchCount(LinkerDocument document)
         {
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-            using ManualResetEventSlim counted = new ManualResetEventSlim(false);
-            EventHandler handler = (s, e) => counted.Set();
+            WindowContext context = StartOnWindow();
+            bool bCounted = false;
+            EventHandler handler = (s, e) => bCounted = true;
             document.LinkCountChanged += handler;
             document.StartFetchLinkCount();
-            counted.Wait(30000);
+            context.RunUntil(() => bCounted);
             document.LinkCountChanged -= handler;
             return document.LinkCount;
         }

@@ -38,6 +38,8 @@ namespace Linker.Tests.Engine.Actions
             Assert.Equal(4, link.Link.Page.Rating);
             Assert.Equal("Red", Assert.Single(link.ListTags).Name);
             Assert.Equal("Read later", EngineZone.Run<FetchNotesResult>(done => document.AsyncRead.StartFetchNotes(new() { A }, done)).Notes.Single().Note);
+            FecthLinkEditResult edit = EngineZone.Run<FecthLinkEditResult>(done => document.AsyncRead.StartFecthLinkEdit(A, true, false, done));
+            Assert.Equal(("Read later", "Red"), (edit.PageNote.Note, edit.ListTags.Single()));
             Assert.Equal(2, EngineZone.Run<FetchTagsResult>(done => document.AsyncRead.StartFetchTags(new() { A, B }, done)).Tags[red.ID].PageCount);
 
             EngineZone.Run<DeleteLinksTagsResult>(done => document.AsyncUpdate.StartDeleteLinksTags(new[] { B }, done));

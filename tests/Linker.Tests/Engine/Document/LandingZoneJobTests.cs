@@ -66,6 +66,10 @@ namespace Linker.Tests.Engine.Document
 
                 EngineZone.Run<ConstructLinksPushResult>(done => document.AsyncUpdate.StartConstructLinksPush("Work", new[] { new LinkURL("http://example.com/a") }, false, done));
                 Assert.Contains("http://example.com/a", ZoneLinks(zone));
+                DocumentJobTests.AddLink(document, "http://example.com/home", "Home");
+                EngineZone.Run<ConstructLocationPushResult>(done => document.AsyncUpdate.StartConstructLocationPush("Work", true, done));
+                Assert.Null(new ContextLocation(document.LinkerStorage).GetFolder("Work", false));
+                Assert.DoesNotContain("http://example.com/home", ZoneLinks(zone));
                 EngineZone.Run<ConstructLinksPullResult>(done => document.AsyncUpdate.StartConstructLinksPull("Inbox", new[] { new LinkURL("https://other.example/two") }, true, done));
                 Assert.Equal(new[] { "http://example.com/a", "https://site.example/one" }, ZoneLinks(zone));
                 Folder inbox = new ContextLocation(document.LinkerStorage).GetFolder("Inbox", false);

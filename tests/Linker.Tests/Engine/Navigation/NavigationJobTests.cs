@@ -59,6 +59,10 @@ namespace Linker.Tests.Engine.Navigation
             FetchDeltaLinksResult view = EngineZone.Run<FetchDeltaLinksResult>(done => document.AsyncRead.StartFetchDeltaLinks(new SourceSelection(OpenType.Recent), null, new DeltaRecord(), false, done));
             Assert.Contains("Work/Current", view.LinksUpdate.Single(o => o.Name == "Alpha").Folders.Select(o => o.Name));
 
+            FetchDeltaFoldersResult folders = EngineZone.Run<FetchDeltaFoldersResult>(done => document.AsyncRead.StartFetchDeltaFolders(new DeltaRecord(), false, done));
+            Assert.Equal(new[] { "Current", "Work" }, folders.FoldersUpdate.Select(o => o.Name).OrderBy(o => o));
+            Assert.Equal("Red", EngineZone.Run<FetchDeltaTagsResult>(done => document.AsyncRead.StartFetchDeltaTags(new DeltaRecord(), false, done)).TagsUpdate.Single().Name);
+
             FetchBrowseLinksResult top = EngineZone.Run<FetchBrowseLinksResult>(done => document.AsyncRead.StartFetchBrowseLinks(new SourceSelection(OpenType.All), 2, "firefox", done));
             Assert.Equal("firefox", top.BrowserID);
             Assert.Equal(new[] { "http://example.com/a", "http://example.com/b" }, top.Links.Select(o => o.URL));

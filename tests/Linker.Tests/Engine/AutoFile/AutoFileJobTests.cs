@@ -50,6 +50,20 @@ namespace Linker.Tests.Engine.AutoFile
                 autoFiler.UndoBroker.UndoStack.Redo();
             Assert.Same(rule, Assert.Single(autoFiler.Rules));
 
+            // a tag rule on the title (its tag exists: a new one takes a WPF colour) and a delete rule
+            document.LinkerStorage.TagStorage.AddItem(Tag.Create("Hot", 1));
+            Rule_LinkTag ruleTag = new Rule_LinkTag();
+            ruleTag.LinkMatch.AppliesTo = LinkElement.Title;
+            ruleTag.LinkMatch.ValueCompare = "tod*";
+            ruleTag.LinkMatch.ValueComparison = ElementComparision.MatchWildCard;
+            ruleTag.TagsFile.Add("Hot");
+            Rule_LinkDelete ruleDelete = new Rule_LinkDelete();
+            ruleDelete.LinkMatch.AppliesTo = LinkElement.URL;
+            ruleDelete.LinkMatch.ValueCompare = "/other";
+            ruleDelete.LinkMatch.ValueComparison = ElementComparision.EndWith;
+            autoFiler.Rules.Add(ruleTag);
+            autoFiler.Rules.Add(ruleDelete);
+
             // saved in the document and as a shared file, then loaded back from each
             storeDocument.SaveAutoFiler(entry.ID, autoFiler);
             Assert.False(autoFiler.HasChanged());
@@ -60,7 +74,8 @@ namespace Linker.Tests.Engine.AutoFile
             Assert.Equal("Shared rules", Assert.Single(storeFiles.FetchAutoFilerEntrys()).Name);
             foreach (AutoFiler loaded in new[] { storeDocument.LoadAutoFiler(entry.ID), storeFiles.LoadAutoFiler(entryFile.ID) })
             {
-                Rule_LinkMove ruleBack = Assert.IsType<Rule_LinkMove>(Assert.Single(loaded.Rules));
+                Assert.Equal(new[] { typeof(Rule_LinkMove), typeof(Rule_LinkTag), typeof(Rule_LinkDelete) }, loaded.Rules.Select(o => o.GetType()));
+                Rule_LinkMove ruleBack = (Rule_LinkMove)loaded.Rules[0];
                 Assert.Equal(("news.", LinkElement.URL, ElementComparision.Contain, FolderOperation.MoveTo),
                     (ruleBack.LinkMatch.ValueCompare, ruleBack.LinkMatch.AppliesTo, ruleBack.LinkMatch.ValueComparison, ruleBack.Operation));
                 Assert.Equal(new[] { "News/Daily" }, ruleBack.FoldersFile.ToArray());
@@ -71,12 +86,14 @@ namespace Linker.Tests.Engine.AutoFile
             FilerExecutor executor = AutoFilerHelper.CreateAutoFilerExecutor(document, strShared);
             AutoFileLinksResult result = EngineZone.Run<AutoFileLinksResult>(done => document.AsyncUpdate.StartAutoFileLinks(executor, null, true, done));
 
-            Assert.Single(result.LinkUrls);
+            Assert.Equal(2, result.LinkUrls.Length);
             ContextLocation location = new ContextLocation(document.LinkerStorage);
             Folder daily = location.GetFolder("News/Daily", false);
             Assert.NotNull(daily);
             LinkEdit today = document.OpenLinkStorage().OpenLink("http://news.example.com/today");
             Assert.Equal(new[] { daily.ID }, document.LinkerStorage.LinkFolderStorage.FetchFolderIDs(today.Page.ID).ToArray());
+            Assert.Equal(new[] { "Hot" }, document.LinkerStorage.LinkTagStorage.FetchTags(today.Page.ID).Select(o => o.Name));
+            Assert.Empty(document.LinkerStorage.LinkFolderStorage.FetchFolderIDs(document.OpenLinkStorage().OpenLink("http://example.com/other").Page.ID));
         }
     }
 }

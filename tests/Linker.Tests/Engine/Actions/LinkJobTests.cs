@@ -33,6 +33,7 @@ namespace Linker.Tests.Engine.Actions
             EngineZone.Run<UpdateLinkTagsResult>(done => document.AsyncUpdate.StartUpdateLinkTags(new[] { A, B }, new[] { red }, true, done));
             document.OpenLinkStorage().UpdateContent(A, "<p>stored page</p>");
             Assert.True(document.OpenLinkStorage().FetchContent(A).HaveContent);
+            Assert.Contains("stored page", EngineZone.Run<FetchContentResult>(done => document.AsyncRead.StartFetchContent(new() { A }, done)).ContentDocument);
 
             FetchLinkResult link = EngineZone.Run<FetchLinkResult>(done => document.AsyncRead.StartFetchLink(A, true, done));
             Assert.Equal(4, link.Link.Page.Rating);

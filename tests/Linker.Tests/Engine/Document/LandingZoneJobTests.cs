@@ -85,5 +85,16 @@ namespace Linker.Tests.Engine.Document
                 zone?.Dispose();
             }
         }
+
+        [Fact]
+        public void DamagedLandingZoneFile_IsReplacedByAnEmptyZone()
+        {
+            string strZone = EngineZone.NewPath("Shared.linker");
+            File.WriteAllText(strZone, "not a database");
+            using LinkerDocument zone = DocumentMacrosLZ.CheckDocument(strZone);
+
+            Assert.True(zone.LandingZone);
+            Assert.Empty(ZoneLinks(zone));
+        }
     }
 }

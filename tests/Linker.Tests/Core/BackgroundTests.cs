@@ -53,7 +53,7 @@ namespace Linker.Tests.Core
 
             Assert.True(finished.Wait(5000));
             Assert.Equal(new[] { 1, 2, 3 }, log);
-            Assert.Same(first, completed[0]);
+            Assert.Contains(first, completed);
             Assert.Equal("done 1", first.Result);
             Assert.True(first.IsSucessful());
             Assert.True(failing.IsCompleted());

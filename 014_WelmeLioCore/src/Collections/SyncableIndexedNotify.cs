@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using WelmeLio.Core.Collections.Events;
+using WelmeLio.Core.Collections.Interfaces;
+using WelmeLio.Core.Common.EventArgs;
 
 namespace WelmeLio.Core.Collections
 {
@@ -10,11 +12,19 @@ namespace WelmeLio.Core.Collections
     /// through OnCollectionChanged: an add after the item is in place, a removal while the item
     /// is still at its index, and a move (MoveTo, from and to index) after it happened.
     /// </summary>
-    public class SyncableIndexedNotify<T> : IEnumerable<T>, ICollection<T>
+    public class SyncableIndexedNotify<T> : IEnumerable<T>, ICollection<T>, IObservableCollectionIndexed<T>
     {
         #region Fields
         private readonly List<T> _lstItems = new List<T>();
         private int _intChangeCount;
+        #endregion
+
+        #region Events
+        /// <summary>
+        /// Raised for each change with the item concerned: an add once it is in place, a removal
+        /// while it still is, a move once it has moved.
+        /// </summary>
+        public event Action<IObservableCollectionIndexed<T>, CollectionChangeEventIndexedEventArgs<T>> CollectionChanged;
         #endregion
 
         #region Properties
@@ -147,6 +157,7 @@ namespace WelmeLio.Core.Collections
         protected virtual void OnCollectionChanged(CollectionChangeAction changeAction, int intIndex)
         {
             _intChangeCount++;
+            CollectionChanged?.Invoke(this, new CollectionChangeEventIndexedEventArgs<T>(changeAction, intIndex, intIndex >= 0 && intIndex < _lstItems.Count ? _lstItems[intIndex] : default(T)));
         }
 
         /// <summary>
@@ -155,6 +166,7 @@ namespace WelmeLio.Core.Collections
         protected virtual void OnCollectionChanged(CollectionChangeAction changeAction, int intIndex, int intOtherIndex)
         {
             _intChangeCount++;
+            CollectionChanged?.Invoke(this, new CollectionChangeEventIndexedEventArgs<T>(changeAction, intIndex, intOtherIndex, _lstItems[intOtherIndex]));
         }
 
         /// <summary>

@@ -1,6 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
+using System;
 using WelmeLio.Core.Collections.Events;
+using WelmeLio.Core.Collections.Interfaces;
+using WelmeLio.Core.Common.EventArgs;
 
 namespace WelmeLio.Core.Collections
 {
@@ -9,7 +12,7 @@ namespace WelmeLio.Core.Collections
     /// each change through OnCollectionChanged: an add after the item is in place, a removal
     /// while the item is still at its index.
     /// </summary>
-    public class SyncableSorted<T> : IEnumerable<T>, ICollection<T>
+    public class SyncableSorted<T> : IEnumerable<T>, ICollection<T>, IObservableCollectionIndexed<T>
     {
         #region Fields
         private readonly List<T> _lstItems = new List<T>();
@@ -45,6 +48,14 @@ namespace WelmeLio.Core.Collections
                     _lstItems.Insert(~intIndex, item);
             }
         }
+        #endregion
+
+        #region Events
+        /// <summary>
+        /// Raised for each change with the item concerned: an add once it is in place, a removal
+        /// while it still is, a move once it has moved.
+        /// </summary>
+        public event Action<IObservableCollectionIndexed<T>, CollectionChangeEventIndexedEventArgs<T>> CollectionChanged;
         #endregion
 
         #region Properties
@@ -100,6 +111,57 @@ namespace WelmeLio.Core.Collections
         }
 
         /// <summary>
+        /// Adds the item, or puts it in place of the equal item held (reported as an update).
+        /// </summary>
+        public void AddReplace(T item)
+        {
+            int intIndex = _lstItems.BinarySearch(item, _comparer);
+            if (intIndex < 0)
+            {
+                Add(item);
+                return;
+            }
+            _lstItems[intIndex] = item;
+            OnCollectionChanged(CollectionChangeAction.Update, intIndex);
+        }
+
+        /// <summary>
+        /// Removes the item equal to this one; false when none is held.
+        /// </summary>
+        public bool Remove(T item)
+        {
+            int intIndex = IndexOf(item);
+            if (intIndex < 0)
+                return false;
+            RemoveAt(intIndex);
+            return true;
+        }
+
+        /// <summary>
+        /// Removes the items one by one from the end, each reported as a removal.
+        /// </summary>
+        public void Clear()
+        {
+            for (int intIndex = _lstItems.Count - 1; intIndex >= 0; intIndex--)
+                RemoveAt(intIndex);
+        }
+
+        /// <summary>
+        /// True when both hold the same items under this list's comparer.
+        /// </summary>
+        public bool SetEquals(IEnumerable<T> enumOther)
+        {
+            int intCount = 0;
+            foreach (T item in enumOther)
+            {
+                if (IndexOf(item) < 0)
+                    return false;
+                intCount++;
+            }
+            return intCount == _lstItems.Count;
+        }
+
+        /// <summary>
         /// Enumerates the items in sort order.
         /// </summary>
         public IEnumerator<T> GetEnumerator()
@@ -124,13 +186,9 @@ namespace WelmeLio.Core.Collections
             Add(item);
         }
 
-        /// <summary>
-        /// Removes the items one by one from the end, each reported as a removal.
-        /// </summary>
         void ICollection<T>.Clear()
         {
-            for (int intIndex = _lstItems.Count - 1; intIndex >= 0; intIndex--)
-                RemoveAt(intIndex);
+            Clear();
         }
 
         bool ICollection<T>.Contains(T item)
@@ -145,11 +203,7 @@ namespace WelmeLio.Core.Collections
 
         bool ICollection<T>.Remove(T item)
         {
-            int intIndex = IndexOf(item);
-            if (intIndex < 0)
-                return false;
-            RemoveAt(intIndex);
-            return true;
+            return Remove(item);
         }
         #endregion
 
@@ -160,6 +214,7 @@ namespace WelmeLio.Core.Collections
         protected virtual void OnCollectionChanged(CollectionChangeAction changeAction, int intIndex)
         {
             _intChangeCount++;
+            CollectionChanged?.Invoke(this, new CollectionChangeEventIndexedEventArgs<T>(changeAction, intIndex, intIndex >= 0 && intIndex < _lstItems.Count ? _lstItems[intIndex] : default(T)));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using WelmeLio.Core.Collections.Events;
 using WelmeLio.Core.Collections.Interfaces;
+using WelmeLio.Core.Common.EventArgs;
 using WelmeLio.Core.MVVM.ViewModelList;
 
 namespace WelmeLio.Core.MVVM.ListSync

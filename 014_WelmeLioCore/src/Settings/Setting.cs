@@ -21,9 +21,82 @@ namespace WelmeLio.Core.Settings
 
         [JsonProperty("Children")]
         private Dictionary<string, Setting> _dictChildren = new Dictionary<string, Setting>(StringComparer.OrdinalIgnoreCase);
+
+        // The node holding this one and the name it is held under, set when the node is reached by
+        // AddPath or GotoPath, so the node reads its own value there.
+        private Setting _settingOwner;
+        private string _strOwnName;
         #endregion
 
         #region Methods
+        /// <summary>
+        /// The node at the path, added with the nodes on the way when missing.
+        /// </summary>
+        public Setting AddPath(string strPath)
+        {
+            Setting setting = this;
+            foreach (string strPart in (strPath ?? string.Empty).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Setting settingChild;
+                lock (setting._objSync)
+                {
+                    if (!setting._dictChildren.TryGetValue(strPart, out settingChild))
+                    {
+                        settingChild = new Setting();
+                        setting._dictChildren.Add(strPart, settingChild);
+                    }
+                }
+                settingChild._settingOwner = setting;
+                settingChild._strOwnName = strPart;
+                setting = settingChild;
+            }
+            return setting;
+        }
+
+        /// <summary>
+        /// The node at the path, or null when nothing is set there; a path ending at a value gives
+        /// a node standing for that value.
+        /// </summary>
+        public Setting GotoPath(string strPath)
+        {
+            string strName;
+            Setting setting = _Resolve(strPath, false, out strName);
+            if (setting == null)
+                return null;
+
+            Setting settingChild;
+            lock (setting._objSync)
+            {
+                if (!setting._dictChildren.TryGetValue(strName, out settingChild))
+                {
+                    if (!setting._dictValues.ContainsKey(strName))
+                        return null;
+                    settingChild = new Setting();
+                }
+            }
+            settingChild._settingOwner = setting;
+            settingChild._strOwnName = strName;
+            return settingChild;
+        }
+
+        /// <summary>
+        /// This node's own value converted to T, or tDefault when it is not set.
+        /// </summary>
+        public T GetValue<T>(T tDefault)
+        {
+            if (_settingOwner == null)
+                return tDefault;
+            return _settingOwner.GetValue<T>(_strOwnName, tDefault);
+        }
+
+        /// <summary>
+        /// The value at the path converted to T, or T's default when it is not set.
+        /// </summary>
+        public T GetValue<T>(string strPath)
+        {
+            return GetValue<T>(strPath, default(T));
+        }
+
         /// <summary>
         /// The value at the path converted to T, or tDefault when it is not set or does not
         /// convert.

@@ -3,7 +3,7 @@ namespace WelmeLio.Core.Architecture.ZoneManager
     /// <summary>
     /// The application zone: the services the parts of the program share
     /// </summary>
-    public class ZoneApplication
+    public class ZoneApplication : ZoneBase
     {
         #region Fields
 

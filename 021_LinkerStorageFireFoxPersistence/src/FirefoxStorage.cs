@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Linker.Storage.FireFox.Persistence.Storage;
+using WelmeLio.Core.IO.Bulk;
 using Microsoft.Data.Sqlite;
 
 namespace Linker.Storage.FireFox.Persistence
@@ -77,6 +80,37 @@ namespace Linker.Storage.FireFox.Persistence
         ~FirefoxStorage()
         {
             DisposeObject(false);
+        }
+
+        #endregion
+
+        #region Locate
+
+        /// <summary>
+        /// The places.sqlite file of every Firefox profile of the user (Windows: Mozilla\Firefox\Profiles
+        /// in the roaming application data; elsewhere ~/.mozilla/firefox).
+        /// </summary>
+        public static IEnumerable<string> GetLinkFiles()
+        {
+            DirectoryIteratorLong placesFileFinder = new DirectoryIteratorLong();
+            string strLocation = OperatingSystem.IsWindows()
+                ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Mozilla", "Firefox", "Profiles")
+                : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mozilla", "firefox");
+            if (Directory.Exists(strLocation))
+            {
+                foreach (var fileIteration in placesFileFinder.Execute(strLocation, DirectoryIteratorLong.FileType.File, "places.sqlite", true))
+                {
+                    yield return fileIteration.Name;
+                }
+            }
+        }
+
+        /// <summary>
+        /// True when a Firefox profile with bookmarks exists
+        /// </summary>
+        public static bool HaveFirefox()
+        {
+            return GetLinkFiles().FirstOrDefault() != null;
         }
 
         #endregion

@@ -13,6 +13,11 @@ namespace Microsoft.Office.Interop.Outlook
         private static readonly NameSpace _nameSpaceMAPI = new NameSpaceMAPI();
 
         /// <summary>
+        /// The folder the folder picker answers with (set by a caller; null for a cancelled pick).
+        /// </summary>
+        public static MAPIFolder PickedFolder { get; set; }
+
+        /// <summary>
         /// The namespace of a data source; Outlook knows only "MAPI".
         /// </summary>
         public NameSpace GetNamespace(string Type)

@@ -9,6 +9,20 @@ namespace Microsoft.Office.Interop.Outlook
     internal class Folder : MAPIFolder
     {
         /// <summary>
+        /// A folder at the given Outlook folder path.
+        /// </summary>
+        public Folder(string strFolderPath)
+        {
+            FolderPath = strFolderPath;
+            Folders = new FolderList(strFolderPath);
+        }
+
+        /// <summary>
+        /// Outlook folder path, e.g. \\Personal Folders\Inbox.
+        /// </summary>
+        public string FolderPath { get; }
+
+        /// <summary>
         /// Display name of the folder.
         /// </summary>
         public string Name { get; set; }
@@ -16,7 +30,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// Subfolders.
         /// </summary>
-        public Folders Folders { get; } = new FolderList();
+        public Folders Folders { get; }
 
         /// <summary>
         /// Items in the folder.

@@ -12,6 +12,15 @@ namespace Microsoft.Office.Interop.Outlook
     internal class FolderList : Folders
     {
         private readonly List<MAPIFolder> _lstFolders = new List<MAPIFolder>();
+        private readonly string _strParentPath;
+
+        /// <summary>
+        /// The folders below the folder of the given path (a lone backslash for the top folders).
+        /// </summary>
+        public FolderList(string strParentPath)
+        {
+            _strParentPath = strParentPath;
+        }
 
         /// <summary>
         /// Number of folders.
@@ -23,7 +32,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// </summary>
         public MAPIFolder Add(string Name, object Type = null)
         {
-            Folder folder = new Folder { Name = Name };
+            Folder folder = new Folder(_strParentPath + "\\" + Name) { Name = Name };
             _lstFolders.Add(folder);
             return folder;
         }

@@ -14,6 +14,11 @@ namespace Microsoft.Office.Interop.Outlook
         string Name { get; set; }
 
         /// <summary>
+        /// Outlook folder path, e.g. \\Personal Folders\Inbox.
+        /// </summary>
+        string FolderPath { get; }
+
+        /// <summary>
         /// Subfolders.
         /// </summary>
         Folders Folders { get; }

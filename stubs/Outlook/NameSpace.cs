@@ -12,5 +12,10 @@ namespace Microsoft.Office.Interop.Outlook
         /// Top folders, one for each store.
         /// </summary>
         Folders Folders { get; }
+
+        /// <summary>
+        /// Asks the user for a folder; null when none was chosen.
+        /// </summary>
+        MAPIFolder PickFolder();
     }
 }

@@ -11,6 +11,14 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// Top folders, one for each store.
         /// </summary>
-        public Folders Folders { get; } = new FolderList();
+        public Folders Folders { get; } = new FolderList("\\");
+
+        /// <summary>
+        /// The stand-in shows no window: it answers with ApplicationClass.PickedFolder.
+        /// </summary>
+        public MAPIFolder PickFolder()
+        {
+            return ApplicationClass.PickedFolder;
+        }
     }
 }

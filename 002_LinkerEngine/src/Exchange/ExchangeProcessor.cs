@@ -23,7 +23,11 @@ namespace Linker.Engine.Exchange
         Content,
         HTML,
         HTMLNetScape,
-        Linker
+        Linker,
+        /// <summary>
+        /// Comma separated text, for the clipboard only
+        /// </summary>
+        CSV
     }
     #endregion
 

@@ -26,13 +26,13 @@ namespace Linker.WPFGUI.Converters
       {
         switch (state_sync)
         {
-          case ManagerState.Idle: strResource = "imageCross"; break;
-          case ManagerState.PendingLogin: strResource = "imageLogin"; break;
-          // Both validating and pending load show the busy arrow.
-          case ManagerState.Validating: case ManagerState.PendingLoad: strResource = "imageArrowCircle2"; break;
-          case ManagerState.Synced: strResource = "imageCheck"; break;
-          case ManagerState.FailedLogin: strResource = "imageLoginError"; break;
-          case ManagerState.FailedError: strResource = "imageError"; break;
+          case ManagerState.Stopped: strResource = "imageCross"; break;
+          case ManagerState.Initializing: strResource = "imageLogin"; break;
+          // A pending sync and its cleanup both show the busy arrow.
+          case ManagerState.SyncPending: case ManagerState.SyncCleanup: strResource = "imageArrowCircle2"; break;
+          case ManagerState.Synchronised: strResource = "imageCheck"; break;
+          case ManagerState.InitializingFail: strResource = "imageLoginError"; break;
+          case ManagerState.SyncFail: strResource = "imageError"; break;
         }
       }
 

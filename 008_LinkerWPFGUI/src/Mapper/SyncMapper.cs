@@ -13,15 +13,15 @@ namespace Linker.WPFGUI.Mapper {
         elements |= DisplayElements.Details | DisplayElements.SubFolders | DisplayElements.SelectedTab;
       }
 
-      if (syncEntity.HasFlag(SyncEntity.Tags)) {
+      if (syncEntity.HasFlag(SyncEntity.Tag)) {
         elements |= DisplayElements.SubFolders | DisplayElements.SelectedTab;
       }
 
-      if (syncEntity.HasFlag(SyncEntity.Links)) {
+      if (syncEntity.HasFlag(SyncEntity.Link)) {
         elements |= DisplayElements.Links | DisplayElements.SubFolders;
       }
 
-      if (syncEntity.HasFlag(SyncEntity.Folders)) {
+      if (syncEntity.HasFlag(SyncEntity.Folder)) {
         elements |= DisplayElements.SubFolders;
       }
 
@@ -39,10 +39,10 @@ namespace Linker.WPFGUI.Mapper {
     /// maps back to Links plus SubFolders.
     /// </summary>
     public static SyncEntity ToSyncEntity(this DisplayElements displayElements, Constant.SourceType sourceType) {
-      SyncEntity syncEntity = SyncEntity.NoSync;
+      SyncEntity syncEntity = SyncEntity.None;
 
       if (displayElements.HasFlag(DisplayElements.Links)) {
-        syncEntity |= SyncEntity.Links;
+        syncEntity |= SyncEntity.Link;
       }
       if (displayElements.HasFlag(DisplayElements.Details)) {
         syncEntity |= SyncEntity.SelectedLink;
@@ -52,14 +52,14 @@ namespace Linker.WPFGUI.Mapper {
       if (displayElements.HasFlag(DisplayElements.SubFolders)) {
         switch (sourceType) {
           case Constant.SourceType.Folder:
-            syncEntity |= SyncEntity.Folders;
+            syncEntity |= SyncEntity.Folder;
             break;
           case Constant.SourceType.Tags:
-            syncEntity |= SyncEntity.Tags;
+            syncEntity |= SyncEntity.Tag;
             break;
           case Constant.SourceType.View:
             // A view can mix tags, folders and search, so all three are synced.
-            syncEntity |= SyncEntity.Tags | SyncEntity.Folders | SyncEntity.Search;
+            syncEntity |= SyncEntity.Tag | SyncEntity.Folder | SyncEntity.Search;
             break;
         }
       }
@@ -68,7 +68,7 @@ namespace Linker.WPFGUI.Mapper {
       }
       if (displayElements.HasFlag(DisplayElements.SelectedTab)) {
         // The selected tab can show link or tag data, so both are synced.
-        syncEntity |= SyncEntity.SelectedLink | SyncEntity.Tags;
+        syncEntity |= SyncEntity.SelectedLink | SyncEntity.Tag;
       }
       if (displayElements.HasFlag(DisplayElements.StatusBar)) {
         syncEntity |= SyncEntity.SourceInformation;

@@ -315,14 +315,14 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 				// Only these formats get the folder tree option. Folder tree and notes flags are
 				// still passed through when disabled.
 				return   _exportFormat == ExportFormat.HTML
-					  || _exportFormat == ExportFormat.StructuredText 
+					  || _exportFormat == ExportFormat.HTMLNetScape 
 				      || _exportFormat == ExportFormat.XML;
 			}
 		}
 
 		public bool EnableIncludeNotes
 		{
-			get { return _exportFormat != ExportFormat.StructuredText; }
+			get { return _exportFormat != ExportFormat.HTMLNetScape; }
 		}
 
 		public bool IncludeTags
@@ -423,8 +423,8 @@ namespace Linker.WPFGUI.WindowViewModel.Export
 					strFilter = "WebLynx Exchange File (*.lnkxch)|*.lnkxch|" + strFilter;
 					break;
 				case ExportFormat.HTML:
-				case ExportFormat.StructuredText:
-				case ExportFormat.TokenText:
+				case ExportFormat.HTMLNetScape:
+				case ExportFormat.Content:
 					strFilter = "HTML Documents (*.htm,*.html)|*.htm;*.html|" + strFilter;
 					break;
 				case ExportFormat.XML:

@@ -861,7 +861,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main
         /// Syncing means the manager is synchronizing or resynchronizing. A null state counts as
         /// not syncing.
         /// </summary>
-        public bool IsSyncing => _syncState.HasValue ? (_syncState == ManagerState.Resynchronize || _syncState == ManagerState.Synchronize) : false;
+        public bool IsSyncing => _syncState.HasValue ? (_syncState == ManagerState.SyncCleanup || _syncState == ManagerState.SyncPending) : false;
         public ThreadActivityCollection ThreadActivity => _threadActivity;
         #endregion
 
@@ -1379,7 +1379,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main
                     refreshElements |= DisplayElements.DescriptiveTitle;
                     if (bEdited)
                     {
-                        refreshElements |= DisplayElements.Notes | DisplayElements.Favourite;
+                        refreshElements |= DisplayElements.LinkNotes | DisplayElements.Favourite;
                     }
 
                     break;

@@ -54,6 +54,15 @@ namespace WelmeLio.Core.WEB.Common
             return strName != null && _dictValues.ContainsKey(strName);
         }
 
+        /// <summary>
+        /// The value of a name; the given default when the name is absent
+        /// </summary>
+        public string GetValue(string strName, string strDefault)
+        {
+            string strValue;
+            return strName != null && _dictValues.TryGetValue(strName, out strValue) ? strValue : strDefault;
+        }
+
         public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
         {
             return _dictValues.GetEnumerator();

@@ -63,6 +63,24 @@ namespace WelmeLio.Windows.COMWrapper.Outlook
             return olFolder == null ? null : new MAPIFolder(olFolder);
         }
 
+        /// <summary>
+        /// Lets the user pick a folder in Outlook's folder picker.
+        /// </summary>
+        /// <returns>The picked folder's path, or null when none was picked</returns>
+        public string SelectFolder()
+        {
+            OL.MAPIFolder olFolder = _olApplication.Session.PickFolder();
+            return olFolder?.FolderPath;
+        }
+
+        /// <summary>
+        /// True when the Outlook folder path names a folder.
+        /// </summary>
+        public bool FolderIsValidPath(string strFolderPath)
+        {
+            return FolderFromPath(strFolderPath) != null;
+        }
+
         #endregion
 
         #region IDisposable

@@ -1,3 +1,4 @@
+using System;
 using OL = Microsoft.Office.Interop.Outlook;
 
 namespace WelmeLio.Windows.COMWrapper.Outlook
@@ -14,6 +15,24 @@ namespace WelmeLio.Windows.COMWrapper.Outlook
         public static Application Create()
         {
             return new Application(new OL.ApplicationClass());
+        }
+
+        /// <summary>
+        /// True when Outlook can be reached: connecting to it and opening its MAPI namespace works.
+        /// </summary>
+        public static bool IsAvailable()
+        {
+            try
+            {
+                using (Application application = Create())
+                {
+                    return application.GetNamespace("MAPI") != null;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }

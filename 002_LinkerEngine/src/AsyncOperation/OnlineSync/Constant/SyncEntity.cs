@@ -46,6 +46,26 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Constant
         /// <summary>
         /// All value 63
         /// </summary>
-        All = 0x3F
+        All = 0x3F,
+
+        /// <summary>
+        /// Search value 64
+        /// </summary>
+        Search = 0x040,
+
+        /// <summary>
+        /// Selected link value 128
+        /// </summary>
+        SelectedLink = 0x080,
+
+        /// <summary>
+        /// Source information value 256
+        /// </summary>
+        SourceInformation = 0x100,
+
+        /// <summary>
+        /// Link count value 512
+        /// </summary>
+        Count = 0x200
     }
 }

@@ -297,7 +297,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
 		#region Implement Dispatcher
 
 		public override LinkPanelType            PanelType => LinkPanelType.Notes;
-		public override Engine.Constant.DisplayElements Elements  => Engine.Constant.DisplayElements.Notes;
+		public override Engine.Constant.DisplayElements Elements  => Engine.Constant.DisplayElements.LinkNotes;
 		/// <summary>
 		/// Refresh interval used by the panel dispatcher; each refresh goes through StartFetchNotes
 		/// and so folds into a running fetch.

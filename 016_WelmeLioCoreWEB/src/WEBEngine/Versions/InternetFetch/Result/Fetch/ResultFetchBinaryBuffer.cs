@@ -41,6 +41,15 @@ namespace WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Fetch
             return msBuffer;
         }
 
+        /// <summary>
+        /// A read-only stream over the body, from its start; empty when nothing was read
+        /// </summary>
+        public Stream OpenStream()
+        {
+            MemoryStream msBuffer = _msBuffer;
+            return msBuffer == null ? new MemoryStream(new byte[0], false) : new MemoryStream(msBuffer.GetBuffer(), 0, (int)msBuffer.Length, false);
+        }
+
         internal override void ReadBody(Stream streamBody, string strCharset, CancellationToken token)
         {
             MemoryStream msBuffer = new MemoryStream();

@@ -22,7 +22,6 @@ using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Common.EventArgs;
 using WelmeLio.Core.MVVM.Helper;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Error;
-using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Error.Shared;
 using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
 
 using WelmeLio.Core.Collections;

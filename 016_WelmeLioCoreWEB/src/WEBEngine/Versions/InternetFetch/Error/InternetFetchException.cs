@@ -1,7 +1,7 @@
 using System;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Shared;
 
-namespace WelmeLio.Core.WEBEngine.Versions.InternetFetch.Error.Shared
+namespace WelmeLio.Core.WEBEngine.Versions.InternetFetch.Error
 {
     /// <summary>
     /// A fetch that failed, carrying its error result

@@ -42,5 +42,29 @@ namespace Linker.Tests.Windows
                 Assert.Equal(new[] { "News" }, folder.IterateSubFolders().Select(f => f.Name));
             }
         }
+
+        [Fact]
+        public void PickedFolderGivesItsPathWhichIsThenValid()
+        {
+            // The import's "browse" step: the picker's folder comes back as a path the wrapper finds.
+            string strStore = "Store " + Guid.NewGuid().ToString("N");
+            OL.MAPIFolder olStore = new OL.ApplicationClass().GetNamespace("MAPI").Folders.Add(strStore);
+            OL.ApplicationClass.PickedFolder = olStore.Folders.Add("Inbox").Folders.Add("News");
+            try
+            {
+                Assert.True(Instance.IsAvailable());
+                using (Application application = Instance.Create())
+                {
+                    string strPath = application.SelectFolder();
+                    Assert.Equal("\\\\" + strStore + "\\Inbox\\News", strPath);
+                    Assert.True(application.FolderIsValidPath(strPath));
+                    Assert.False(application.FolderIsValidPath(strPath + "\\Missing"));
+                }
+            }
+            finally
+            {
+                OL.ApplicationClass.PickedFolder = null;
+            }
+        }
     }
 }

@@ -694,14 +694,14 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
                     {
                         switch (result.ContentType.MainType)
                         {
-                            case FileDisposition.Image:
+                            case "image":
                                 using (result.OpenStream())
                                 {
                                     // nothing to do
                                 }
                                 break;
-                            case FileDisposition.Text:
-                            case FileDisposition.Link:
+                            case "text":
+                            case "application":
                                 if (result.ContentType.IsScript())
                                 {
                                     using (result.OpenStream())

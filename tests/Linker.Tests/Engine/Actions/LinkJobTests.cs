@@ -33,11 +33,14 @@ namespace Linker.Tests.Engine.Actions
             EngineZone.Run<UpdateLinkTagsResult>(done => document.AsyncUpdate.StartUpdateLinkTags(new[] { A, B }, new[] { red }, true, done));
             document.OpenLinkStorage().UpdateContent(A, "<p>stored page</p>");
             Assert.True(document.OpenLinkStorage().FetchContent(A).HaveContent);
+            Assert.Contains("stored page", EngineZone.Run<FetchContentResult>(done => document.AsyncRead.StartFetchContent(new() { A }, done)).ContentDocument);
 
             FetchLinkResult link = EngineZone.Run<FetchLinkResult>(done => document.AsyncRead.StartFetchLink(A, true, done));
             Assert.Equal(4, link.Link.Page.Rating);
             Assert.Equal("Red", Assert.Single(link.ListTags).Name);
             Assert.Equal("Read later", EngineZone.Run<FetchNotesResult>(done => document.AsyncRead.StartFetchNotes(new() { A }, done)).Notes.Single().Note);
+            FecthLinkEditResult edit = EngineZone.Run<FecthLinkEditResult>(done => document.AsyncRead.StartFecthLinkEdit(A, true, false, done));
+            Assert.Equal(("Read later", "Red"), (edit.PageNote.Note, edit.ListTags.Single()));
             Assert.Equal(2, EngineZone.Run<FetchTagsResult>(done => document.AsyncRead.StartFetchTags(new() { A, B }, done)).Tags[red.ID].PageCount);
 
             EngineZone.Run<DeleteLinksTagsResult>(done => document.AsyncUpdate.StartDeleteLinksTags(new[] { B }, done));

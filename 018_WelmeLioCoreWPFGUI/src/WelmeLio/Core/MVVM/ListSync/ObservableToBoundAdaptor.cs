@@ -1,5 +1,6 @@
 using System;
 using WelmeLio.Core.Collections.Events;
+using WelmeLio.Core.Common.EventArgs;
 using WelmeLio.Core.Collections.Interfaces;
 using WelmeLio.Core.MVVM.ViewModelList;
 

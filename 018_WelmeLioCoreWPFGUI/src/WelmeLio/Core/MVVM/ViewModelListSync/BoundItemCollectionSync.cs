@@ -55,6 +55,15 @@ namespace WelmeLio.Core.MVVM.ViewModelListSync
     }
 
     /// <summary>
+    /// Position of the model with the key, or -1.
+    /// </summary>
+    public int IndexOf(TKey key)
+    {
+      TItem item = FindEntry(key);
+      return item == null ? -1 : IndexOf(item);
+    }
+
+    /// <summary>
     /// The model with the key, or the default.
     /// </summary>
     public T Find(TKey key)

@@ -108,6 +108,7 @@ namespace Linker.Tests.Engine.Exchange
             File.WriteAllText(Path.Combine(strTree, "root.url"), "[InternetShortcut]\nURL=https://example.com/root\n");
             File.WriteAllText(Path.Combine(strTree, "Top", "Deeper", "deep.url"), "[InternetShortcut]\nURL=https://example.com/deep\n");
 
+            Assert.Equal(Path.Combine("links.zip", "sub"), Extract(ImportSource.File, strZip).Links["https://example.com/zipped"].Folders.Single());
             using (LinkerDocument document = ExchangeFixture.NewDocument())
             {
                 ImportExtractDirectResult result = EngineZone.Run<ImportExtractDirectResult>(cb =>

@@ -53,7 +53,7 @@ namespace Linker.Engine.Exchange.Import.Source
 
         /// <summary>
         /// Joins the directory offset, the archive file name and the entry's folder inside the
-        /// archive. Example: "a", "x.zip" and "sub/" give "a\x.zip\sub/".
+        /// archive. Example: "a", "x.zip" and "sub/" give "a/x.zip/sub/" (with the platform separator).
         /// </summary>
         public override string OffsetPath
         {
@@ -70,13 +70,11 @@ namespace Linker.Engine.Exchange.Import.Source
                 {
                     if (sb.Length > 0)
                     {
-                        // A literal backslash is used here, unlike the platform separator used in
-                        // SourceTextDirectory.
-                        sb.Append("\\");
+                        sb.Append(Path.DirectorySeparatorChar);
                     }
 
                     sb.Append(Path.GetFileName(_strPath));
-                    sb.Append("\\");
+                    sb.Append(Path.DirectorySeparatorChar);
                     sb.Append(_strArchivePath);
                 }
 

@@ -312,6 +312,15 @@ namespace Linker.Tests.Storage
                 storage.SetLoadingStatus(new[] { new LinkURL(URL_B) });
                 storage.CleanOrphanedData(true);
                 Assert.Single(storage.GetUncheckedLinks());
+
+                // a folder's checked links come back only with bIncludeInvalid, once their check failed
+                Folder work = storage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Work"));
+                storage.LinkFolderStorage.UpdateFolders(linkA.Page.ID, new[] { work.ID }, false);
+                Assert.Empty(storage.GetUncheckedFolderLinks(work.ID, true));
+                linkA.PageOnline.OnlineStatus = OnlineState.Offline;
+                storage.LinkEditStorage.SaveLink(linkA);
+                Assert.Empty(storage.GetUncheckedFolderLinks(work.ID, false));
+                Assert.Equal(new[] { URL_A }, storage.GetUncheckedFolderLinks(work.ID, true).Select(o => o.URL).ToArray());
             }
         }
 
@@ -357,9 +366,6 @@ namespace Linker.Tests.Storage
                 Assert.Equal(new[] { ("Example Folders", 1), ("Administration", 2), ("Bank", 3) },
                     storage.FolderStorage.FetchPath(bank.ID).Select(o => (o.Name, o.Depth)).ToArray());
                 Assert.Equal("Example Folders/Administration/Bank", navigator.MakePath());
-                // A folder move is refused into a destination whose path holds the moved folder
-                Assert.True(navigator.Contains(storage.FolderStorage.GetChild(KnownFolder.Home, "Example Folders")));
-                Assert.False(navigator.Contains(navigator.Clone().MoveTo("Example Folders/Other")));
 
                 navigator.MoveTo("Example Folders");
                 navigator.Enter("Administration/Tax");

@@ -65,6 +65,10 @@ namespace Linker.Tests.Engine.Exchange
                 Assert.Contains("<Tags>red</Tags>", strXml);
                 Assert.Contains("<PageNote>Note A</PageNote>", strXml);
 
+                string strTagged = Export(document, ExportSource.Tags, "#red", null, null, ExportFormat.XML).Output;
+                Assert.Contains("https://example.com/a", strTagged);
+                Assert.DoesNotContain("https://example.com/b", strTagged);
+
                 string strContent = Export(document, ExportSource.Document, null, null, null, ExportFormat.Content).Output;
                 Assert.Contains("Alpha", strContent);
                 Assert.Contains("alpha", strContent.Replace("<b>", string.Empty).Replace("</b>", string.Empty));

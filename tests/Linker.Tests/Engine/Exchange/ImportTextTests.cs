@@ -7,6 +7,7 @@ using Linker.Engine.Document;
 using Linker.Engine.Exchange;
 using Linker.Engine.Exchange.Constant;
 using Linker.Engine.Exchange.Model;
+using WelmeLio.ApplicationCore.WPF.Windows;
 using Xunit;
 
 namespace Linker.Tests.Engine.Exchange
@@ -51,7 +52,10 @@ namespace Linker.Tests.Engine.Exchange
                     document.AsyncUpdate.StartImportDirect("Pasted", LinkExCollection.FromBinary(linksCopied.ToBinary()), cb));
                 EngineZone.Run<ImportFileSystemResult>(cb => document.AsyncUpdate.StartImportFileSystem("Pasted", strDropped, cb));
                 EngineZone.Run<ImportTextResult>(cb => document.AsyncUpdate.StartImportText("Pasted", string.Empty, "https://example.com/dragged", TextDisposition.TextLine, cb));
-                EngineZone.Run<ImportTextResult>(cb => document.AsyncUpdate.StartImportText("Pasted", "https://example.com/base/", "<p><a href=\"clip.html\">Clip</a></p>", TextDisposition.HTML, cb));
+                // Clipboard HTML: the header gives the page the fragment was copied from.
+                var bagClip = Functions.ExtractHTMLExchangeHeaders("Version:0.9\r\nStartHTML:-1\r\nEndHTML:-1\r\nStartFragment:-1\r\nEndFragment:-1\r\n" +
+                    "SourceURL:https://example.com/base/page.html\r\n<html><body><!--StartFragment--><p><a href=\"clip.html\">Clip</a></p><!--EndFragment--></body></html>");
+                EngineZone.Run<ImportTextResult>(cb => document.AsyncUpdate.StartImportText("Pasted", bagClip["SourceURL"], bagClip["#Content#"], TextDisposition.HTML, cb));
                 ImportTextResult resultText = EngineZone.Run<ImportTextResult>(cb =>
                     document.AsyncUpdate.StartImportText("Pasted", string.Empty, "just https://example.com/plain", TextDisposition.Unknown, cb));
 

@@ -80,6 +80,14 @@ namespace Linker.Tests.Engine.Exchange
                 Assert.Contains("<DT><A HREF=\"https://example.com/a\" TAGS=\"red\">Alpha</a>", resultNetscape.Output);
                 Assert.True(resultNetscape.Output.IndexOf("<H3>Work</H3>") < resultNetscape.Output.IndexOf("<H3>Deep</H3>"));
                 Assert.DoesNotContain("Gamma", resultNetscape.Output);
+
+                // The bookmark file reads back with its folders and tags.
+                string strFile = Path.Combine(ExchangeFixture.NewFolder(), "work.html");
+                File.WriteAllText(strFile, resultNetscape.Output);
+                LinkExCollection links = EngineZone.Run<ImportExtractResult>(cb =>
+                    AsyncExchangeShared.StartImportExtract(new[] { strFile }, null, ImportSource.File, cb)).Links;
+                Assert.Equal(("Alpha", "Work", "red"), (links["https://example.com/a"].Name, links["https://example.com/a"].Folders.Single(), links["https://example.com/a"].Tags.Single()));
+                Assert.Equal("Work/Deep", links["https://example.com/b"].Folders.Single());
             }
         }
 

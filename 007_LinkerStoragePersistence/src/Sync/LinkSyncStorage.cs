@@ -74,6 +74,12 @@ namespace Linker.Storage.Persistence.Sync
                         link.Site_ID, link.Site_Path, link.Site_Description, link.Site_Rating,
                         dateChange, dateDeleted = link.Deleted ? dateChange : (DateTime?)null, serverVersion = ToDb(link.ServerVersion)
                     };
+                    if (link.Deleted)
+                    {
+                        // A delete carries no path: only the page is marked deleted
+                        DTOMacro.Execute(scopeInstance, "UPDATE Page SET DateModified = @dateChange, DateDeleted = @dateDeleted, ServerVersion = @serverVersion WHERE ID = @Page_ID AND SiteID = @Site_ID", param);
+                        continue;
+                    }
                     int? intSiteVersion = DTOMacro.FetchSingle<int?>(scopeInstance, "SELECT ClientVersion FROM Site WHERE ID = @Site_ID", param);
                     if (intSiteVersion == null)
                     {

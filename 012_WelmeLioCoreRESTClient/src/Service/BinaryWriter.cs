@@ -65,7 +65,7 @@ namespace WelmeLio.Core.REST.Client.Service
         public async Task<Stream> PutStreamAsync(string url, Stream streamUpload)
         {
             var responseMessage = await _PutStreamAsync(url, streamUpload);
-            // No status check is made, so an error response comes back as an ordinary stream.
+            await DeserializationUtil.ProcessResponse(responseMessage, _errorProcessor).ConfigureAwait(false);
             return await responseMessage.Content.ReadAsStreamAsync().ConfigureAwait(false);
         }
         

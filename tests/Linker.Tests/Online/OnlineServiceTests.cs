@@ -11,7 +11,6 @@ using Linker.Online.Model.Shared.User;
 using Linker.Online.Model.Sync.Passive.Common;
 using Linker.Online.Model.Sync.Passive.Entity;
 using Linker.Online.Service;
-using Microsoft.AspNetCore.Builder;
 using WelmeLio.Core.Identity.Client.Extensions;
 using WelmeLio.Core.IO.SyncStore.Contract.Model;
 using WelmeLio.Core.IO.SyncStore.Engine;
@@ -25,29 +24,21 @@ namespace Linker.Tests.Online
     /// </summary>
     public class OnlineServiceTests : IAsyncLifetime
     {
-        private readonly string _data = Directory.CreateTempSubdirectory("linker-online-").FullName;
-        private WebApplication _service;
+        private OnlineServiceHost _host;
         private string _endpoint;
 
         public async Task InitializeAsync()
         {
-            _service = Linker.OnlineService.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--data", _data });
-            await _service.StartAsync();
-            _endpoint = _service.Urls.First() + "/";
+            _host = await OnlineServiceHost.StartAsync();
+            _endpoint = _host.Endpoint;
         }
 
         public async Task DisposeAsync()
         {
-            await _service.DisposeAsync();
-            Directory.Delete(_data, true);
+            await _host.DisposeAsync();
         }
 
-        private async Task<TokenSet> SignUp(string email)
-        {
-            using WebLynxOpenClient open = WebLynxOpenClient.Open(_endpoint);
-            await open.User.Register(new LynxUserIdentification { Email = email, Password = "secret" });
-            return await open.User.Login(new LynxUserIdentification { Email = email, Password = "secret" });
-        }
+        private Task<TokenSet> SignUp(string email) => _host.SignUp(email);
 
         [Fact]
         public async Task RegisteredUserLogsInAndRefreshesAndAWrongPasswordIsRefused()

@@ -1,0 +1,98 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Linker.Engine.AsyncOperation.OnlineSync.Constant;
+using Linker.Engine.Document;
+using Linker.Engine.Services;
+using Linker.Online.Model.Shared.Update;
+using Linker.Online.Service;
+using Linker.Storage.Contract.Constant;
+using Linker.Storage.Contract.Model;
+using Linker.Tests.Online;
+using WelmeLio.Core.Architecture.ZoneManager;
+using Xunit;
+
+namespace Linker.Tests.Engine.Sync
+{
+    [Collection("Engine")]
+    public class DocumentSyncJobTests
+    {
+        /// <summary>
+        /// Waits, asking the document to sync again each second as the window's sync command does
+        /// </summary>
+        private static void WaitFor(LinkerDocument document, Func<bool> funcDone, Func<string> funcWhat)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!funcDone())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), funcWhat());
+                Thread.Sleep(1000);
+                if (document.LinkSyncManager.IsActive())
+                    document.LinkSyncManager.UpdateSyncEntities(SyncEntity.All);
+            }
+        }
+
+        /// <summary>
+        /// Points the document's sync manager at the service and bucket and starts it as the window does
+        /// </summary>
+        private static void StartSync(LinkerDocument document, string strEndpoint, Guid bucketID)
+        {
+            // no link checks: the test reaches no host but the stand-in
+            document.LinkCheckManager.LinkCheckNewEnabled = document.LinkCheckManager.LinkCheckBackgroundEnabled = document.LinkCheckManager.IconDownloadEnabled = false;
+            document.LinkSyncManager.RemoteUrl = strEndpoint;
+            document.LinkSyncManager.BucketID = bucketID;
+            document.LinkSyncManager.WakeService();
+            document.StartServices(true);
+        }
+
+        private static string Describe(LinkerDocument document, string strURL)
+        {
+            LinkEdit link = document.OpenLinkStorage().OpenLink(strURL);
+            if (link == null)
+                return null;
+            string strFolders = string.Join(",", document.LinkerStorage.LinkFolderStorage.FetchFolders(link.Page.ID).Select(f => f.Name).OrderBy(n => n));
+            string strTags = string.Join(",", document.LinkerStorage.LinkTagStorage.FetchTags(link.Page.ID).Select(t => t.Name).OrderBy(n => n));
+            return $"{link.Page.Name}|{strFolders}|{strTags}|{document.OpenLinkStorage().FetchNote(link)?.Note}";
+        }
+
+        [Fact]
+        public async Task LinksFoldersTagsAndNotesReachASecondDocumentAndChangesComeBack()
+        {
+            string strFirst = EngineZone.NewPath(), strSecond = EngineZone.NewPath();
+            await using OnlineServiceHost host = await OnlineServiceHost.StartAsync();
+            ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token = await host.SignUp("ann@example.org");
+            Guid bucketID;
+            using (WebLynxSecureClient client = WebLynxSecureClient.Open(host.Endpoint, ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token.Identity))
+                bucketID = (await client.Buckets.BucketAdd(new BucketUpdate { Name = "Links" })).ID;
+
+            using LinkerDocument first = DocumentMacros.CreateDocument(strFirst);
+            Folder reading = first.LinkerStorage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Reading"));
+            Tag red = first.LinkerStorage.TagStorage.AddItem(Tag.Create("red", 1));
+            Document.DocumentJobTests.AddLink(first, "http://example.com/a", "A");
+            Document.DocumentJobTests.AddLink(first, "http://example.com/b", "B");
+            LinkEdit linkA = first.OpenLinkStorage().OpenLink("http://example.com/a");
+            first.LinkerStorage.LinkFolderStorage.UpdateFolders(linkA.Page.ID, new[] { reading.ID }, true);
+            first.LinkerStorage.LinkTagStorage.UpdateTags(linkA.Page.ID, new[] { red.ID }, true);
+            first.OpenLinkStorage().UpdateNote(linkA, "read later");
+            StartSync(first, host.Endpoint, bucketID);
+            WaitFor(first, () => first.LinkSyncManager.State == ManagerState.Synchronised, () => "the first document did not sync");
+
+            using LinkerDocument second = DocumentMacros.CreateDocument(strSecond);
+            StartSync(second, host.Endpoint, bucketID);
+            WaitFor(second, () => second.OpenLinkStorage().FetchCount() == 2 && Describe(second, "http://example.com/a") == "A|Reading|red|read later",
+                () => "the second document did not receive the links: " + Describe(second, "http://example.com/a"));
+
+            // a rename, a new note and a delete in the second reach the first
+            LinkEdit linkSecond = second.OpenLinkStorage().OpenLink("http://example.com/a");
+            linkSecond.Page.Name = "A renamed";
+            second.OpenLinkStorage().SaveLink(linkSecond);
+            second.OpenLinkStorage().UpdateNote(linkSecond, "done");
+            second.OpenLinkStorage().DeleteLink(second.OpenLinkStorage().OpenLink("http://example.com/b"));
+            second.LinkSyncManager.UpdateSyncEntities(SyncEntity.All);
+            WaitFor(first, () => first.OpenLinkStorage().FetchCount() == 1 && Describe(first, "http://example.com/a") == "A renamed|Reading|red|done",
+                () => "the change did not reach the first document: " + Describe(first, "http://example.com/a"));
+        }
+    }
+}

@@ -1,3 +1,5 @@
+using WelmeLio.ApplicationCore.Boot.Services;
+
 namespace WelmeLio.ApplicationCore.Boot.Interfaces
 {
     /// <summary>
@@ -19,5 +21,15 @@ namespace WelmeLio.ApplicationCore.Boot.Interfaces
         /// Create, if needed, a folder in the application's temporary folder and give its full path
         /// </summary>
         string MakeApplicationTempDirectory(string strName);
+
+        /// <summary>
+        /// Create, if needed, a folder in the application's own folder and give its full path
+        /// </summary>
+        string MakeApplicationSubDirectory(string strName);
+
+        /// <summary>
+        /// The addresses of the online places the application talks to
+        /// </summary>
+        OnlineLocale OnlineLocale { get; }
     }
 }

@@ -11,5 +11,10 @@ namespace WelmeLio.ApplicationCore.Boot.Interfaces
         /// The user's settings
         /// </summary>
         Setting UserSettings { get; }
+
+        /// <summary>
+        /// Keeps the user's settings for the next run
+        /// </summary>
+        void SaveSettings();
     }
 }

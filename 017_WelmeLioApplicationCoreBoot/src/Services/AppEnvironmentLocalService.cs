@@ -12,6 +12,12 @@ namespace WelmeLio.ApplicationCore.Boot.Services
     /// </summary>
     public class AppEnvironmentLocalService : IAppEnvironmentService
     {
+        #region Fields
+
+        private readonly OnlineLocale _olOnline = new OnlineLocale();
+
+        #endregion
+
         #region Properties
 
         /// <summary>
@@ -25,6 +31,14 @@ namespace WelmeLio.ApplicationCore.Boot.Services
                 Directory.CreateDirectory(strPath);
                 return strPath;
             }
+        }
+
+        /// <summary>
+        /// The addresses of the online places, from the user settings
+        /// </summary>
+        public OnlineLocale OnlineLocale
+        {
+            get { return _olOnline; }
         }
 
         private static string ProductCode
@@ -42,6 +56,14 @@ namespace WelmeLio.ApplicationCore.Boot.Services
         public string MakeUserSubDirectory(string strName)
         {
             return Directory.CreateDirectory(Path.Combine(UserDataPath, strName)).FullName;
+        }
+
+        /// <summary>
+        /// Create, if needed, a folder in the application's own folder and give its full path
+        /// </summary>
+        public string MakeApplicationSubDirectory(string strName)
+        {
+            return Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, strName)).FullName;
         }
 
         /// <summary>

@@ -13,6 +13,14 @@ namespace WelmeLio.ApplicationCore.Boot.Services
         public abstract StartupType StartupMode { get; }
 
         /// <summary>
+        /// True when the product may run from a removable drive; none does unless it says so
+        /// </summary>
+        public virtual bool AllowPortable
+        {
+            get { return false; }
+        }
+
+        /// <summary>
         /// The code of the product, as it is known in the license subsystem
         /// </summary>
         public abstract string ProductCode { get; }

@@ -8,6 +8,11 @@ namespace WelmeLio.ApplicationCore.Boot.Services
         /// <summary>
         /// From the command line, with no windows
         /// </summary>
-        Cli
+        Cli,
+
+        /// <summary>
+        /// As a desktop program with windows that manages the user's files
+        /// </summary>
+        Manage
     }
 }

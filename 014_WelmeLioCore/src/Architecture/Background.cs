@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
+using WelmeLio.Core.Architecture.Specific;
 
 namespace WelmeLio.Core.Architecture
 {
@@ -103,6 +104,15 @@ namespace WelmeLio.Core.Architecture
                 Monitor.Pulse(_objSync);
             }
             return monitor;
+        }
+
+        /// <summary>
+        /// Queues a job that takes no parameter and gives no result.
+        /// </summary>
+        public ITracker<Reply> Start<TAction>(Action<ITracker<Reply>> actComplete = null)
+            where TAction : IAsynAction<Message, Reply>, new()
+        {
+            return Start<TAction, Message, Reply>(new Message(), actComplete);
         }
 
         /// <summary>

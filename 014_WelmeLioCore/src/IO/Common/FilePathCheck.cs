@@ -36,5 +36,39 @@ namespace WelmeLio.Core.IO.Common
                 return false;
             }
         }
+
+        /// <summary>
+        /// The path with the extension (e.g. ".linker") added when it does not already end with it
+        /// (any case); an empty path stays empty.
+        /// </summary>
+        public static string EnsureExtension(string strPath, string strExtension)
+        {
+            if (string.IsNullOrEmpty(strPath) || strPath.EndsWith(strExtension, StringComparison.OrdinalIgnoreCase))
+                return strPath;
+            return strPath + strExtension;
+        }
+
+        /// <summary>
+        /// The folder the path names, or holds the file it names, when that folder exists;
+        /// otherwise strDefault.
+        /// </summary>
+        public static string ValidDirectory(string strPath, string strDefault)
+        {
+            if (string.IsNullOrWhiteSpace(strPath))
+                return strDefault;
+            try
+            {
+                string strFullPath = Path.GetFullPath(strPath);
+                if (Directory.Exists(strFullPath))
+                    return strFullPath;
+                string strDirectory = Path.GetDirectoryName(strFullPath);
+                return !string.IsNullOrEmpty(strDirectory) && Directory.Exists(strDirectory) ? strDirectory : strDefault;
+            }
+            catch (Exception)
+            {
+                // A path the system cannot resolve gives the default folder.
+                return strDefault;
+            }
+        }
     }
 }

@@ -49,6 +49,15 @@ namespace WelmeLio.Core.IO.Extentions
         }
 
         /// <summary>
+        /// Copies the source file to the destination, replacing any file there.
+        /// </summary>
+        public static void FastCopy(this string strSourcePath, string strDestPath)
+        {
+            using (FileStream fileSource = new FileStream(strSourcePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, CopyBufferSize))
+                FastCopy(fileSource, strDestPath);
+        }
+
+        /// <summary>
         /// The name with every character a file name may not hold on Windows or here (control
         /// characters and &lt;&gt;:"/\|?*) replaced by the replacement text.
         /// </summary>

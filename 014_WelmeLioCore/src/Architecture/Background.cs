@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using WelmeLio.Core.Architecture.AsyncWorker;
+using WelmeLio.Core.Architecture.Events;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.Specific;
 
@@ -80,6 +81,19 @@ namespace WelmeLio.Core.Architecture
         {
             get { lock (_objSync) return _queueJobs.Count + _intRunning; }
         }
+        #endregion
+
+        #region Events
+        /// <summary>
+        /// Raised on the worker thread as a job begins to run.
+        /// </summary>
+        public event Action<Background, TaskEventEventArgs> TaskStarting;
+
+        /// <summary>
+        /// Raised on the worker thread once a job has finished, failed or been dropped, before
+        /// its completion callback.
+        /// </summary>
+        public event Action<Background, TaskEventEventArgs> TaskComplete;
         #endregion
 
         #region Methods
@@ -169,6 +183,7 @@ namespace WelmeLio.Core.Architecture
             where TAction : IAsynAction<TParam, TResult>, new()
         {
             Exception expError = null;
+            TaskStarting?.Invoke(this, new TaskEventEventArgs(monitor));
             try
             {
                 TAction action = new TAction();
@@ -189,6 +204,7 @@ namespace WelmeLio.Core.Architecture
 
             monitor.Complete(expError);
             lock (_objSync) _lstActive.Remove(monitor);
+            TaskComplete?.Invoke(this, new TaskEventEventArgs(monitor));
 
             if (actComplete == null)
                 return;

@@ -183,6 +183,7 @@ namespace WelmeLio.Core.Architecture
             where TAction : IAsynAction<TParam, TResult>, new()
         {
             Exception expError = null;
+            monitor.Begin();
             TaskStarting?.Invoke(this, new TaskEventEventArgs(monitor));
             try
             {

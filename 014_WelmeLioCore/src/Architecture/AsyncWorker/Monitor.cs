@@ -1,4 +1,5 @@
 using System;
+using WelmeLio.Core.Architecture.AsyncWorker.ActionState;
 using System.Globalization;
 using WelmeLio.Core.Architecture.Interface;
 
@@ -28,6 +29,8 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
         private bool _bCancelled;
         private bool _bCompleted;
         private Exception _expError;
+        private bool _bStarted;
+        private DateTime? _dtLastChange = DateTime.UtcNow;
         #endregion
 
         #region Constructors
@@ -107,6 +110,7 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
                 _strMessage = strMessage ?? string.Empty;
                 _intTotal = Math.Max(0, intTotal);
                 _intPosition = 0;
+                _dtLastChange = DateTime.UtcNow;
             }
         }
 
@@ -115,7 +119,11 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
         /// </summary>
         public void UpdateProgress(int intPosition)
         {
-            lock (_objSync) _intPosition = intPosition;
+            lock (_objSync)
+            {
+                _intPosition = intPosition;
+                _dtLastChange = DateTime.UtcNow;
+            }
         }
         #endregion
 
@@ -142,13 +150,47 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
         /// </summary>
         public void Cancel()
         {
-            lock (_objSync) _bCancelled = true;
+            lock (_objSync)
+            {
+                _bCancelled = true;
+                _dtLastChange = DateTime.UtcNow;
+            }
         }
 
         /// <summary>
         /// The template with the status token replaced by the message, followed by the progress
         /// when a total is known, e.g. "Folder Copy: Copying (3/10)".
         /// </summary>
+        public Status Status
+        {
+            get
+            {
+                lock (_objSync)
+                {
+                    if (_bCancelled)
+                        return Status.Cancelled;
+                    if (_bCompleted)
+                        return _expError == null ? Status.Completed : Status.Failed;
+                    return _bStarted ? Status.Running : Status.Waiting;
+                }
+            }
+        }
+
+        public DateTime? LastChange
+        {
+            get { lock (_objSync) return _dtLastChange; }
+        }
+
+        public int TaskPosition
+        {
+            get { lock (_objSync) return _intPosition; }
+        }
+
+        public int TaskSize
+        {
+            get { lock (_objSync) return _intTotal; }
+        }
+
         public string GetStatusMessage()
         {
             lock (_objSync)
@@ -165,6 +207,15 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
         #endregion
 
         #region Internal
+        internal void Begin()
+        {
+            lock (_objSync)
+            {
+                _bStarted = true;
+                _dtLastChange = DateTime.UtcNow;
+            }
+        }
+
         internal bool Cancelled
         {
             get { lock (_objSync) return _bCancelled; }
@@ -180,6 +231,7 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
             {
                 _expError = expError;
                 _bCompleted = true;
+                _dtLastChange = DateTime.UtcNow;
             }
         }
         #endregion

@@ -1,3 +1,6 @@
+using System;
+using WelmeLio.Core.Architecture.AsyncWorker.ActionState;
+
 namespace WelmeLio.Core.Architecture.Interface
 {
     /// <summary>
@@ -30,5 +33,25 @@ namespace WelmeLio.Core.Architecture.Interface
         /// The current status text built from the job's template, message and progress.
         /// </summary>
         string GetStatusMessage();
+
+        /// <summary>
+        /// Where the job stands
+        /// </summary>
+        Status Status { get; }
+
+        /// <summary>
+        /// When the job's state or progress last changed (UTC)
+        /// </summary>
+        DateTime? LastChange { get; }
+
+        /// <summary>
+        /// Steps done so far
+        /// </summary>
+        int TaskPosition { get; }
+
+        /// <summary>
+        /// Steps in all; 0 when not known
+        /// </summary>
+        int TaskSize { get; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using WelmeLio.Core.Architecture.AsyncWorker.ActionState;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.Threading;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Interface;
@@ -20,6 +21,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch
         private readonly CancellationTokenSource _ctsCancel = new CancellationTokenSource();
         private object _objResult;
         private int _iState;
+        private long _lngLastChange = DateTime.UtcNow.Ticks;
 
         private const int StateQueued = 0;
         private const int StateExecuting = 1;
@@ -72,6 +74,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch
         public void Execute(ITaskManager tmManager, ITaskExecutor teExecutor)
         {
             Volatile.Write(ref _iState, StateExecuting);
+            Volatile.Write(ref _lngLastChange, DateTime.UtcNow.Ticks);
             try
             {
                 Volatile.Write(ref _objResult, ((ResourceFetchManager)tmManager).Fetch(this));
@@ -79,6 +82,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch
             finally
             {
                 Volatile.Write(ref _iState, StateCompleted);
+                Volatile.Write(ref _lngLastChange, DateTime.UtcNow.Ticks);
             }
         }
 
@@ -104,6 +108,45 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch
         public void Cancel()
         {
             _ctsCancel.Cancel();
+        }
+
+        /// <summary>
+        /// Where the fetch stands
+        /// </summary>
+        public Status Status
+        {
+            get
+            {
+                if (IsCompleted())
+                    return IsSucessful() ? Status.Completed : Status.Failed;
+                if (_ctsCancel.IsCancellationRequested)
+                    return Status.Cancelled;
+                return IsExecuting() ? Status.Running : Status.Waiting;
+            }
+        }
+
+        /// <summary>
+        /// When the fetch was queued, began or ended (UTC)
+        /// </summary>
+        public DateTime? LastChange
+        {
+            get { return new DateTime(Volatile.Read(ref _lngLastChange), DateTimeKind.Utc); }
+        }
+
+        /// <summary>
+        /// A fetch is one step: 1 once done
+        /// </summary>
+        public int TaskPosition
+        {
+            get { return IsCompleted() ? 1 : 0; }
+        }
+
+        /// <summary>
+        /// A fetch is one step
+        /// </summary>
+        public int TaskSize
+        {
+            get { return 1; }
         }
 
         public string GetStatusMessage()

@@ -105,7 +105,7 @@ namespace Linker.Tests.Engine.Check
                     await Html(context, "<html><head><title>Site</title></head><body><a href=\"a.html\">Page A</a> <a href=\"/site/b.html\">Page B</a> <a href=\"http://other.invalid/x.html\">Away</a></body></html>");
                     return;
                 case "/site/a.html":
-                    await Html(context, "<html><head><title>A</title></head><body><a href=\"c.html\">C</a> <a href=\"index.html\">Home</a></body></html>");
+                    await Html(context, "<html><head><title>A</title></head><body><a href=\"c.html\">Page C</a> <a href=\"index.html\">Home</a> <a href=\"gone.html\">Gone</a></body></html>");
                     return;
                 case "/site/b.html":
                 case "/site/c.html":

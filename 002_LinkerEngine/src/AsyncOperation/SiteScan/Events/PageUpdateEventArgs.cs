@@ -1,4 +1,5 @@
 using System;
+using Linker.Engine.AsyncOperation.SiteScan.Extras;
 
 namespace Linker.Engine.AsyncOperation.SiteScan.Events
 {
@@ -7,5 +8,14 @@ namespace Linker.Engine.AsyncOperation.SiteScan.Events
     /// </summary>
     public class PageUpdateEventArgs : EventArgs
     {
+        public PageUpdateEventArgs(ChangeType changeType, SitePage sitePage)
+        {
+            Change = changeType;
+            Page = sitePage;
+        }
+
+        public ChangeType Change { get; }
+
+        public SitePage Page { get; }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Linker.Engine.AsyncOperation.SiteScan.Extras
 {
     /// <summary>
@@ -5,5 +7,18 @@ namespace Linker.Engine.AsyncOperation.SiteScan.Extras
     /// </summary>
     public class ScanResult
     {
+        #region Data Members
+        private readonly List<SitePage> _lstPages = new List<SitePage>();
+        #endregion Data Members
+
+        #region Properties
+        /// <summary>
+        /// The pages in the order they were found.
+        /// </summary>
+        public List<SitePage> Pages
+        {
+            get { return _lstPages; }
+        }
+        #endregion Properties
     }
 }

@@ -1,3 +1,5 @@
+using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Interface;
+
 namespace WelmeLio.Core.WEBEngine.Versions.SiteIterator.Interfaces
 {
     /// <summary>
@@ -6,5 +8,11 @@ namespace WelmeLio.Core.WEBEngine.Versions.SiteIterator.Interfaces
     /// </summary>
     public interface ILinkProcessor
     {
+        /// <summary>
+        /// Takes one fetched page of the site (a fetch result, or an error result for a page
+        /// that could not be read) and the text it was first linked with (empty for the start
+        /// page). Calls come one at a time.
+        /// </summary>
+        void ProcessPage(IResultBase resultPage, string strName);
     }
 }

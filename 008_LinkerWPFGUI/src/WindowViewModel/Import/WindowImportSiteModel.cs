@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Linker.Engine.Actions.Exchange.Import.General;
-using Linker.Engine.AsyncOperation.GUIOperation;
-using Linker.Engine.Exchange;
+using Linker.Engine.AsyncOperation.SiteScan;
+using Linker.Engine.AsyncOperation.SiteScan.Events;
+using Linker.Engine.AsyncOperation.SiteScan.Extras;
 using Linker.Engine.Exchange.Model;
 using Linker.WPFGUI.Services;
 using Linker.WPFGUI.WindowViewModel.Import.Params;
@@ -14,13 +14,13 @@ using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Collections;
 using WelmeLio.Core.MVVM.Extensions;
 using WelmeLio.Core.MVVM.Helper;
-using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Fetch;
 
 namespace Linker.WPFGUI.WindowViewModel.Import
 {
 	/// <summary>
-	/// Dialog view model of the site import: fetches the site's page, extracts its links and keeps
-	/// those on the same host, which "Import" hands back through the parameters.
+	/// Dialog view model of the site import: scans the site from its start page, following its
+	/// links on the same host, and the pages found are what "Import" hands back through the
+	/// parameters.
 	/// </summary>
 	public class WindowImportSiteModel : LinkerWindowViewModel
 	{
@@ -30,6 +30,11 @@ namespace Linker.WPFGUI.WindowViewModel.Import
 		private ITracker _trackerScan;
 		private string _strImportMessage = string.Empty;
 		private RelayCommand _relayCmdScan;
+
+		/// <summary>
+		/// The most pages a scan fetches.
+		/// </summary>
+		private const int ScanPageLimit = 500;
 
 		public WindowImportSiteModel()
 		{
@@ -127,7 +132,9 @@ namespace Linker.WPFGUI.WindowViewModel.Import
 			ImportMessage = "Scanning " + _strSiteURL;
 
 			ILinkerResourceService resources = ZoneApplication.Current.Services.Locate<ILinkerResourceService>();
-			_SetTracker(resources.AquisitionManager.FetchPage(_strSiteURL, AsyncFetchPageComplete));
+			SiteScanner siteScanner = new SiteScanner(new LinkScanParams(_strSiteURL, ScanPageLimit));
+			siteScanner.PageUpdate += AsyncScanPageUpdate;
+			_SetTracker(siteScanner.StartScan(resources.AquisitionManager, AsyncScanComplete));
 		}
 
 		private bool ActionCanScan(object objParams)
@@ -135,60 +142,33 @@ namespace Linker.WPFGUI.WindowViewModel.Import
 			return _trackerScan == null && Uri.TryCreate(_strSiteURL, UriKind.Absolute, out Uri uriSite) && (uriSite.Scheme == Uri.UriSchemeHttp || uriSite.Scheme == Uri.UriSchemeHttps);
 		}
 
-		private void AsyncFetchPageComplete(ITracker tracker)
+		/// <summary>
+		/// Raised on the fetch threads for each page found.
+		/// </summary>
+		private void AsyncScanPageUpdate(object sender, PageUpdateEventArgs e)
 		{
-			Application.Current.Dispatcher.BeginInvoke(new Action<ITracker>(SyncFetchPageComplete), tracker);
+			int intPages = ((SiteScanner)sender).Report.Pages.Count;
+			Application.Current.Dispatcher.BeginInvoke(new Action(() => { if (_trackerScan != null) ImportMessage = $"Scanning: {intPages} pages found."; }));
+		}
+
+		private void AsyncScanComplete(ITracker tracker)
+		{
+			Application.Current.Dispatcher.BeginInvoke(new Action<ITracker>(SyncScanComplete), tracker);
 		}
 
 		/// <summary>
-		/// The fetched page is handed to the engine's web page extraction.
+		/// The pages of the site that answered become the links to import.
 		/// </summary>
-		private void SyncFetchPageComplete(ITracker tracker)
+		private void SyncScanComplete(ITracker tracker)
 		{
 			if (tracker != _trackerScan)
 				return;
 
 			_SetTracker(null);
-
-			if (tracker.Result is ResultFetchTextBuffer result)
-			{
-				string strURL = result.ResponseURL;
-				string strText = result.TextBuffer.ToString();
-				result.Dispose();
-
-				_SetTracker(AsyncExchangeShared.StartImportExtract(new string[] { strURL }, strText, ImportSource.WebPage, AsyncImportExtractComplete));
-			}
-			else
-			{
-				ImportMessage = "The site could not be read.";
-			}
-		}
-
-		private void AsyncImportExtractComplete(ITracker<ImportExtractResult> tracker)
-		{
-			Application.Current.Dispatcher.BeginInvoke(new Action<ITracker<ImportExtractResult>>(SyncImportExtractComplete), tracker);
-		}
-
-		/// <summary>
-		/// Only links on the site's own host are kept.
-		/// </summary>
-		private void SyncImportExtractComplete(ITracker<ImportExtractResult> tracker)
-		{
-			if (tracker != _trackerScan)
-				return;
-
-			_SetTracker(null);
-
-			LinkExCollection linksFound = tracker.Result?.Links;
-			if (linksFound == null || !Uri.TryCreate(_strSiteURL, UriKind.Absolute, out Uri uriSite))
-			{
-				ImportMessage = "No links found.";
-				return;
-			}
 
 			LinkExCollection linksSite = new LinkExCollection();
-			foreach (LinkEx link in linksFound.Where(link => Uri.TryCreate(link.PageURL, UriKind.Absolute, out Uri uriLink) && string.Equals(uriLink.Host, uriSite.Host, StringComparison.OrdinalIgnoreCase)))
-				linksSite[link.PageURL].Name = link.Name;
+			foreach (SitePage sitePage in ((SiteScanner)tracker.Result).Report.Pages.Where(page => page.PageStatus == SitePage.Status.Exiting))
+				linksSite[sitePage.URL].Name = sitePage.Name;
 
 			SiteLinks = linksSite;
 		}

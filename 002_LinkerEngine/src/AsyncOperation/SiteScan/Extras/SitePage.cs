@@ -5,8 +5,10 @@ namespace Linker.Engine.AsyncOperation.SiteScan.Extras
     /// </summary>
     public class SitePage
     {
+        #region enum Status
         /// <summary>
-        /// How the page answered.
+        /// How a scanned page answered: there, not found (404), failed; Masked is not set by the
+        /// scan.
         /// </summary>
         public enum Status
         {
@@ -15,6 +17,7 @@ namespace Linker.Engine.AsyncOperation.SiteScan.Extras
             Error,
             Masked
         }
+        #endregion
 
         #region Properties
         /// <summary>

@@ -141,8 +141,8 @@ namespace WelmeLio.Core.WEBEngine.Versions.SiteIterator
         }
 
         /// <summary>
-        /// Runs on a fetch thread: the page goes to the processor, its links on the site are
-        /// queued, and the last page to finish completes the scan
+        /// Runs on a fetch thread: a page still on the site after redirects goes to the processor,
+        /// its links on the site are queued, and the last page to finish completes the scan
         /// </summary>
         private void PageFetched(ITracker tracker, string strName)
         {
@@ -150,7 +150,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.SiteIterator
             lock (_objSync)
             {
                 _lstFetches.Remove(tracker);
-                if (resultPage != null && !_bCancelled)
+                if (resultPage != null && !_bCancelled && IsOnSite(resultPage.ResponseURL))
                 {
                     _linkProcessor.ProcessPage(resultPage, strName);
                     _intPagesDone++;

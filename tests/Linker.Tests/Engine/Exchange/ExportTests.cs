@@ -88,6 +88,12 @@ namespace Linker.Tests.Engine.Exchange
                     AsyncExchangeShared.StartImportExtract(new[] { strFile }, null, ImportSource.File, cb)).Links;
                 Assert.Equal(("Alpha", "Work", "red"), (links["https://example.com/a"].Name, links["https://example.com/a"].Folders.Single(), links["https://example.com/a"].Tags.Single()));
                 Assert.Equal("Work/Deep", links["https://example.com/b"].Folders.Single());
+
+                // So does the XML of a folder, its folders nested.
+                File.WriteAllText(strFile = Path.ChangeExtension(strFile, ".xml"), Export(document, ExportSource.Folder, "Work", null, null, ExportFormat.XML).Output);
+                links = EngineZone.Run<ImportExtractResult>(cb => AsyncExchangeShared.StartImportExtract(new[] { strFile }, null, ImportSource.File, cb)).Links;
+                Assert.Equal(("Alpha", "Work", "red"), (links["https://example.com/a"].Name, links["https://example.com/a"].Folders.Single(), links["https://example.com/a"].Tags.Single()));
+                Assert.Equal(Path.Combine("Work", "Deep"), links["https://example.com/b"].Folders.Single());
             }
         }
 
@@ -97,15 +103,15 @@ namespace Linker.Tests.Engine.Exchange
             string strFile = Path.Combine(ExchangeFixture.NewFolder(), "selection.lnkxch");
             using (LinkerDocument document = MakeDocument())
             {
-                ExportResult result = Export(document, ExportSource.Selection, null, new[] { "https://example.com/a", "https://example.com/b" }, strFile, ExportFormat.Linker);
-                Assert.Equal("0 folders and 2 links exported", result.Message);
+                ExportResult result = Export(document, ExportSource.Selection, null, new[] { "https://example.com/a", "https://example.com/b", "https://example.com/c" }, strFile, ExportFormat.Linker);
+                Assert.Equal("0 folders and 3 links exported", result.Message);
                 Assert.True(string.IsNullOrEmpty(result.Output));
             }
 
             // As the exchange import dialog opens a file given on the command line.
             LinkExCollection links = EngineZone.Run<ImportExtractResult>(cb =>
                 AsyncExchangeShared.StartImportExtract(new[] { strFile }, null, ImportSource.File, cb)).Links;
-            Assert.Equal(2, links.Count);
+            Assert.Equal(3, links.Count);
             using (LinkerDocument document = ExchangeFixture.NewDocument("red"))
             {
                 EngineZone.Run<ImportUpdateResult>(cb => document.AsyncUpdate.StartImportUpdate(new ReadOnlySet<LinkEx>(links, true), string.Empty, null, cb));
@@ -115,7 +121,7 @@ namespace Linker.Tests.Engine.Exchange
                 Assert.Equal("Desc A", linkA.MetaData.GetValue(MetaID.PageDescription, string.Empty));
                 LinkEx linkB = ExchangeFixture.Stored(document, "https://example.com/b");
                 Assert.Equal(("Beta", "Work/Deep"), (linkB.Name, linkB.Folders.Single()));
-                Assert.Null(ExchangeFixture.Stored(document, "https://example.com/c"));
+                Assert.Equal(("Gamma", 0), (ExchangeFixture.Stored(document, "https://example.com/c").Name, ExchangeFixture.Stored(document, "https://example.com/c").Folders.Count));
 
                 // Importing again updates the links: the note is appended to.
                 EngineZone.Run<ImportUpdateResult>(cb => document.AsyncUpdate.StartImportUpdate(new ReadOnlySet<LinkEx>(links, true), string.Empty, null, cb));

@@ -85,7 +85,8 @@ namespace Linker.Engine.Exchange.Export.TargetEx
 
       WriteEntry(MetaID.PageNote, lnkExport.MetaData.GetValue(MetaID.PageNote, string.Empty));
 
-      _xmlWrite.WriteEndElement();
+      // A full end tag even with no details: the import skips self-closing elements.
+      _xmlWrite.WriteFullEndElement();
 
       // Call base
       base.OnExportLink(lnkExport);

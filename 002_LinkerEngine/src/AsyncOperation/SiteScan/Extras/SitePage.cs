@@ -7,7 +7,8 @@ namespace Linker.Engine.AsyncOperation.SiteScan.Extras
     {
         #region enum Status
         /// <summary>
-        /// How a scanned page stands against the document's links.
+        /// How a scanned page answered: there, not found (404), failed; Masked is not set by the
+        /// scan.
         /// </summary>
         public enum Status
         {
@@ -17,5 +18,19 @@ namespace Linker.Engine.AsyncOperation.SiteScan.Extras
             Masked
         }
         #endregion
+
+        #region Properties
+        /// <summary>
+        /// The address that answered.
+        /// </summary>
+        public string URL { get; set; }
+
+        /// <summary>
+        /// The text the page was first linked with.
+        /// </summary>
+        public string Name { get; set; }
+
+        public Status PageStatus { get; set; }
+        #endregion Properties
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using WelmeLio.Core.Architecture.AsyncWorker.ActionState;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.WEB.Common;
 using WelmeLio.Core.WEB.Common.MIMETypes;
@@ -37,6 +38,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.SiteIterator
         private int _intPagesDone;
         private volatile bool _bCancelled;
         private volatile bool _bCompleted;
+        private long _lngLastChange = DateTime.UtcNow.Ticks;
 
         #endregion
 
@@ -101,6 +103,43 @@ namespace WelmeLio.Core.WEBEngine.Versions.SiteIterator
             }
         }
 
+        /// <summary>
+        /// Where the scan stands
+        /// </summary>
+        public Status Status
+        {
+            get
+            {
+                if (_bCancelled)
+                    return Status.Cancelled;
+                return _bCompleted ? Status.Completed : Status.Running;
+            }
+        }
+
+        /// <summary>
+        /// When the last page was done (UTC)
+        /// </summary>
+        public DateTime? LastChange
+        {
+            get { return new DateTime(Interlocked.Read(ref _lngLastChange), DateTimeKind.Utc); }
+        }
+
+        /// <summary>
+        /// Pages scanned so far
+        /// </summary>
+        public int TaskPosition
+        {
+            get { return _intPagesDone; }
+        }
+
+        /// <summary>
+        /// The most pages the scan takes
+        /// </summary>
+        public int TaskSize
+        {
+            get { return _intPageLimit; }
+        }
+
         public string GetStatusMessage()
         {
             return (_bCompleted ? "Scanned " : "Scanning ") + _strHost + ": " + _intPagesDone + " pages";
@@ -154,6 +193,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.SiteIterator
                 {
                     _linkProcessor.ProcessPage(resultPage, strName);
                     _intPagesDone++;
+                    Interlocked.Exchange(ref _lngLastChange, DateTime.UtcNow.Ticks);
                 }
             }
 

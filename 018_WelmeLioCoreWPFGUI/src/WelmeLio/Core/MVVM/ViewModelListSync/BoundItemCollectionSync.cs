@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WelmeLio.Core.Collections.Interfaces;
+using WelmeLio.Core.Data.Model.Interfaces.StorageList;
 using WelmeLio.Core.MVVM.ViewModel.BoundTypesSync;
 using WelmeLio.Core.MVVM.ViewModel.Events;
 using WelmeLio.Core.MVVM.ViewModelList;
@@ -12,7 +13,7 @@ namespace WelmeLio.Core.MVVM.ViewModelListSync
   /// A bound list of keyed models, matched by key and kept in step with storage (Load, Update,
   /// Remove, RemoveNot, Clear: the members of the storage side's IListCollectionSync).
   /// </summary>
-  public class BoundItemCollectionSync<TKey, T, TItem> : BoundItemCollection<T, TItem>
+  public class BoundItemCollectionSync<TKey, T, TItem> : BoundItemCollection<T, TItem>, IListCollectionSync<TKey, T>
     where T : IIdenifiable<TKey>
     where TItem : ItemSelectSync<TKey, T>
   {

@@ -28,6 +28,26 @@ namespace WelmeLio.Core.Settings
         private string _strOwnName;
         #endregion
 
+        #region Properties
+        /// <summary>
+        /// The value at the path as text (null when not set); setting it stores the value's
+        /// invariant text, adding the nodes on the way.
+        /// </summary>
+        public object this[string strPath]
+        {
+            get { return GetValue<string>(strPath, null); }
+            set
+            {
+                string strName;
+                Setting setting = _Resolve(strPath, true, out strName);
+                string strValue = value == null ? null
+                    : value as string ?? TypeDescriptor.GetConverter(value.GetType()).ConvertToInvariantString(value);
+                lock (setting._objSync)
+                    setting._dictValues[strName] = strValue;
+            }
+        }
+        #endregion
+
         #region Methods
         /// <summary>
         /// The node at the path, added with the nodes on the way when missing.

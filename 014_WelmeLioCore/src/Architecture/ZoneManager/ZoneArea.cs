@@ -34,5 +34,17 @@ namespace WelmeLio.Core.Architecture.ZoneManager
         }
 
         #endregion
+
+        #region Protected
+
+        /// <summary>
+        /// The zone this one lies in
+        /// </summary>
+        protected override ZoneBase ParentZone
+        {
+            get { return _zbParent; }
+        }
+
+        #endregion
     }
 }

@@ -31,5 +31,46 @@ namespace WelmeLio.Core.Architecture.ZoneManager
         }
 
         #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Hands the message to this zone's handlers and, while none deals with it, to the zones
+        /// this one lies in; true when one did
+        /// </summary>
+        public bool SendOneBubble<T>(object sender, T message)
+        {
+            if (_mmMediator.SendOne(sender, message))
+                return true;
+            ZoneBase zbParent = ParentZone;
+            return zbParent != null && zbParent.SendOneBubble(sender, message);
+        }
+
+        /// <summary>
+        /// Hands the message to every handler of this zone and of the zones this one lies in; true
+        /// when any dealt with it
+        /// </summary>
+        public bool SendAllBubble<T>(object sender, T message)
+        {
+            bool bHandled = _mmMediator.SendAll(sender, message);
+            ZoneBase zbParent = ParentZone;
+            if (zbParent != null)
+                bHandled |= zbParent.SendAllBubble(sender, message);
+            return bHandled;
+        }
+
+        #endregion
+
+        #region Protected
+
+        /// <summary>
+        /// The zone this one lies in; null for the outermost
+        /// </summary>
+        protected virtual ZoneBase ParentZone
+        {
+            get { return null; }
+        }
+
+        #endregion
     }
 }

@@ -21,6 +21,16 @@ namespace WelmeLio.Core.ActionUndoStructure
             _actionUndoBroker = actionUndoBroker;
         }
 
+        #region Properties
+        /// <summary>
+        /// The action last done (the one Undo replays next), or null when none is done.
+        /// </summary>
+        public IActionUndo Marker
+        {
+            get { return _intPosition > 0 ? _lstActions[_intPosition - 1] : null; }
+        }
+        #endregion
+
         #region Methods
         /// <summary>
         /// Records a change; changes undone before it can no longer be redone. When the saved

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 
 namespace WelmeLio.Core.Common
@@ -57,6 +58,17 @@ namespace WelmeLio.Core.Common
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Raises PropertyChanged for the property the expression reads, e.g. () => Title
+        /// </summary>
+        protected void RaisePropertyChanged<T>(Expression<Func<T>> exprProperty)
+        {
+            MemberExpression exprMember = exprProperty.Body as MemberExpression;
+            if (exprMember == null)
+                throw new ArgumentException("The expression reads a property", nameof(exprProperty));
+            RaisePropertyChanged(exprMember.Member.Name);
         }
 
         #endregion

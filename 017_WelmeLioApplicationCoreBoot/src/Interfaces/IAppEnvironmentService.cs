@@ -31,5 +31,10 @@ namespace WelmeLio.ApplicationCore.Boot.Interfaces
         /// The addresses of the online places the application talks to
         /// </summary>
         OnlineLocale OnlineLocale { get; }
+
+        /// <summary>
+        /// Gives the memory freed by a large change (a document closed or loaded) back in the background
+        /// </summary>
+        void StartMemoryCleanup();
     }
 }

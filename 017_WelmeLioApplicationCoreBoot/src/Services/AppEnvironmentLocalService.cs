@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Runtime;
+using System.Threading;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.Core.Architecture.ZoneManager;
 
@@ -64,6 +66,18 @@ namespace WelmeLio.ApplicationCore.Boot.Services
         public string MakeApplicationSubDirectory(string strName)
         {
             return Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, strName)).FullName;
+        }
+
+        /// <summary>
+        /// Gives the memory freed by a large change back in the background: a full, compacting collection
+        /// </summary>
+        public void StartMemoryCleanup()
+        {
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                GCSettings.LargeObjectHeapCompactionMode = GCLargeObjectHeapCompactionMode.CompactOnce;
+                GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced, true, true);
+            });
         }
 
         /// <summary>

@@ -181,6 +181,14 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
             get { lock (_objSync) return _dtLastChange; }
         }
 
+        /// <summary>
+        /// Milliseconds since the last change
+        /// </summary>
+        public int Age
+        {
+            get { return (int)Math.Min(int.MaxValue, (DateTime.UtcNow - LastChange.GetValueOrDefault(DateTime.UtcNow)).TotalMilliseconds); }
+        }
+
         public int TaskPosition
         {
             get { lock (_objSync) return _intPosition; }

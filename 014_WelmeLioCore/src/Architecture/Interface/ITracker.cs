@@ -45,6 +45,11 @@ namespace WelmeLio.Core.Architecture.Interface
         DateTime? LastChange { get; }
 
         /// <summary>
+        /// Milliseconds since the job's state or progress last changed
+        /// </summary>
+        int Age { get; }
+
+        /// <summary>
         /// Steps done so far
         /// </summary>
         int TaskPosition { get; }

@@ -13,6 +13,11 @@ namespace WelmeLio.ApplicationCore.Boot.Interfaces
         Setting UserSettings { get; }
 
         /// <summary>
+        /// The application's settings on this machine
+        /// </summary>
+        Setting AppSettings { get; }
+
+        /// <summary>
         /// Keeps the user's settings for the next run
         /// </summary>
         void SaveSettings();

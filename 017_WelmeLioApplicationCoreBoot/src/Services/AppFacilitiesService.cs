@@ -7,7 +7,7 @@ using WelmeLio.Core.Settings;
 namespace WelmeLio.ApplicationCore.Boot.Services
 {
     /// <summary>
-    /// The application's facilities: the user settings, read from the settings file in the user
+    /// The application's facilities: the user and application settings, read from their files in the user
     /// data folder on first use and written back by SaveSettings
     /// </summary>
     public class AppFacilitiesService : IAppFacilitiesService
@@ -15,9 +15,11 @@ namespace WelmeLio.ApplicationCore.Boot.Services
         #region Fields
 
         private const string SETTINGS_FILE = "UserSettings.json";
+        private const string APP_SETTINGS_FILE = "AppSettings.json";
 
         private readonly object _objLock = new object();
         private Setting _settingUser;
+        private Setting _settingApp;
 
         #endregion
 
@@ -33,8 +35,24 @@ namespace WelmeLio.ApplicationCore.Boot.Services
                 lock (_objLock)
                 {
                     if (_settingUser == null)
-                        _settingUser = LoadSettings();
+                        _settingUser = LoadSettings(SETTINGS_FILE);
                     return _settingUser;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The settings of the application on this machine, kept beside the user settings
+        /// </summary>
+        public Setting AppSettings
+        {
+            get
+            {
+                lock (_objLock)
+                {
+                    if (_settingApp == null)
+                        _settingApp = LoadSettings(APP_SETTINGS_FILE);
+                    return _settingApp;
                 }
             }
         }
@@ -44,17 +62,16 @@ namespace WelmeLio.ApplicationCore.Boot.Services
         #region Methods
 
         /// <summary>
-        /// Writes the user settings to the settings file
+        /// Writes the user and application settings to their files
         /// </summary>
         public void SaveSettings()
         {
             Setting settingUser = UserSettings;
-            string strPath = SettingsFilePath;
-            string strTemp = strPath + ".tmp";
+            Setting settingApp = AppSettings;
             lock (_objLock)
             {
-                File.WriteAllText(strTemp, JsonConvert.SerializeObject(settingUser, Formatting.Indented));
-                File.Move(strTemp, strPath, true);
+                WriteSettings(SETTINGS_FILE, settingUser);
+                WriteSettings(APP_SETTINGS_FILE, settingApp);
             }
         }
 
@@ -62,14 +79,22 @@ namespace WelmeLio.ApplicationCore.Boot.Services
 
         #region Private
 
-        private static string SettingsFilePath
+        private static string SettingsFilePath(string strFileName)
         {
-            get { return Path.Combine(ZoneApplication.Current.Services.Locate<IAppEnvironmentService>().UserDataPath, SETTINGS_FILE); }
+            return Path.Combine(ZoneApplication.Current.Services.Locate<IAppEnvironmentService>().UserDataPath, strFileName);
         }
 
-        private static Setting LoadSettings()
+        private static void WriteSettings(string strFileName, Setting setting)
         {
-            string strPath = SettingsFilePath;
+            string strPath = SettingsFilePath(strFileName);
+            string strTemp = strPath + ".tmp";
+            File.WriteAllText(strTemp, JsonConvert.SerializeObject(setting, Formatting.Indented));
+            File.Move(strTemp, strPath, true);
+        }
+
+        private static Setting LoadSettings(string strFileName)
+        {
+            string strPath = SettingsFilePath(strFileName);
             if (!File.Exists(strPath))
                 return new Setting();
             try

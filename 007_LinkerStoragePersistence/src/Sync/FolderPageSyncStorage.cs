@@ -67,7 +67,7 @@ namespace Linker.Storage.Persistence.Sync
                     {
                         folderPage.FolderID, folderPage.PageID, dateChange,
                         dateDeleted = folderPage.Deleted ? dateChange : (DateTime?)null,
-                        serverVersion = ToDb(folderPage.ServerVersion)
+                        serverVersion = folderPage.Deleted ? null : ToDb(folderPage.ServerVersion)
                     };
                     DTOMacro.Execute(scopeInstance, (intClientVersion == null)
                         ? "INSERT INTO FolderPage (FolderID, PageID, DateCreated, DateModified, DateDeleted, ServerVersion, ClientVersion) " +

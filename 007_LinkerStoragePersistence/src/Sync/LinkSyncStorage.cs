@@ -76,8 +76,8 @@ namespace Linker.Storage.Persistence.Sync
                     };
                     if (link.Deleted)
                     {
-                        // A delete carries no path: only the page is marked deleted
-                        DTOMacro.Execute(scopeInstance, "UPDATE Page SET DateModified = @dateChange, DateDeleted = @dateDeleted, ServerVersion = @serverVersion WHERE ID = @Page_ID AND SiteID = @Site_ID", param);
+                        // A delete carries no path: the page is only marked deleted, and leaves the server's version count
+                        DTOMacro.Execute(scopeInstance, "UPDATE Page SET DateModified = @dateChange, DateDeleted = @dateDeleted, ServerVersion = NULL WHERE ID = @Page_ID AND SiteID = @Site_ID", param);
                         continue;
                     }
                     int? intSiteVersion = DTOMacro.FetchSingle<int?>(scopeInstance, "SELECT ClientVersion FROM Site WHERE ID = @Site_ID", param);

@@ -1,17 +1,23 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Linker.Engine.AsyncOperation.OnlineSync.Constant;
 using Linker.Engine.Document;
 using Linker.Engine.Services;
+using Linker.Online.Mapper.Passive.Serializer;
 using Linker.Online.Model.Shared.Update;
+using Linker.Online.Model.Sync.Passive.Common;
+using Linker.Online.Model.Sync.Passive.Entity;
 using Linker.Online.Service;
 using Linker.Storage.Contract.Constant;
 using Linker.Storage.Contract.Model;
 using Linker.Tests.Online;
 using WelmeLio.Core.Architecture.ZoneManager;
+using WelmeLio.Core.IO.SyncStore.Contract.Model;
+using WelmeLio.Core.IO.SyncStore.Engine;
 using Xunit;
 
 namespace Linker.Tests.Engine.Sync
@@ -57,6 +63,24 @@ namespace Linker.Tests.Engine.Sync
             return $"{link.Page.Name}|{strFolders}|{strTags}|{document.OpenLinkStorage().FetchNote(link)?.Note}";
         }
 
+        /// <summary>
+        /// The highest version among the bucket's links and folder pages, deletes included
+        /// </summary>
+        private static async Task<ulong?> BucketMaxVersion(string strEndpoint, Guid bucketID)
+        {
+            using WebLynxSecureClient client = WebLynxSecureClient.Open(strEndpoint, ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token.Identity);
+            FileAcessor<LinkKey, LinkData> linkAccessor = new(new LinkSerilaizerV2());
+            FileAcessor<LocationKey, FolderPageData> folderPageAccessor = new(new FolderPageSerilaizerV2());
+            using MemoryStream links = new(), folderPages = new(), noLinks = new(), noFolderPages = new();
+            linkAccessor.WriteChanges(noLinks, Enumerable.Empty<EntityReference<LinkKey, LinkData>>());
+            folderPageAccessor.WriteChanges(noFolderPages, Enumerable.Empty<EntityReference<LocationKey, FolderPageData>>());
+            noLinks.Position = noFolderPages.Position = 0;
+            (await client.SynchronisationPassive.LinksSyncChanged(bucketID, noLinks, 0)).CopyTo(links);
+            (await client.SynchronisationPassive.FolderPagesSyncChanged(bucketID, noFolderPages, 0)).CopyTo(folderPages);
+            links.Position = folderPages.Position = 0;
+            return Math.Max(linkAccessor.QueryVersionSpan(links, true).MaxVersion ?? 0, folderPageAccessor.QueryVersionSpan(folderPages, true).MaxVersion ?? 0);
+        }
+
         [Fact]
         public async Task LinksFoldersTagsAndNotesReachASecondDocumentAndChangesComeBack()
         {
@@ -93,6 +117,11 @@ namespace Linker.Tests.Engine.Sync
             second.LinkSyncManager.UpdateSyncEntities(SyncEntity.All);
             WaitFor(first, () => first.OpenLinkStorage().FetchCount() == 1 && Describe(first, "http://example.com/a") == "A renamed|Reading|red|done",
                 () => "the change did not reach the first document: " + Describe(first, "http://example.com/a"));
+
+            // both settle: a delete pulled back is not pushed again, so the bucket's versions stop rising
+            ulong? ulngSettled = await BucketMaxVersion(host.Endpoint, bucketID);
+            Thread.Sleep(3000);
+            Assert.Equal(ulngSettled, await BucketMaxVersion(host.Endpoint, bucketID));
         }
     }
 }

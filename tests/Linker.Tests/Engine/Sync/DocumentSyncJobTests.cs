@@ -122,6 +122,17 @@ namespace Linker.Tests.Engine.Sync
             ulong? ulngSettled = await BucketMaxVersion(host.Endpoint, bucketID);
             Thread.Sleep(3000);
             Assert.Equal(ulngSettled, await BucketMaxVersion(host.Endpoint, bucketID));
+
+            // the bucket is gone: the service's error reply stops the sync and the change stays waiting to be pushed
+            using (WebLynxSecureClient client = WebLynxSecureClient.Open(host.Endpoint, ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token.Identity))
+                await client.Buckets.BucketDelete(bucketID);
+            linkA = first.OpenLinkStorage().OpenLink("http://example.com/a");
+            linkA.Page.Name = "A offline";
+            first.OpenLinkStorage().SaveLink(linkA);
+            first.LinkSyncManager.UpdateSyncEntities(SyncEntity.Link);
+            WaitFor(first, () => first.LinkSyncManager.State == ManagerState.InitializingFail, () => "the error reply did not stop the sync: " + first.LinkSyncManager.State);
+            using (var sync = first.LinkerStorage.CreateSync())
+                Assert.Contains("A offline", sync.LinkStorage.SyncPushFetch(500).Select(l => l.Page_Name));
         }
     }
 }

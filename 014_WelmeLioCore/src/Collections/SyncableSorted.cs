@@ -102,6 +102,20 @@ namespace WelmeLio.Core.Collections
         }
 
         /// <summary>
+        /// Inserts each item not already held; returns how many were added.
+        /// </summary>
+        public int Add(IEnumerable<T> enumItems)
+        {
+            int intAdded = 0;
+            foreach (T item in enumItems)
+            {
+                if (Add(item))
+                    intAdded++;
+            }
+            return intAdded;
+        }
+
+        /// <summary>
         /// Removes the item at a position, reporting the removal first.
         /// </summary>
         public void RemoveAt(int intIndex)

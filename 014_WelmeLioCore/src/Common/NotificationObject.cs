@@ -37,6 +37,21 @@ namespace WelmeLio.Core.Common
         }
 
         /// <summary>
+        /// Sets the field and raises PropertyChanged for the property the expression reads when the
+        /// value differs; returns whether it changed
+        /// </summary>
+        protected bool SetAndNotify<T>(ref T field, T value, Expression<Func<T>> exprProperty)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+            {
+                return false;
+            }
+            field = value;
+            RaisePropertyChanged(exprProperty);
+            return true;
+        }
+
+        /// <summary>
         /// As SetAndNotify, but first hands the property name and old value to fnChanging
         /// </summary>
         protected bool SetAndNotifyChanging<T>(ref T field, T value, string propertyName, Action<string, object> fnChanging)

@@ -167,6 +167,28 @@ namespace WelmeLio.Core.Settings
             lock (setting._objSync)
                 setting._dictValues[strName] = strValue;
         }
+
+        /// <summary>
+        /// Sets the value at the path; actChanged runs when the stored text changed.
+        /// </summary>
+        public void SetValue<T>(string strPath, T tValue, Action actChanged)
+        {
+            string strName;
+            Setting setting = _Resolve(strPath, true, out strName);
+            string strValue = tValue == null ? null
+                : tValue is string strText ? strText
+                : TypeDescriptor.GetConverter(typeof(T)).ConvertToInvariantString(tValue);
+
+            bool bChanged;
+            lock (setting._objSync)
+            {
+                string strOld;
+                bChanged = !setting._dictValues.TryGetValue(strName, out strOld) || strOld != strValue;
+                setting._dictValues[strName] = strValue;
+            }
+            if (bChanged)
+                actChanged?.Invoke();
+        }
         #endregion
 
         #region Private

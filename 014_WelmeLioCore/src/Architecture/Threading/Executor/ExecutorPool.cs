@@ -47,6 +47,22 @@ namespace WelmeLio.Core.Architecture.Threading.Executor
         /// <summary>
         /// Threads that may still be started.
         /// </summary>
+        /// <summary>
+        /// Threads running now (as UsedThreads)
+        /// </summary>
+        public int Count
+        {
+            get { lock (_objSync) return _lstRunning.Count; }
+        }
+
+        /// <summary>
+        /// The running thread at a position, in the order the threads started
+        /// </summary>
+        public ExecutorThread this[int intIndex]
+        {
+            get { lock (_objSync) return _lstRunning[intIndex]; }
+        }
+
         public int AvailableThreads
         {
             get { lock (_objSync) return Math.Max(0, _intRequiredThreads - _lstRunning.Count); }
@@ -120,14 +136,20 @@ namespace WelmeLio.Core.Architecture.Threading.Executor
         /// <summary>
         /// The executor a task runs on.
         /// </summary>
-        private class ExecutorThread : ITaskExecutor
+        /// <summary>
+        /// One running thread of the pool and the task it runs
+        /// </summary>
+        public class ExecutorThread : ITaskExecutor
         {
             internal ExecutorThread(TTask task)
             {
                 CurrentTask = task;
             }
 
-            internal TTask CurrentTask { get; }
+            /// <summary>
+            /// The task the thread runs
+            /// </summary>
+            public TTask CurrentTask { get; }
         }
     }
 }

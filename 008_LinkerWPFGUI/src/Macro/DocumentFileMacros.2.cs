@@ -1,7 +1,6 @@
 using System;
 
 
-using WelmeLio.Core.Architecture.Boot.RegionRouting;
 
 using Linker.WPFGUI.WindowViewModel.Main;
 using WelmeLio.Core.WPFGUI.Interfaces;

@@ -10,8 +10,6 @@ using WelmeLio.Core.Architecture.Logging.Extentions;
 using WelmeLio.Core.IO;
 using WelmeLio.Core.Architecture.Threading;
 using WelmeLio.Core.Architecture.ZoneManager;
-using WelmeLio.Core.Architecture.ZoneManager.Attributes;
-using WelmeLio.Core.Architecture.ZoneManager.Enum;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Common;
 using WelmeLio.Core.WPFGUI.Common;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Linker.Storage.Contract.Model;
-using WelmeLio.Core.Text.Helper;
 using Linker.WPFGUI.Model.Interface;
 using Linker.Engine.Shared;
 

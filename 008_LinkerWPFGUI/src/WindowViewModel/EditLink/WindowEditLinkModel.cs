@@ -34,7 +34,6 @@ using Linker.Engine.Model;
 using Linker.Storage.Contract.Interface.Storage.ListView;
 
 using WelmeLio.Core.WEB.Extensions;
-using WelmeLio.Core.Text.Helper;
 
 using Linker.Engine.Helper;
 using Linker.WPFGUI.ComponentViewModel;

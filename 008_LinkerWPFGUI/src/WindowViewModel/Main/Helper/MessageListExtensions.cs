@@ -13,7 +13,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.Helper
         /// </summary>
         /// <param name="trackerCollection">The message collection.</param>
         /// <param name="intOldAge">The maximum old age to consider for removing the message object (in inc milliseconds).</param>
-        public static bool PurgeOldMessages(this SyncableIndexed<MessageModel> trackerCollection, int intOldAge) {
+        public static bool PurgeOldMessages(this SyncableIndexedNotify<MessageModel> trackerCollection, int intOldAge) {
             var changed = false;
             // The index advances only when no item was removed, so no element is skipped.
             for (var i = 0; i < trackerCollection.Count;) {

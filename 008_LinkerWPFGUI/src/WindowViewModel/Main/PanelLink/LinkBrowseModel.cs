@@ -640,7 +640,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
             {
                 // Page acquisition goes through the application-wide resource service, not the
                 // open document.
-                ILinkerResourceService source = ZoneManager.ZoneApplication.Current.Services.Locate<ILinkerResourceService>();
+                ILinkerResourceService source = ZoneApplication.Current.Services.Locate<ILinkerResourceService>();
                 _bReprocess = false;
 
                 _trackerLoadPage = source.AquisitionManager.FetchDisplayPage(strURL, AsyncFetchPageComplete);

@@ -11,7 +11,6 @@ using Linker.WPFGUI.WindowViewModel.AutoFile;
 using Linker.WPFGUI.WindowViewModel.AutoFile.Params;
 using Linker.WPFGUI.WindowViewModel.Main.Model;
 using Linker.WPFGUI.WindowViewModel.Main.PanelLink.Shared;
-using WelmeLio.Core.Architecture.Dispatch;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.MVVM.Helper;

@@ -66,7 +66,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
 		#endregion
 
 		#region Constructor
-		public LinkTagsModel(ZoneManager.ZoneArea zoneAreaParent)
+		public LinkTagsModel(WelmeLio.Core.Architecture.ZoneManager.ZoneArea zoneAreaParent)
 			: base(zoneAreaParent)
 			{
 			_viewTags = new CheckTagsCollection();
@@ -1199,7 +1199,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
 			//
 			//	Send the message.  We will look for the result.
 			//
-			ZoneManager.ZoneApplication.Current.Mediator.SendOne(this, msg);
+			WelmeLio.Core.Architecture.ZoneManager.ZoneApplication.Current.Mediator.SendOne(this, msg);
 			if (msg.Proceed)
 				{
 				//

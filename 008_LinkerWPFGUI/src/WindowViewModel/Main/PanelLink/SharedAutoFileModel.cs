@@ -20,7 +20,6 @@ using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Collections;
-using WelmeLio.Core.IO.Areas.ManageFiles.Model;
 using WelmeLio.Core.IO.WPFGUI.Areas.ManageFiles.Model;
 using WelmeLio.Core.MVVM.Extensions;
 using WelmeLio.Core.MVVM.Helper;

@@ -102,7 +102,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
 
         #region Constructor, Destructor
 
-        public CenterLinkListModel(ZoneManager.ZoneArea zoneAreaParent)
+        public CenterLinkListModel(ZoneArea zoneAreaParent)
             : base(zoneAreaParent)
         {
             _expandDescription = true;

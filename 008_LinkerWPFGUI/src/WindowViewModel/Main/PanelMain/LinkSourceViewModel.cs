@@ -13,7 +13,6 @@ using Linker.WPFGUI.WindowViewModel.Shared;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Data.Model.Interfaces.StorageList;
-using WelmeLio.Core.Events;
 using WelmeLio.Core.MVVM;
 using WelmeLio.Core.MVVM.Extensions;
 using WelmeLio.Core.MVVM.Helper;

@@ -42,9 +42,9 @@ namespace WelmeLio.Core.MVVM.ViewModelListSync.Embellisher
     public int CheckedCount => this.Count(item => item.IsChecked == true);
 
     /// <summary>
-    /// Ticks the models that match and clears the others.
+    /// Sets each model's tick from the function: ticked, cleared, or undecided (null).
     /// </summary>
-    public void SetCheckedItems(Func<T, bool> funcCheck)
+    public void SetCheckedItems(Func<T, bool?> funcCheck)
     {
       foreach (TItem item in this.ToList())
         item.IsChecked = funcCheck(item.Model);

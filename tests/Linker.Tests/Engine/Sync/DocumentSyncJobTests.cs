@@ -71,14 +71,18 @@ namespace Linker.Tests.Engine.Sync
             using WebLynxSecureClient client = WebLynxSecureClient.Open(strEndpoint, ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token.Identity);
             FileAcessor<LinkKey, LinkData> linkAccessor = new(new LinkSerilaizerV2());
             FileAcessor<LocationKey, FolderPageData> folderPageAccessor = new(new FolderPageSerilaizerV2());
-            using MemoryStream links = new(), folderPages = new(), noLinks = new(), noFolderPages = new();
+            FileAcessor<Guid, TagData> tagAccessor = new(new TagSerilaizerV2());
+            using MemoryStream links = new(), folderPages = new(), tags = new(), noLinks = new(), noFolderPages = new(), noTags = new();
             linkAccessor.WriteChanges(noLinks, Enumerable.Empty<EntityReference<LinkKey, LinkData>>());
             folderPageAccessor.WriteChanges(noFolderPages, Enumerable.Empty<EntityReference<LocationKey, FolderPageData>>());
-            noLinks.Position = noFolderPages.Position = 0;
+            tagAccessor.WriteChanges(noTags, Enumerable.Empty<EntityReference<Guid, TagData>>());
+            noLinks.Position = noFolderPages.Position = noTags.Position = 0;
             (await client.SynchronisationPassive.LinksSyncChanged(bucketID, noLinks, 0)).CopyTo(links);
             (await client.SynchronisationPassive.FolderPagesSyncChanged(bucketID, noFolderPages, 0)).CopyTo(folderPages);
-            links.Position = folderPages.Position = 0;
-            return Math.Max(linkAccessor.QueryVersionSpan(links, true).MaxVersion ?? 0, folderPageAccessor.QueryVersionSpan(folderPages, true).MaxVersion ?? 0);
+            (await client.SynchronisationPassive.TagsSyncChanged(bucketID, noTags, 0)).CopyTo(tags);
+            links.Position = folderPages.Position = tags.Position = 0;
+            return Math.Max(Math.Max(linkAccessor.QueryVersionSpan(links, true).MaxVersion ?? 0, folderPageAccessor.QueryVersionSpan(folderPages, true).MaxVersion ?? 0),
+                tagAccessor.QueryVersionSpan(tags, true).MaxVersion ?? 0);
         }
 
         [Fact]
@@ -94,6 +98,7 @@ namespace Linker.Tests.Engine.Sync
             using LinkerDocument first = DocumentMacros.CreateDocument(strFirst);
             Folder reading = first.LinkerStorage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Reading"));
             Tag red = first.LinkerStorage.TagStorage.AddItem(Tag.Create("red", 1));
+            Tag blue = first.LinkerStorage.TagStorage.AddItem(Tag.Create("blue", 2));
             Document.DocumentJobTests.AddLink(first, "http://example.com/a", "A");
             Document.DocumentJobTests.AddLink(first, "http://example.com/b", "B");
             LinkEdit linkA = first.OpenLinkStorage().OpenLink("http://example.com/a");
@@ -114,8 +119,9 @@ namespace Linker.Tests.Engine.Sync
             second.OpenLinkStorage().SaveLink(linkSecond);
             second.OpenLinkStorage().UpdateNote(linkSecond, "done");
             second.OpenLinkStorage().DeleteLink(second.OpenLinkStorage().OpenLink("http://example.com/b"));
+            second.LinkerStorage.TagStorage.DeleteItem(second.LinkerStorage.TagStorage.GetItem(blue.ID));
             second.LinkSyncManager.UpdateSyncEntities(SyncEntity.All);
-            WaitFor(first, () => first.OpenLinkStorage().FetchCount() == 1 && Describe(first, "http://example.com/a") == "A renamed|Reading|red|done",
+            WaitFor(first, () => first.OpenLinkStorage().FetchCount() == 1 && !first.LinkerStorage.TagStorage.FetchAll().Any(t => t.ID == blue.ID) && Describe(first, "http://example.com/a") == "A renamed|Reading|red|done",
                 () => "the change did not reach the first document: " + Describe(first, "http://example.com/a"));
 
             // both settle: a delete pulled back is not pushed again, so the bucket's versions stop rising

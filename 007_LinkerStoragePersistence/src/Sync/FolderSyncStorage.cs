@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Linker.Storage.Contract.Interface.Sync.Relation;
 using Linker.Storage.Contract.Model.Sync;
 using Linker.Storage.Persistence.Model.Table;
@@ -12,7 +11,7 @@ namespace Linker.Storage.Persistence.Sync
     /// <summary>
     /// Sync of the Folder table. Pulled rows never overwrite a row with a change waiting for push
     /// </summary>
-    public class FolderSyncStorage : SyncStorageBase, IFolderStorage
+    public class FolderSyncStorage : GuidSyncStorageBase, IFolderStorage
     {
         internal FolderSyncStorage(IScopeConnection scopeConnection)
             : base(scopeConnection, FolderTable.TableName)
@@ -29,30 +28,6 @@ namespace Linker.Storage.Persistence.Sync
                 return DTOMacro.FetchAll<FolderSync>(scopeInstance,
                     "SELECT ID, ParentID, Name, Depth, (DateDeleted IS NOT NULL) AS Deleted, ServerVersion FROM Folder " +
                     "WHERE ClientVersion > 0 ORDER BY Depth, DateModified LIMIT @quantity", new { quantity });
-            }
-        }
-
-        /// <summary>
-        /// Marks the pushed rows as in step (ClientVersion 0)
-        /// </summary>
-        public void SyncPushComplete(IEnumerable<Guid> enumFolderIDs)
-        {
-            using (IScopeInstance scopeInstance = Connection.EnterUpdate())
-            {
-                DTOMacro.Execute(scopeInstance, "UPDATE Folder SET ClientVersion = 0 WHERE ID IN @ids", new { ids = enumFolderIDs.ToList() });
-            }
-        }
-
-        /// <summary>
-        /// Deletes the rows the server deleted, unless they have a change waiting for push
-        /// </summary>
-        public void SyncPullDelete(IEnumerable<Guid> enumFolderIDs)
-        {
-            using (IScopeInstance scopeInstance = Connection.EnterUpdate())
-            {
-                DTOMacro.Execute(scopeInstance,
-                    "UPDATE Folder SET DateDeleted = @dateChange, DateModified = @dateChange WHERE ID IN @ids AND DateDeleted IS NULL AND ClientVersion = 0",
-                    new { dateChange = DateTime.Now, ids = enumFolderIDs.ToList() });
             }
         }
 

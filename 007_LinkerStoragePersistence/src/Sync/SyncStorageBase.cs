@@ -35,6 +35,8 @@ namespace Linker.Storage.Persistence.Sync
 
         protected IScopeConnection Connection => _scopeConnection;
 
+        protected string TableName => _strTableName;
+
         #endregion
 
         #region Methods

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Linker.Storage.Contract.Interface.Sync.Relation;
 using Linker.Storage.Contract.Model.Sync;
 using Linker.Storage.Persistence.Model.Table;
@@ -12,7 +11,7 @@ namespace Linker.Storage.Persistence.Sync
     /// <summary>
     /// Sync of the Tag table. Pulled rows never overwrite a row with a change waiting for push
     /// </summary>
-    public class TagSyncStorage : SyncStorageBase, ITagStorage
+    public class TagSyncStorage : GuidSyncStorageBase, ITagStorage
     {
         internal TagSyncStorage(IScopeConnection scopeConnection)
             : base(scopeConnection, TagTable.TableName)
@@ -29,30 +28,6 @@ namespace Linker.Storage.Persistence.Sync
                 return DTOMacro.FetchAll<TagSync>(scopeInstance,
                     "SELECT ID, Name, DisplayColor, (DateDeleted IS NOT NULL) AS Deleted, ServerVersion FROM Tag " +
                     "WHERE ClientVersion > 0 ORDER BY DateModified LIMIT @quantity", new { quantity });
-            }
-        }
-
-        /// <summary>
-        /// Marks the pushed rows as in step (ClientVersion 0)
-        /// </summary>
-        public void SyncPushComplete(IEnumerable<Guid> enumTagIDs)
-        {
-            using (IScopeInstance scopeInstance = Connection.EnterUpdate())
-            {
-                DTOMacro.Execute(scopeInstance, "UPDATE Tag SET ClientVersion = 0 WHERE ID IN @ids", new { ids = enumTagIDs.ToList() });
-            }
-        }
-
-        /// <summary>
-        /// Deletes the rows the server deleted, unless they have a change waiting for push
-        /// </summary>
-        public void SyncPullDelete(IEnumerable<Guid> enumTagIDs)
-        {
-            using (IScopeInstance scopeInstance = Connection.EnterUpdate())
-            {
-                DTOMacro.Execute(scopeInstance,
-                    "UPDATE Tag SET DateDeleted = @dateChange, DateModified = @dateChange WHERE ID IN @ids AND DateDeleted IS NULL AND ClientVersion = 0",
-                    new { dateChange = DateTime.Now, ids = enumTagIDs.ToList() });
             }
         }
 

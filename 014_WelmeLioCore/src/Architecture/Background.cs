@@ -11,8 +11,9 @@ namespace WelmeLio.Core.Architecture
     /// <summary>
     /// A background processor: one worker thread that runs the jobs started on it one after
     /// the other, in start order. Each job's completion callback is posted to the
-    /// SynchronizationContext of the thread that started it, or run on the worker thread when
-    /// that thread had none.
+    /// SynchronizationContext of the thread that started it, or, when that thread had none, to
+    /// the one of the thread that created the processor (the window's thread); it runs on the
+    /// worker thread only when neither had one.
     /// </summary>
     public class Background : IDisposable
     {
@@ -24,6 +25,7 @@ namespace WelmeLio.Core.Architecture
         private readonly Queue<Action> _queueJobs = new Queue<Action>();
         private readonly List<IMonitor> _lstActive = new List<IMonitor>();
         private readonly Thread _threadWorker;
+        private readonly SynchronizationContext _syncContextOwner = SynchronizationContext.Current;
         private bool _bDisposed;
         private int _intRunning;
         #endregion
@@ -106,7 +108,7 @@ namespace WelmeLio.Core.Architecture
             where TAction : IAsynAction<TParam, TResult>, new()
         {
             Monitor<TParam, TResult> monitor = new Monitor<TParam, TResult>(tParam);
-            SynchronizationContext syncContext = SynchronizationContext.Current;
+            SynchronizationContext syncContext = SynchronizationContext.Current ?? _syncContextOwner;
 
             lock (_objSync)
             {

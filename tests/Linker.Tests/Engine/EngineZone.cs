@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using Linker.Engine.Document;
 using Linker.Engine.Document.FileCache;
 using Linker.Engine.Services;
@@ -88,8 +89,18 @@ namespace Linker.Tests.Engine
             }
         }
 
-        private static WindowContext StartOnWindow()
+        /// <summary>
+        /// Makes the calling thread the window's thread, as the thread that opens the documents
+        /// </summary>
+        public static void StartOnWindow()
         {
+            GetWindow();
+        }
+
+        private static WindowContext GetWindow()
+        {
+            if (SynchronizationContext.Current is WindowContext contextHeld)
+                return contextHeld;
             WindowContext context = new WindowContext();
             SynchronizationContext.SetSynchronizationContext(context);
             return context;
@@ -101,7 +112,7 @@ namespace Linker.Tests.Engine
         /// </summary>
         public static T Run<T>(Func<Action<ITracker<T>>, ITracker<T>> funcStart)
         {
-            WindowContext context = StartOnWindow();
+            WindowContext context = GetWindow();
             ITracker<T> finished = null;
             funcStart(tracker => finished = tracker);
             context.RunUntil(() => finished != null);
@@ -112,17 +123,22 @@ namespace Linker.Tests.Engine
         }
 
         /// <summary>
-        /// Counts the document's links as the window does on opening; the count decides LargeStart
+        /// Counts the document's links as the window does on opening (or, bFromWorker, from its
+        /// task-complete handler on a worker); the count decides LargeStart and arrives on the window
         /// </summary>
-        public static int? FetchCount(LinkerDocument document)
+        public static int? FetchCount(LinkerDocument document, bool bFromWorker = false)
         {
-            WindowContext context = StartOnWindow();
-            bool bCounted = false;
-            EventHandler handler = (s, e) => bCounted = true;
+            WindowContext context = GetWindow();
+            int intCountedOn = 0;
+            EventHandler handler = (s, e) => intCountedOn = Environment.CurrentManagedThreadId;
             document.LinkCountChanged += handler;
-            document.StartFetchLinkCount();
-            context.RunUntil(() => bCounted);
+            if (bFromWorker)
+                Task.Run(document.StartFetchLinkCount).Wait();
+            else
+                document.StartFetchLinkCount();
+            context.RunUntil(() => intCountedOn != 0);
             document.LinkCountChanged -= handler;
+            Assert.Equal(Environment.CurrentManagedThreadId, intCountedOn);
             return document.LinkCount;
         }
     }

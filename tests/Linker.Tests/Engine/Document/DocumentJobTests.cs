@@ -80,6 +80,17 @@ namespace Linker.Tests.Engine.Document
         }
 
         [Fact]
+        public void LinkCount_AskedForByTheTaskCompleteHandler_ArrivesOnTheWindowAfterEachAdd()
+        {
+            EngineZone.StartOnWindow();
+            using LinkerDocument document = DocumentMacros.CreateDocument(EngineZone.NewPath());
+            AddLink(document, "http://example.com/a", "A");
+            Assert.Equal(1, EngineZone.FetchCount(document, true));
+            AddLink(document, "http://example.com/b", "B");
+            Assert.Equal(2, EngineZone.FetchCount(document, true));
+        }
+
+        [Fact]
         public void CachedCopyLeftByACrash_IsFoundAndRestored()
         {
             string strPath = EngineZone.NewPath("crashed.linker");

@@ -88,7 +88,7 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
     /// <summary>
     /// Path of the node below the top node ("a/b").
     /// </summary>
-    public string LeafPath => GetPath(false, false);
+    public string LeafPath => GetPath(true, false);
 
     /// <summary>
     /// Depth below the top node (0 for the top node).
@@ -146,20 +146,20 @@ namespace WelmeLio.Core.MVVM.ViewModelTreeSync
 
     #region Public Functions
     /// <summary>
-    /// The names from the top node down to this one, joined by "/"; with a leading "/" when
-    /// bLeadingSeparator, and the top node's own name when bIncludeRoot.
+    /// The names from the top node down to the node holding this one (the container's path),
+    /// joined by "/"; down to this node itself when bIncludeSelf, and with the top node's own
+    /// name when bIncludeRoot.
     /// </summary>
-    public string GetPath(bool bLeadingSeparator = false, bool bIncludeRoot = false)
+    public string GetPath(bool bIncludeSelf = false, bool bIncludeRoot = false)
     {
       List<string> lstNames = new List<string>();
-      for (BoundTreeLeafSync<TKey, T> leaf = this; leaf != null; leaf = leaf.Parent)
+      for (BoundTreeLeafSync<TKey, T> leaf = bIncludeSelf ? this : _leafParent; leaf != null; leaf = leaf.Parent)
       {
         if (leaf.Parent != null || bIncludeRoot)
           lstNames.Insert(0, leaf.Name);
       }
 
-      string strPath = string.Join(PATH_SEPARATOR, lstNames);
-      return bLeadingSeparator ? PATH_SEPARATOR + strPath : strPath;
+      return string.Join(PATH_SEPARATOR, lstNames);
     }
 
     /// <summary>

@@ -1,6 +1,8 @@
+using System;
 using System.IO;
 using Newtonsoft.Json;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
+using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Settings;
 
@@ -8,9 +10,9 @@ namespace WelmeLio.ApplicationCore.Boot.Services
 {
     /// <summary>
     /// The application's facilities: the user and application settings, read from their files in the user
-    /// data folder on first use and written back by SaveSettings
+    /// data folder on first use and written back by SaveSettings, and when the application closes
     /// </summary>
-    public class AppFacilitiesService : IAppFacilitiesService
+    public class AppFacilitiesService : IAppFacilitiesService, IScopeApplication
     {
         #region Fields
 
@@ -73,6 +75,26 @@ namespace WelmeLio.ApplicationCore.Boot.Services
                 WriteSettings(SETTINGS_FILE, settingUser);
                 WriteSettings(APP_SETTINGS_FILE, settingApp);
             }
+        }
+
+        #endregion
+
+        #region IScopeApplication
+
+        void IScopeApplication.InitialiseApplication()
+        {
+        }
+
+        void IScopeApplication.StartApplication()
+        {
+        }
+
+        /// <summary>
+        /// What the session wrote into the settings is kept for the next start
+        /// </summary>
+        void IScopeApplication.CloseApplication(Exception expError)
+        {
+            SaveSettings();
         }
 
         #endregion

@@ -107,6 +107,10 @@ namespace WelmeLio.ApplicationCore.WPF.Services
         windowOwner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
       if (windowOwner != null && windowOwner != window)
         window.Owner = windowOwner;
+      // A window shown with an owner has its zone inside the owner's, so its messages bubble up
+      // to the owner.
+      if (modelOwner is BaseWindowViewModel modelOwnerWindow && model is BaseWindowViewModel modelWindow)
+        modelWindow.AreaZone.Parent = modelOwnerWindow.AreaZone;
 
       window.Activated += View_Activated;
       window.Closed += View_Closed;

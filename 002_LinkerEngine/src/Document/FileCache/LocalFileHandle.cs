@@ -29,6 +29,8 @@ namespace Linker.Engine.Document.FileCache
     private String _cacheFileName;
     private Boolean? _cacheFileGood;
     private String _metaFileName;
+    // Held while the document is open, so another instance neither offers nor clears its copy.
+    private FileStream _fileStreamMeta;
 
     public LocalFileHandle(String strFileName)
     {
@@ -137,6 +139,7 @@ namespace Linker.Engine.Document.FileCache
 
       _metaFileName = Path.ChangeExtension(_cacheFileName, ".meta");
       File.WriteAllText(_metaFileName, _originalFileName);
+      _fileStreamMeta = new FileStream(_metaFileName, FileMode.Open, FileAccess.Read, FileShare.None);
 
       return _cacheFileName;
     }
@@ -157,6 +160,7 @@ namespace Linker.Engine.Document.FileCache
 
       // The meta file is written last, so recovery only finds cache files whose copy has finished.
       File.WriteAllText(_metaFileName, _originalFileName);
+      _fileStreamMeta = new FileStream(_metaFileName, FileMode.Open, FileAccess.Read, FileShare.None);
 
       return _cacheFileName;
     }
@@ -342,6 +346,9 @@ namespace Linker.Engine.Document.FileCache
 
     private void _RemoveFiles()
     {
+      _fileStreamMeta?.Close();
+      _fileStreamMeta = null;
+
       try
       {
         if (!String.IsNullOrEmpty(_cacheFileName) && File.Exists(_cacheFileName))

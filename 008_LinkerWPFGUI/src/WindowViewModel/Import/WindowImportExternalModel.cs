@@ -864,6 +864,8 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
       private void UpdatePathType() {
          switch (_importSource) {
             case ImportSource.WebPage:
+               _pathType = ExchangeProcessor.GetImportPathType(_importSource, _strWebPage);
+               break;
             case ImportSource.File:
                _pathType = ExchangeProcessor.GetImportPathType(_importSource, _strFilePath);
                break;

@@ -7,7 +7,7 @@ namespace WelmeLio.Core.Architecture.ZoneManager
     {
         #region Fields
 
-        private readonly ZoneBase _zbParent;
+        private ZoneBase _zbParent;
 
         #endregion
 
@@ -26,11 +26,12 @@ namespace WelmeLio.Core.Architecture.ZoneManager
         #region Properties
 
         /// <summary>
-        /// The zone this one lies in
+        /// The zone this one lies in (a window's zone is set inside its owner's)
         /// </summary>
         public ZoneBase Parent
         {
             get { return _zbParent; }
+            set { _zbParent = value; }
         }
 
         #endregion

@@ -1,6 +1,7 @@
 using System.IO;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Services;
+using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
 using Xunit;
 
@@ -10,13 +11,15 @@ namespace Linker.Tests.Engine.Boot
     public class UserSettingsJobTests
     {
         [Fact]
-        public void SavedSettingsAreReadByTheNextRun()
+        public void SettingsWrittenDuringASession_AreSavedAtCloseAndReadByTheNextRun()
         {
             IAppEnvironmentService environment = EngineZone.EnvironmentService;
             IAppFacilitiesService facilities = ZoneApplication.Current.Services.Locate<IAppFacilitiesService>();
             facilities.UserSettings.SetValue("Sync/UserName", "ann@example.org");
             facilities.UserSettings.SetValue("OnlineLocale/SYNC_API", "http://127.0.0.1:5080/");
-            facilities.SaveSettings();
+            // the program's close tells its services, as BootStrapBase.CloseApplication does
+            foreach (IScopeApplication scope in ZoneApplication.Current.Services.FindAll<IScopeApplication>())
+                scope.CloseApplication(null);
 
             Assert.True(File.Exists(Path.Combine(environment.UserDataPath, "UserSettings.json")));
             AppFacilitiesService nextRun = new AppFacilitiesService();

@@ -91,7 +91,7 @@ namespace Linker.Tests.Engine.Document
         }
 
         [Fact]
-        public void CachedCopyLeftByACrash_IsFoundAndRestored()
+        public void CachedCopy_OfAnOpenDocumentIsKept_OneLeftByACrashIsFoundAndRestored()
         {
             string strPath = EngineZone.NewPath("crashed.linker");
             using (LinkerDocument document = DocumentMacros.CreateDocument(strPath))
@@ -103,9 +103,12 @@ namespace Linker.Tests.Engine.Document
             using (LinkerDocument document = DocumentMacros.OpenDocument(strPath))
             {
                 AddLink(document, "http://example.com/kept", "Kept");
+                // a second start knows nothing of this open document: its copy is neither offered nor cleared
+                Assert.DoesNotContain(LocalFileHandle.FetchExisting(strName => false), o => o.OriginalFileName == strPath);
                 // what a crash leaves: the cached copy and its meta file
-                foreach (string strFile in Directory.GetFiles(LocalFileHandle.CacheDirectory, "crashed-*"))
-                    File.Copy(strFile, Path.Combine(strSaved, Path.GetFileName(strFile)));
+                string strCached = Assert.Single(Directory.GetFiles(LocalFileHandle.CacheDirectory, "crashed-*.cached"));
+                File.Copy(strCached, Path.Combine(strSaved, Path.GetFileName(strCached)));
+                File.WriteAllText(Path.Combine(strSaved, Path.GetFileName(Path.ChangeExtension(strCached, ".meta"))), strPath);
             }
             foreach (string strFile in Directory.GetFiles(strSaved))
                 File.Move(strFile, Path.Combine(LocalFileHandle.CacheDirectory, Path.GetFileName(strFile)));

@@ -31,7 +31,7 @@ namespace Microsoft.Office.Interop.Outlook
                     item = new Mail();
                     break;
                 default:
-                    item = new OtherItem((OlItemType)Type);
+                    item = new OtherItem();
                     break;
             }
             _lstItems.Add(item);

@@ -10,7 +10,6 @@ namespace Microsoft.Office.Interop.Outlook
     {
         olFormatUnspecified = 0,
         olFormatPlain = 1,
-        olFormatHTML = 2,
-        olFormatRichText = 3
+        olFormatHTML = 2
     }
 }

@@ -9,8 +9,6 @@ namespace Microsoft.Office.Interop.Outlook
     public enum OlItemType
     {
         olMailItem = 0,
-        olAppointmentItem = 1,
-        olContactItem = 2,
-        olTaskItem = 3
+        olContactItem = 2
     }
 }

@@ -4,18 +4,12 @@
 namespace Microsoft.Office.Interop.Outlook
 {
     /// <summary>
-    /// An item that is not a mail, such as a contact or an appointment.
+    /// An item that is not a mail, such as a contact.
     /// </summary>
     public class OtherItem
     {
-        internal OtherItem(OlItemType olItemType)
+        internal OtherItem()
         {
-            ItemType = olItemType;
         }
-
-        /// <summary>
-        /// Kind of the item.
-        /// </summary>
-        public OlItemType ItemType { get; }
     }
 }

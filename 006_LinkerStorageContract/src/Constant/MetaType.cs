@@ -9,8 +9,6 @@ namespace Linker.Storage.Contract.Constant
         /// Fact is value 0, so an unassigned MetaType reads as Fact.
         /// </summary>
         Fact,
-        Link,
-        LINK,
-        META
+        Link
     }
 }

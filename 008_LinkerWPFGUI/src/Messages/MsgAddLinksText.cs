@@ -3,7 +3,7 @@ using Linker.Engine.Exchange.Constant;
 namespace Linker.WPFGUI.Messages {
   public class MsgAddLinksText {
     public MsgAddLinksText() {
-      // New messages default to updating online links.
+      // New messages default to reading the text as HTML.
       Disposition = TextDisposition.HTML;
     }
 

@@ -5,8 +5,8 @@ using Dapper;
 namespace WelmeLio.Core.Data.FactorySQLite
 {
     /// <summary>
-    /// Stores Guids as 16-byte blobs, as the provider binds them (also inside expanded IN lists),
-    /// and reads blobs or text back
+    /// Stores Guids as 36-character text, as the provider binds them (also inside expanded IN
+    /// lists), and reads text or blobs back
     /// </summary>
     public class GuidTypeHandler : SqlMapper.TypeHandler<Guid>
     {

@@ -4,7 +4,7 @@ namespace WelmeLio.Core.Data.Persistance
 {
     /// <summary>
     /// Column types by CLR type: integers, booleans and enums as INTEGER, text as VARCHAR(n) or TEXT,
-    /// Guid as GUID (stored as a blob), dates as DATETIME, bytes as BLOB
+    /// Guid as GUID (stored as text), dates as DATETIME, bytes as BLOB
     /// </summary>
     public class SqlTypeConverter : ITypeConverter
     {

@@ -1,4 +1,5 @@
 using System.Linq;
+using Dapper;
 using WelmeLio.Core.Data.Schema.Model;
 
 namespace WelmeLio.Core.Data.Persistance
@@ -29,11 +30,12 @@ namespace WelmeLio.Core.Data.Persistance
         #region Methods
 
         /// <summary>
-        /// A scalar query giving the CREATE statement of the table, or NULL when it does not exist
+        /// A scalar query giving the CREATE statement of the table, or NULL when it does not exist;
+        /// the table name is bound as @name
         /// </summary>
-        public string TableExistsStatement(Table table)
+        public CommandDefinition TableExistsStatement(Table table)
         {
-            return "SELECT sql FROM sqlite_master WHERE type = 'table' AND name = '" + table.Name.Replace("'", "''") + "'";
+            return new CommandDefinition("SELECT sql FROM sqlite_master WHERE type = 'table' AND name = @name", new { name = table.Name });
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace Linker.Tests.Web
                 {
                     ITracker tracker = QueueFetchTask(strURL, objParam, t => evDone.Set(), true);
                     Thread_Start();
-                    Assert.True(evDone.Wait(TimeSpan.FromSeconds(20)));
+                    Assert.True(evDone.Wait(TimeSpan.FromSeconds(45)));
                     return tracker.Result;
                 }
             }
@@ -104,7 +104,7 @@ namespace Linker.Tests.Web
                         response.Close();
                         break;
                     case "/slow":
-                        await Task.Delay(3000);
+                        await Task.Delay(40000);
                         Write(response, "text/html", Encoding.UTF8.GetBytes("late"));
                         break;
                     case "/image":
@@ -175,7 +175,6 @@ namespace Linker.Tests.Web
         {
             Assert.Equal(ResponseStatus.NoResponse, Assert.IsType<ResultError>(_manager.Fetch("http://127.0.0.1:" + FreePort() + "/")).Status);
 
-            _manager.RequestTimeout = TimeSpan.FromMilliseconds(500);
             Assert.Equal(ResponseStatus.TimedOut, Assert.IsType<ResultError>(_manager.Fetch(_strBase + "slow")).Status);
         }
     }

@@ -91,7 +91,7 @@ namespace Linker.Tests.Engine.Check
                     context.Response.StatusCode = 500;
                     return;
                 case "/slow":
-                    await Task.Delay(5000, context.RequestAborted).ContinueWith(_ => { });
+                    await Task.Delay(40000, context.RequestAborted).ContinueWith(_ => { });
                     return;
                 case "/icon.png":
                     context.Response.ContentType = "image/png";

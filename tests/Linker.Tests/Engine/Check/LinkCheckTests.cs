@@ -23,11 +23,11 @@ namespace Linker.Tests.Engine.Check
         /// <summary>
         /// Checks the address by hand, as the link list does, and waits for the stored result
         /// </summary>
-        private static LinkEdit Check(LinkerDocument doc, string strURL)
+        private static LinkEdit Check(LinkerDocument doc, string strURL, int iTimeoutMs = 15000)
         {
             doc.StartServices(false);
             doc.LinkCheckManager.CheckPage(strURL, true, true);
-            return CheckEngine.WaitFor(() => doc.LinkerStorage.LinkEditStorage.OpenLink(strURL), link => link?.PageOnline?.DateLastCheck != null);
+            return CheckEngine.WaitFor(() => doc.LinkerStorage.LinkEditStorage.OpenLink(strURL), link => link?.PageOnline?.DateLastCheck != null, iTimeoutMs);
         }
 
         [Fact]
@@ -88,8 +88,7 @@ namespace Linker.Tests.Engine.Check
         {
             using (LinkerDocument doc = CheckEngine.CreateDocument())
             {
-                doc.LinkCheckManager.RequestTimeout = System.TimeSpan.FromSeconds(1);
-                LinkEdit link = Check(doc, _site.Root + "/slow");
+                LinkEdit link = Check(doc, _site.Root + "/slow", 45000);
 
                 Assert.Equal((OnlineState.TimeOut, OnlineState.TimeOut), (link.SiteOnline.OnlineStatus, link.PageOnline.OnlineStatus));
             }

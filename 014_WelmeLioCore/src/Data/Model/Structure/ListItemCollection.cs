@@ -47,7 +47,6 @@ namespace WelmeLio.Core.Data.Model.Structure
                 _lstItems.Add(item);
             }
             _dictItems[item.ID] = item;
-            OnItemAdded(item);
         }
 
         /// <summary>
@@ -73,7 +72,6 @@ namespace WelmeLio.Core.Data.Model.Structure
             }
             _dictItems.Remove(item.ID);
             _lstItems.Remove(itemOld);
-            OnItemRemoved(itemOld);
             return true;
         }
 
@@ -96,20 +94,6 @@ namespace WelmeLio.Core.Data.Model.Structure
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
-        }
-
-        /// <summary>
-        /// Called after an item is added
-        /// </summary>
-        protected virtual void OnItemAdded(T item)
-        {
-        }
-
-        /// <summary>
-        /// Called after an item is removed
-        /// </summary>
-        protected virtual void OnItemRemoved(T item)
-        {
         }
 
         #endregion

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using WelmeLio.Core.Data.Model.Interfaces.StorageList;
@@ -7,24 +6,15 @@ using WelmeLio.Core.Data.Model.Interfaces.StorageList;
 namespace WelmeLio.Core.Data.Model.Structure
 {
     /// <summary>
-    /// A keyed item collection whose items carry a Name: found and added by name, and watched for
-    /// edits, which OnEntryEdited sorts into changes (raising EntryEdited) or not
+    /// A keyed item collection whose items carry a Name, found by name; CreateItem and OnEntryEdited
+    /// are the hooks its subclasses fill
     /// </summary>
     public abstract class NamedItemCollection<TKey, T> : ListItemCollection<TKey, T>
-        where T : class, IListItem<TKey>, INotifyPropertyChanged
+        where T : class, IListItem<TKey>
     {
         #region Fields
 
         private static readonly PropertyInfo s_propertyName = typeof(T).GetProperty("Name");
-
-        #endregion
-
-        #region Events
-
-        /// <summary>
-        /// Raised when an item's edit counts as a change; the string is the property name
-        /// </summary>
-        public event Action<T, string> EntryEdited;
 
         #endregion
 
@@ -41,20 +31,6 @@ namespace WelmeLio.Core.Data.Model.Structure
         #region Methods
 
         /// <summary>
-        /// The item with this name, created by CreateItem and added when missing
-        /// </summary>
-        public T Add(string strName)
-        {
-            T item = this[strName];
-            if (item == null)
-            {
-                item = CreateItem(strName);
-                Add(item);
-            }
-            return item;
-        }
-
-        /// <summary>
         /// Makes a new item with the name
         /// </summary>
         protected abstract T CreateItem(string strName);
@@ -65,25 +41,6 @@ namespace WelmeLio.Core.Data.Model.Structure
         protected virtual bool OnEntryEdited(T item, string strChangedProperty)
         {
             return true;
-        }
-
-        protected override void OnItemAdded(T item)
-        {
-            item.PropertyChanged += Item_PropertyChanged;
-        }
-
-        protected override void OnItemRemoved(T item)
-        {
-            item.PropertyChanged -= Item_PropertyChanged;
-        }
-
-        private void Item_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            T item = (T)sender;
-            if (OnEntryEdited(item, e.PropertyName))
-            {
-                EntryEdited?.Invoke(item, e.PropertyName);
-            }
         }
 
         #endregion

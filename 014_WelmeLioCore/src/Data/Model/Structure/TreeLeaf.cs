@@ -1,20 +1,13 @@
-using System.Collections.Generic;
 using WelmeLio.Core.Data.Model.Interfaces.StorageTree;
 
 namespace WelmeLio.Core.Data.Model.Structure
 {
     /// <summary>
-    /// A node of an item tree: its item and its child nodes
+    /// A node of an item tree: its item and its parent node
     /// </summary>
     public class TreeLeaf<TKey, T>
         where T : class, ITreeItem<TKey>
     {
-        #region Fields
-
-        private readonly List<TreeLeaf<TKey, T>> _lstChildren = new List<TreeLeaf<TKey, T>>();
-
-        #endregion
-
         #region Constructors
 
         /// <summary>
@@ -64,30 +57,6 @@ namespace WelmeLio.Core.Data.Model.Structure
                 string strParentPath = Parent.LeafPath;
                 return (strParentPath.Length == 0) ? Name : strParentPath + "/" + Name;
             }
-        }
-
-        /// <summary>
-        /// The child nodes
-        /// </summary>
-        public IReadOnlyList<TreeLeaf<TKey, T>> Children => _lstChildren;
-
-        #endregion
-
-        #region Methods
-
-        /// <summary>
-        /// The child node with this name, or null
-        /// </summary>
-        public TreeLeaf<TKey, T> FindChild(string strName)
-        {
-            return _lstChildren.Find(o => o.Name == strName);
-        }
-
-        internal TreeLeaf<TKey, T> AddChild(T item)
-        {
-            var treeLeaf = new TreeLeaf<TKey, T>(this, item);
-            _lstChildren.Add(treeLeaf);
-            return treeLeaf;
         }
 
         #endregion

@@ -3,7 +3,7 @@ using WelmeLio.Core.Data.Model.Interfaces.StorageTree;
 namespace WelmeLio.Core.Data.Model.Structure
 {
     /// <summary>
-    /// The root node of an item tree; named children missing below a node are made by CreateItem
+    /// The root node of an item tree; CreateItem makes new items below a node
     /// </summary>
     public abstract class TreeRoot<TKey, T> : TreeLeaf<TKey, T>
         where T : class, ITreeItem<TKey>
@@ -21,14 +21,6 @@ namespace WelmeLio.Core.Data.Model.Structure
         #endregion
 
         #region Methods
-
-        /// <summary>
-        /// The child of the node with this name, made by CreateItem when missing
-        /// </summary>
-        public TreeLeaf<TKey, T> Add(TreeLeaf<TKey, T> treeLeafParent, string strName)
-        {
-            return treeLeafParent.FindChild(strName) ?? treeLeafParent.AddChild(CreateItem(treeLeafParent, strName));
-        }
 
         /// <summary>
         /// Makes a new item named strName below the parent node

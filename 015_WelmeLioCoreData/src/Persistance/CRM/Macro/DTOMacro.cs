@@ -28,6 +28,14 @@ namespace WelmeLio.Core.Data.Persistance.CRM.Macro
         }
 
         /// <summary>
+        /// The first column of the first row, or default, of a statement that carries its parameters
+        /// </summary>
+        public static T ExecuteScalar<T>(this IScopeInstance scopeInstance, CommandDefinition command)
+        {
+            return scopeInstance.ExecuteScalar<T>(command.CommandText, command.Parameters);
+        }
+
+        /// <summary>
         /// The first row mapped to T, or default
         /// </summary>
         public static T FetchSingle<T>(this IScopeInstance scopeInstance, string strSQL, object param = null)

@@ -36,7 +36,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch
 
         private readonly IResultFactory _resultFactory;
         private readonly MIMETypeFileMap _mimeTypeFileMap;
-        private TimeSpan _timeRequestTimeout = TimeSpan.FromSeconds(30);
+        private readonly TimeSpan _timeRequestTimeout = TimeSpan.FromSeconds(30);
 
         #endregion
 
@@ -65,16 +65,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch
         /// </summary>
         public TimeSpan RequestTimeout
         {
-            get
-            {
-                lock (SyncObject)
-                    return _timeRequestTimeout;
-            }
-            set
-            {
-                lock (SyncObject)
-                    _timeRequestTimeout = value;
-            }
+            get { return _timeRequestTimeout; }
         }
 
         #endregion

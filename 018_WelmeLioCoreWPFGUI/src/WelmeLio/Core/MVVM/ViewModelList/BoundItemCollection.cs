@@ -89,14 +89,6 @@ namespace WelmeLio.Core.MVVM.ViewModelList
     }
 
     /// <summary>
-    /// Whether the model is in the list.
-    /// </summary>
-    public bool Contains(T tModel)
-    {
-      return FindEntry(tModel) != null;
-    }
-
-    /// <summary>
     /// Every model, in list order.
     /// </summary>
     public IEnumerable<T> GetAllItems()

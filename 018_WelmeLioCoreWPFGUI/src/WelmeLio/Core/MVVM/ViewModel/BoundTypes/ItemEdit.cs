@@ -8,7 +8,6 @@ namespace WelmeLio.Core.MVVM.ViewModel.BoundTypes
   {
     #region Data Members
     private bool _bIsEditing = false;
-    private bool _bEditCancelled = false;
     #endregion
 
     #region Constructors
@@ -28,30 +27,15 @@ namespace WelmeLio.Core.MVVM.ViewModel.BoundTypes
       {
         if (_bIsEditing == value)
           return;
-        if (value)
-          _bEditCancelled = false;
         _bIsEditing = value;
         RaisePropertyChanged(nameof(IsEditing));
       }
     }
 
     /// <summary>
-    /// Whether the last edit was cancelled.
+    /// Whether the last edit was cancelled; never, as an edit here only ends by keeping it.
     /// </summary>
-    public bool EditCancelled => _bEditCancelled;
-    #endregion
-
-    #region Public Functions
-    /// <summary>
-    /// Ends the edit, dropping it.
-    /// </summary>
-    public void CancelEdit()
-    {
-      if (!_bIsEditing)
-        return;
-      _bEditCancelled = true;
-      IsEditing = false;
-    }
+    public bool EditCancelled => false;
     #endregion
   }
 }

@@ -47,15 +47,6 @@ namespace WelmeLio.Core.MVVM.ViewModelList.Embellisher
       foreach (TItem item in this.ToList())
         item.IsChecked = funcCheck(item.Model);
     }
-
-    /// <summary>
-    /// Ticks (bCheck) or clears the models that match, leaving the others.
-    /// </summary>
-    public void SetCheckedItems(Func<T, bool> funcMatch, bool bCheck)
-    {
-      foreach (TItem item in this.Where(entry => funcMatch(entry.Model)).ToList())
-        item.IsChecked = bCheck;
-    }
     #endregion
 
     #region Overrides

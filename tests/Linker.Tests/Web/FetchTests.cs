@@ -59,7 +59,7 @@ namespace Linker.Tests.Web
                 {
                     ITracker tracker = QueueFetchTask(strURL, objParam, t => evDone.Set(), true);
                     Thread_Start();
-                    Assert.True(evDone.Wait(TimeSpan.FromSeconds(45)));
+                    Assert.True(evDone.Wait(TimeSpan.FromSeconds(20)));
                     return tracker.Result;
                 }
             }
@@ -102,10 +102,6 @@ namespace Linker.Tests.Web
                     case "/moved":
                         response.Redirect(_strBase + "page");
                         response.Close();
-                        break;
-                    case "/slow":
-                        await Task.Delay(40000);
-                        Write(response, "text/html", Encoding.UTF8.GetBytes("late"));
                         break;
                     case "/image":
                         Write(response, "image/png", new byte[] { 0x89, 0x50, 0x4E, 0x47 });
@@ -171,11 +167,10 @@ namespace Linker.Tests.Web
         }
 
         [Fact]
-        public void ClosedPortAndTimeoutAreReported()
+        public void ClosedPortIsReportedAsNoResponse()
         {
+            // a timeout is reported through the link check's job (LinkCheckTests)
             Assert.Equal(ResponseStatus.NoResponse, Assert.IsType<ResultError>(_manager.Fetch("http://127.0.0.1:" + FreePort() + "/")).Status);
-
-            Assert.Equal(ResponseStatus.TimedOut, Assert.IsType<ResultError>(_manager.Fetch(_strBase + "slow")).Status);
         }
     }
 }

@@ -114,8 +114,8 @@ namespace Linker.Engine.Services
             strIdentityToken = value?.Identity;
             try
             {
-               // Decoding happens outside the lock; a null, empty or undecodable identity token
-               // leaves the stored tokens and user unchanged.
+               // Decoding happens outside the lock; a null, empty or undecodable identity token,
+               // as logout hands back, signs the user out.
                if (string.IsNullOrEmpty(strIdentityToken) == false)
                {
                   identityContext = strIdentityToken.DeTokenize();
@@ -138,6 +138,16 @@ namespace Linker.Engine.Services
                   // The user name always comes from the decoded identity, not from what the caller
                   // supplies.
                   _strUserName = identityContext.ClaimantCode;
+                  this.SaveUserIdentity();
+               }
+            }
+            else
+            {
+               lock (_syncObject)
+               {
+                  this.CheckLoadUserIdentity();
+                  _tokenSet = new TokenSet();
+                  _identityContext = null;
                   this.SaveUserIdentity();
                }
             }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Linker.Engine.AsyncOperation.OnlineSync.Constant;
+using Linker.Engine.Constant;
 using Linker.Engine.Document;
 using Linker.Engine.Services;
 using Linker.Online.Mapper.Passive.Serializer;
@@ -15,6 +16,7 @@ using Linker.Online.Service;
 using Linker.Storage.Contract.Constant;
 using Linker.Storage.Contract.Model;
 using Linker.Tests.Online;
+using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.IO.SyncStore.Contract.Model;
 using WelmeLio.Core.IO.SyncStore.Engine;
@@ -83,6 +85,21 @@ namespace Linker.Tests.Engine.Sync
             links.Position = folderPages.Position = tags.Position = 0;
             return Math.Max(Math.Max(linkAccessor.QueryVersionSpan(links, true).MaxVersion ?? 0, folderPageAccessor.QueryVersionSpan(folderPages, true).MaxVersion ?? 0),
                 tagAccessor.QueryVersionSpan(tags, true).MaxVersion ?? 0);
+        }
+
+        [Fact]
+        public async Task SignOutDropsTheTokensAndTheStoredRefreshToken()
+        {
+            _ = EngineZone.EnvironmentService; // the services as the program registers them
+            await using OnlineServiceHost host = await OnlineServiceHost.StartAsync();
+            ILinkerIdentityService identity = ZoneApplication.Current.Services.Locate<ILinkerIdentityService>();
+            identity.Token = await host.SignUp("ann@example.org");
+            Assert.Equal(IdentityState.Authenticated, identity.State);
+
+            // the login window's logout hands back no tokens, and the main window passes that on
+            identity.Token = null;
+            Assert.Equal((IdentityState.NoUser, null), (identity.State, identity.Token.Identity));
+            Assert.Empty(ZoneApplication.Current.Services.Locate<IAppFacilitiesService>().UserSettings.GetValue("Sync/RefreshToken", string.Empty));
         }
 
         [Fact]

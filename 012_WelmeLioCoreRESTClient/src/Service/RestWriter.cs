@@ -190,10 +190,9 @@ namespace WelmeLio.Core.REST.Client.Service
         /// </summary>
         public async Task DeleteAsync(string url)
         {
-            // Neither the response status nor a send failure is passed through the error processor
-            // here, so a failed DELETE does not raise a mapped exception and transport errors are
-            // not wrapped as TransportException.
-            await _remoteClient.DeleteAsync(url).ConfigureAwait(false);
+            var responseMessage = await _remoteClient.DeleteAsync(url).ConfigureAwait(false);
+
+            await DeserializationUtil.ProcessResponse(responseMessage, _errorProcessor).ConfigureAwait(false);
         }
 
         /// <summary>

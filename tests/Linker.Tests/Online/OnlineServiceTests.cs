@@ -73,6 +73,7 @@ namespace Linker.Tests.Online
             Assert.Equal("bob@example.org", Assert.Single(await ann.Buckets.BucketListShares(added.ID)).Email);
             Bucket shared = Assert.Single(await bob.Buckets.BucketsList());
             Assert.Equal((added.ID, "UPDATE"), (shared.ID, shared.Roles.Single()));
+            await Assert.ThrowsAsync<ServerException>(() => bob.Buckets.BucketDelete(added.ID));
 
             await ann.Buckets.BucketDelete(added.ID);
             Assert.Empty(await ann.Buckets.BucketsList());

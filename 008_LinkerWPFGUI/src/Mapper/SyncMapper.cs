@@ -35,43 +35,41 @@ namespace Linker.WPFGUI.Mapper {
     }
 
     /// <summary>
-    /// Reverse mapping; it is not an exact inverse. For example, Links maps to Links, but Links
-    /// maps back to Links plus SubFolders.
+    /// The entities that the changed elements touch, so the change is queued for sync.
     /// </summary>
     public static SyncEntity ToSyncEntity(this DisplayElements displayElements, Constant.SourceType sourceType) {
       SyncEntity syncEntity = SyncEntity.None;
 
-      if (displayElements.HasFlag(DisplayElements.Links)) {
+      if ((displayElements & (DisplayElements.LinkList | DisplayElements.LinkView)) != 0) {
         syncEntity |= SyncEntity.Link;
       }
-      if (displayElements.HasFlag(DisplayElements.Details)) {
-        syncEntity |= SyncEntity.SelectedLink;
+      if (displayElements.HasFlag(DisplayElements.LinkNotes)) {
+        syncEntity |= SyncEntity.LinkNote;
       }
-      // Which entity the sub-folder area depends on is decided by the current source type. Other
-      // source types add nothing.
-      if (displayElements.HasFlag(DisplayElements.SubFolders)) {
+      // Which placements a change of the link list touches is decided by the current source type.
+      // Other source types add nothing.
+      if (displayElements.HasFlag(DisplayElements.LinkList)) {
         switch (sourceType) {
           case Constant.SourceType.Folder:
-            syncEntity |= SyncEntity.Folder;
+            syncEntity |= SyncEntity.FolderPage;
             break;
           case Constant.SourceType.Tags:
-            syncEntity |= SyncEntity.Tag;
+            syncEntity |= SyncEntity.TagPage;
             break;
           case Constant.SourceType.View:
-            // A view can mix tags, folders and search, so all three are synced.
-            syncEntity |= SyncEntity.Tag | SyncEntity.Folder | SyncEntity.Search;
+            // A view takes a link out of its folders and its tags, so both are synced.
+            syncEntity |= SyncEntity.TagPage | SyncEntity.FolderPage;
             break;
         }
       }
-      if (displayElements.HasFlag(DisplayElements.SearchText)) {
-        syncEntity |= SyncEntity.Search;
+      if ((displayElements & (DisplayElements.Tags | DisplayElements.TagsDefinitions | DisplayElements.LinkNamedTags)) != 0) {
+        syncEntity |= SyncEntity.Tag;
       }
-      if (displayElements.HasFlag(DisplayElements.SelectedTab)) {
-        // The selected tab can show link or tag data, so both are synced.
-        syncEntity |= SyncEntity.SelectedLink | SyncEntity.Tag;
+      if (displayElements.HasFlag(DisplayElements.LinkTags)) {
+        syncEntity |= SyncEntity.TagPage;
       }
-      if (displayElements.HasFlag(DisplayElements.StatusBar)) {
-        syncEntity |= SyncEntity.SourceInformation;
+      if (displayElements.HasFlag(DisplayElements.Folders)) {
+        syncEntity |= SyncEntity.Folder | SyncEntity.FolderPage;
       }
 
       return syncEntity;

@@ -16,7 +16,7 @@ namespace Linker.Storage.Persistence.Sync
     public class LinkNoteSyncStorage : SyncStorageBase, ILinkNoteStorage
     {
         internal LinkNoteSyncStorage(IScopeConnection scopeConnection)
-            : base(scopeConnection, PageNoteTable.TableName)
+            : base(scopeConnection, PageNoteTable.TableName, "Note IS NOT NULL")
         {
         }
 

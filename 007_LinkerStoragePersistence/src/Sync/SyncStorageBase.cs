@@ -18,15 +18,17 @@ namespace Linker.Storage.Persistence.Sync
 
         readonly IScopeConnection _scopeConnection;
         readonly string _strTableName;
+        readonly string _strLiveWhere;
 
         #endregion
 
         #region Constructor
 
-        protected SyncStorageBase(IScopeConnection scopeConnection, string strTableName)
+        protected SyncStorageBase(IScopeConnection scopeConnection, string strTableName, string strLiveWhere = "DateDeleted IS NULL")
         {
             _scopeConnection = scopeConnection;
             _strTableName = strTableName;
+            _strLiveWhere = strLiveWhere;
         }
 
         #endregion
@@ -42,14 +44,15 @@ namespace Linker.Storage.Persistence.Sync
         #region Methods
 
         /// <summary>
-        /// Min, max, count and check (the wrapping sum) of the server versions of the table
+        /// Min, max, count and check (the wrapping sum) of the server versions of the table's live
+        /// rows, as the server counts them
         /// </summary>
         public VersionSync SyncMaxServerVersion()
         {
             using (IScopeInstance scopeInstance = _scopeConnection.EnterUpdate())
             {
                 return MakeVersion(DTOMacro.FetchAll<long>(scopeInstance,
-                    $"SELECT ServerVersion FROM {_strTableName} WHERE ServerVersion IS NOT NULL").Select(o => unchecked((ulong)o)));
+                    $"SELECT ServerVersion FROM {_strTableName} WHERE ServerVersion IS NOT NULL AND {_strLiveWhere}").Select(o => unchecked((ulong)o)));
             }
         }
 

@@ -253,7 +253,7 @@ namespace Linker.Tests.Storage
                                                            new Linker.Storage.Contract.Model.Sync.TagSync() { ID = blue.ID, Name = "Blue", Deleted = true, ServerVersion = 9 } });
                     Assert.Empty(sync.TagStorage.SyncPushFetch(500));
                     var version = sync.TagStorage.SyncMaxServerVersion();
-                    Assert.Equal((7UL, 9UL, 2UL, 16UL), (version.MinServerVersion.Value, version.MaxServerVersion.Value, version.CountServerVersion, version.CheckServerVersion.Value));
+                    Assert.Equal((7UL, 7UL, 1UL, 7UL), (version.MinServerVersion.Value, version.MaxServerVersion.Value, version.CountServerVersion, version.CheckServerVersion.Value));
                 }
             }
         }

@@ -20,7 +20,8 @@ namespace Linker.Storage.Persistence.Sync
         }
 
         /// <summary>
-        /// Up to quantity rows with a change waiting for push, deleted ones marked Deleted
+        /// Up to quantity rows with a change waiting for push, deleted ones marked Deleted; a row
+        /// deleted here that the server still holds (its ServerVersion kept) waits for push too
         /// </summary>
         public IEnumerable<FolderPageSync> SyncPushFetch(int quantity)
         {
@@ -28,7 +29,7 @@ namespace Linker.Storage.Persistence.Sync
             {
                 return DTOMacro.FetchAll<FolderPageSync>(scopeInstance,
                     "SELECT FolderID, PageID, (DateDeleted IS NOT NULL) AS Deleted, ServerVersion FROM FolderPage " +
-                    "WHERE ClientVersion > 0 ORDER BY DateModified LIMIT @quantity", new { quantity });
+                    "WHERE ClientVersion > 0 OR (DateDeleted IS NOT NULL AND ServerVersion IS NOT NULL) ORDER BY DateModified LIMIT @quantity", new { quantity });
             }
         }
 

@@ -15,6 +15,7 @@ using Linker.Online.Model.Sync.Passive.Entity;
 using Linker.Online.Service;
 using Linker.Storage.Contract.Constant;
 using Linker.Storage.Contract.Model;
+using Linker.Storage.Contract.Structure;
 using Linker.Tests.Online;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.Core.Architecture.ZoneManager;
@@ -66,7 +67,7 @@ namespace Linker.Tests.Engine.Sync
         }
 
         /// <summary>
-        /// The highest version among the bucket's links and folder pages, deletes included
+        /// The highest version among the bucket's links, folder pages, tags and tag pages, deletes included
         /// </summary>
         private static async Task<ulong?> BucketMaxVersion(string strEndpoint, Guid bucketID)
         {
@@ -74,17 +75,20 @@ namespace Linker.Tests.Engine.Sync
             FileAcessor<LinkKey, LinkData> linkAccessor = new(new LinkSerilaizerV2());
             FileAcessor<LocationKey, FolderPageData> folderPageAccessor = new(new FolderPageSerilaizerV2());
             FileAcessor<Guid, TagData> tagAccessor = new(new TagSerilaizerV2());
-            using MemoryStream links = new(), folderPages = new(), tags = new(), noLinks = new(), noFolderPages = new(), noTags = new();
+            FileAcessor<LocationKey, TagPageData> tagPageAccessor = new(new TagPageSerilaizerV2());
+            using MemoryStream links = new(), folderPages = new(), tags = new(), tagPages = new(), noLinks = new(), noFolderPages = new(), noTags = new(), noTagPages = new();
             linkAccessor.WriteChanges(noLinks, Enumerable.Empty<EntityReference<LinkKey, LinkData>>());
             folderPageAccessor.WriteChanges(noFolderPages, Enumerable.Empty<EntityReference<LocationKey, FolderPageData>>());
             tagAccessor.WriteChanges(noTags, Enumerable.Empty<EntityReference<Guid, TagData>>());
-            noLinks.Position = noFolderPages.Position = noTags.Position = 0;
+            tagPageAccessor.WriteChanges(noTagPages, Enumerable.Empty<EntityReference<LocationKey, TagPageData>>());
+            noLinks.Position = noFolderPages.Position = noTags.Position = noTagPages.Position = 0;
             (await client.SynchronisationPassive.LinksSyncChanged(bucketID, noLinks, 0)).CopyTo(links);
             (await client.SynchronisationPassive.FolderPagesSyncChanged(bucketID, noFolderPages, 0)).CopyTo(folderPages);
             (await client.SynchronisationPassive.TagsSyncChanged(bucketID, noTags, 0)).CopyTo(tags);
-            links.Position = folderPages.Position = tags.Position = 0;
-            return Math.Max(Math.Max(linkAccessor.QueryVersionSpan(links, true).MaxVersion ?? 0, folderPageAccessor.QueryVersionSpan(folderPages, true).MaxVersion ?? 0),
-                tagAccessor.QueryVersionSpan(tags, true).MaxVersion ?? 0);
+            (await client.SynchronisationPassive.TagPagesSyncChanged(bucketID, noTagPages, 0)).CopyTo(tagPages);
+            links.Position = folderPages.Position = tags.Position = tagPages.Position = 0;
+            return new[] { linkAccessor.QueryVersionSpan(links, true).MaxVersion, folderPageAccessor.QueryVersionSpan(folderPages, true).MaxVersion,
+                tagAccessor.QueryVersionSpan(tags, true).MaxVersion, tagPageAccessor.QueryVersionSpan(tagPages, true).MaxVersion }.Max();
         }
 
         [Fact]
@@ -130,15 +134,18 @@ namespace Linker.Tests.Engine.Sync
             WaitFor(second, () => second.OpenLinkStorage().FetchCount() == 2 && Describe(second, "http://example.com/a") == "A|Reading|red|read later",
                 () => "the second document did not receive the links: " + Describe(second, "http://example.com/a"));
 
-            // a rename, a new note and a delete in the second reach the first
+            // a rename, a new note, a delete from the folder view, a tag taken off and a delete in the second reach the first;
+            // A is left in no folder and with no tag, so no link counts
             LinkEdit linkSecond = second.OpenLinkStorage().OpenLink("http://example.com/a");
             linkSecond.Page.Name = "A renamed";
             second.OpenLinkStorage().SaveLink(linkSecond);
             second.OpenLinkStorage().UpdateNote(linkSecond, "done");
+            second.LinkerStorage.CreateLinkViewUpdateFolder(reading).DeleteLink(new LinkURL("http://example.com/a"));
+            second.LinkerStorage.LinkListTagStorage.ClearTag(new[] { new LinkURL("http://example.com/a") }, red.ID);
             second.OpenLinkStorage().DeleteLink(second.OpenLinkStorage().OpenLink("http://example.com/b"));
             second.LinkerStorage.TagStorage.DeleteItem(second.LinkerStorage.TagStorage.GetItem(blue.ID));
             second.LinkSyncManager.UpdateSyncEntities(SyncEntity.All);
-            WaitFor(first, () => first.OpenLinkStorage().FetchCount() == 1 && !first.LinkerStorage.TagStorage.FetchAll().Any(t => t.ID == blue.ID) && Describe(first, "http://example.com/a") == "A renamed|Reading|red|done",
+            WaitFor(first, () => first.OpenLinkStorage().FetchCount() == 0 && !first.LinkerStorage.TagStorage.FetchAll().Any(t => t.ID == blue.ID) && Describe(first, "http://example.com/a") == "A renamed|||done",
                 () => "the change did not reach the first document: " + Describe(first, "http://example.com/a"));
 
             // both settle: a delete pulled back is not pushed again, so the bucket's versions stop rising

@@ -383,10 +383,14 @@ namespace Linker.Engine.Document
     public void StartFetchLinkCount()
     {
       // Only one count request is in flight at a time, and repeat calls while one is pending are
-      // ignored.
-      if (_trackerCount == null)
+      // ignored. The request is recorded under the lock its completion takes, so the completion
+      // never runs before it is recorded.
+      lock (_syncObject)
       {
-        _trackerCount = _asyncExchangeRead.StartFetchTotalLinkCount(AsyncFetchLinkCountComplete);
+        if (_trackerCount == null)
+        {
+          _trackerCount = _asyncExchangeRead.StartFetchTotalLinkCount(AsyncFetchLinkCountComplete);
+        }
       }
     }
 
@@ -398,10 +402,13 @@ namespace Linker.Engine.Document
     private void AsyncFetchLinkCountComplete(ITracker<FetchTotalLinkCountResult> tracker)
     {
       // Ignores stale completions from a request that is no longer the current one.
-      if (tracker != _trackerCount)
-        return;
+      lock (_syncObject)
+      {
+        if (tracker != _trackerCount)
+          return;
 
-      _trackerCount = null;
+        _trackerCount = null;
+      }
       FetchTotalLinkCountResult result = tracker.Result;
       if (LinkCount != result.LinkCount)
       {

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Linker.Engine.Document;
 using Linker.Engine.Document.FileCache;
+using Linker.Engine.Interfaces;
 using Linker.Engine.Services;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Services;
@@ -123,8 +124,30 @@ namespace Linker.Tests.Engine
         }
 
         /// <summary>
+        /// Joins the document's update jobs as the main window does: a finished job whose result
+        /// changes the number of links asks for a count, from the job's worker
+        /// </summary>
+        public static void JoinCount(LinkerDocument document)
+        {
+            document.AsyncUpdate.Processor.TaskComplete += (s, args) =>
+            {
+                if (args.Tracker.IsSucessful() && args.Tracker.Result is IRefreshResultCount)
+                    document.StartFetchLinkCount();
+            };
+        }
+
+        /// <summary>
+        /// Runs the window until the document's count is intCount
+        /// </summary>
+        public static void WaitCount(LinkerDocument document, int intCount)
+        {
+            GetWindow().RunUntil(() => document.LinkCount == intCount);
+        }
+
+        /// <summary>
         /// Counts the document's links as the window does on opening (or, bFromWorker, from its
-        /// task-complete handler on a worker); the count decides LargeStart and arrives on the window
+        /// task-complete handler on a worker while the window runs on); the count decides LargeStart
+        /// and arrives on the window
         /// </summary>
         public static int? FetchCount(LinkerDocument document, bool bFromWorker = false)
         {
@@ -133,7 +156,7 @@ namespace Linker.Tests.Engine
             EventHandler handler = (s, e) => intCountedOn = Environment.CurrentManagedThreadId;
             document.LinkCountChanged += handler;
             if (bFromWorker)
-                Task.Run(document.StartFetchLinkCount).Wait();
+                Task.Run(document.StartFetchLinkCount);
             else
                 document.StartFetchLinkCount();
             context.RunUntil(() => intCountedOn != 0);

@@ -80,14 +80,15 @@ namespace Linker.Tests.Engine.Document
         }
 
         [Fact]
-        public void LinkCount_AskedForByTheTaskCompleteHandler_ArrivesOnTheWindowAfterEachAdd()
+        public void LinkCount_AskedForByTheTaskCompleteHandler_ArrivesOnTheWindowAfterEachOfManyAdds()
         {
             EngineZone.StartOnWindow();
             using LinkerDocument document = DocumentMacros.CreateDocument(EngineZone.NewPath());
-            AddLink(document, "http://example.com/a", "A");
-            Assert.Equal(1, EngineZone.FetchCount(document, true));
-            AddLink(document, "http://example.com/b", "B");
-            Assert.Equal(2, EngineZone.FetchCount(document, true));
+            for (int intCount = 1; intCount <= 1000; intCount++)
+            {
+                AddLink(document, "http://example.com/" + intCount, "Page " + intCount);
+                Assert.Equal(intCount, EngineZone.FetchCount(document, true));
+            }
         }
 
         [Fact]

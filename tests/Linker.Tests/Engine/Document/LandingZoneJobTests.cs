@@ -87,6 +87,31 @@ namespace Linker.Tests.Engine.Document
         }
 
         [Fact]
+        public void LinksPulledFromTheLandingZone_AreCountedAgain()
+        {
+            EngineZone.StartOnWindow();
+            using LinkerDocument zone = DocumentMacrosLZ.CheckDocument(EngineZone.NewPath("Shared.linker"));
+            DocumentMacrosLZ.LandingZone = zone;
+            try
+            {
+                DocumentJobTests.AddLink(zone, "https://other.example/one", "One");
+                DocumentJobTests.AddLink(zone, "https://other.example/two", "Two");
+                using LinkerDocument document = DocumentMacros.CreateDocument(EngineZone.NewPath());
+                for (int intIndex = 0; intIndex < 5; intIndex++)
+                    DocumentJobTests.AddLink(document, "http://example.com/" + intIndex, "Page " + intIndex);
+                Assert.Equal(5, EngineZone.FetchCount(document));
+                EngineZone.JoinCount(document);
+
+                EngineZone.Run<ConstructLinksPullResult>(done => document.AsyncUpdate.StartConstructLinksPull("Inbox", ZoneLinks(zone).Select(o => new LinkURL(o)), false, done));
+                EngineZone.WaitCount(document, 7);
+            }
+            finally
+            {
+                DocumentMacrosLZ.LandingZone = null;
+            }
+        }
+
+        [Fact]
         public void DamagedLandingZoneFile_IsReplacedByAnEmptyZone()
         {
             string strZone = EngineZone.NewPath("Shared.linker");

@@ -20,7 +20,7 @@ namespace Linker.Engine.Actions.Update.Construct
         public bool Move { get; set; }
     }
 
-    public class ConstructLinksPullResult : Interfaces.IRefreshResult, Interfaces.IMessageResult
+    public class ConstructLinksPullResult : Interfaces.IRefreshResult, Interfaces.IMessageResult, Interfaces.IRefreshResultCount
     {
         public string Message { get; set; }
 

@@ -114,8 +114,9 @@ namespace Linker.Engine.Services
             strIdentityToken = value?.Identity;
             try
             {
-               // Decoding happens outside the lock; a null, empty or undecodable identity token,
-               // as logout hands back, signs the user out.
+               // Decoding happens outside the lock; a null token set leaves the stored tokens and
+               // user unchanged, and a set with an empty or undecodable identity token, as the main
+               // window hands on after a logout, signs the user out.
                if (string.IsNullOrEmpty(strIdentityToken) == false)
                {
                   identityContext = strIdentityToken.DeTokenize();
@@ -141,7 +142,7 @@ namespace Linker.Engine.Services
                   this.SaveUserIdentity();
                }
             }
-            else
+            else if (value != null)
             {
                lock (_syncObject)
                {

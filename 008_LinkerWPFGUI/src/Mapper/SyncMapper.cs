@@ -71,6 +71,19 @@ namespace Linker.WPFGUI.Mapper {
       if (displayElements.HasFlag(DisplayElements.Folders)) {
         syncEntity |= SyncEntity.Folder | SyncEntity.FolderPage;
       }
+      // A link saved whole (the Edit Link window) may have new folders and tags, whatever the
+      // current source.
+      if ((displayElements & DisplayElements.Links) == DisplayElements.Links) {
+        syncEntity |= SyncEntity.FolderPage | SyncEntity.TagPage;
+      }
+      // A placement may name a folder or tag made with it; the other document deletes a placement
+      // whose folder or tag it does not hold, so those are synced too.
+      if (syncEntity.HasFlag(SyncEntity.FolderPage)) {
+        syncEntity |= SyncEntity.Folder;
+      }
+      if (syncEntity.HasFlag(SyncEntity.TagPage)) {
+        syncEntity |= SyncEntity.Tag;
+      }
 
       return syncEntity;
     }

@@ -3,8 +3,8 @@ using WelmeLio.Core.Architecture.ZoneManager;
 namespace WelmeLio.ApplicationCore.WPF.ViewModel
 {
   /// <summary>
-  /// Base of a window's view model: the window gets its own zone area below the application zone,
-  /// which its panels share.
+  /// Base of a window's view model: the window gets its own zone area below the application zone
+  /// (or, for a window shown with an owner, below the owner's zone), which its panels share.
   /// </summary>
   public abstract class BaseWindowViewModel : BaseCoreViewModel, IViewActivation
   {

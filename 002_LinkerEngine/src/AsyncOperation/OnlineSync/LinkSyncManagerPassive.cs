@@ -488,7 +488,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync
                         case "BUCKETREADDENIED":
                         // Any other code is treated like an init failure: a null bucket puts the
                         // manager in InitializingFail, and a null token set is passed to the
-                        // identity service.
+                        // identity service, which leaves the sign-in as it is.
                         default:
                             ((ILinkSyncManagerInt)this).InitialisationComplete(null, null);
                             break;

@@ -1872,10 +1872,11 @@ namespace Linker.WPFGUI.WindowViewModel.Main
             onlineParams.Token = identityService.Token;
 
             // Only a confirmed dialog stores the new token. The sync service is then woken and the
-            // document settings saved.
+            // document settings saved. The dialog hands back no tokens after a logout; they are
+            // passed on as an empty set, which signs the user out, where null would change nothing.
             if (ViewManager.ShowViewInline<WindowOnlineLoginModel>(this, re => { re.Parameters = onlineParams; }) == true)
             {
-                identityService.Token = onlineParams.Token;            
+                identityService.Token = onlineParams.Token ?? new Linker.Online.Model.Authentication.TokenSet();            
                 _linkerDocument.LinkSyncManager.WakeService();
                 _linkerDocument.SaveSettings();
             }

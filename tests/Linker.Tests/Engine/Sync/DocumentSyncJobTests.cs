@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,9 +8,12 @@ using System.Threading.Tasks;
 using Linker.Engine.AsyncOperation.OnlineSync.Constant;
 using Linker.Engine.Constant;
 using Linker.Engine.Document;
+using Linker.Engine.Navigation;
 using Linker.Engine.Services;
 using Linker.Online.Mapper.Passive.Serializer;
+using Linker.Online.Model.Authentication;
 using Linker.Online.Model.Shared.Update;
+using Linker.Online.Model.Shared.User;
 using Linker.Online.Model.Sync.Passive.Common;
 using Linker.Online.Model.Sync.Passive.Entity;
 using Linker.Online.Service;
@@ -17,6 +21,8 @@ using Linker.Storage.Contract.Constant;
 using Linker.Storage.Contract.Model;
 using Linker.Storage.Contract.Structure;
 using Linker.Tests.Online;
+using Linker.WPFGUI.Constant;
+using Linker.WPFGUI.Mapper;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.IO.SyncStore.Contract.Model;
@@ -54,6 +60,18 @@ namespace Linker.Tests.Engine.Sync
             document.LinkSyncManager.BucketID = bucketID;
             document.LinkSyncManager.WakeService();
             document.StartServices(true);
+        }
+
+        /// <summary>
+        /// Waits until the document has synced in full intRounds more times, asked as the window's sync command does
+        /// </summary>
+        private static void SyncRounds(LinkerDocument document, int intRounds)
+        {
+            int intPasses = 0;
+            EventHandler handler = (s, e) => { if (document.LinkSyncManager.State == ManagerState.SyncCleanup) Interlocked.Increment(ref intPasses); };
+            document.LinkSyncManager.StateChanged += handler;
+            WaitFor(document, () => intPasses >= intRounds, () => "the document did not sync again");
+            document.LinkSyncManager.StateChanged -= handler;
         }
 
         private static string Describe(LinkerDocument document, string strURL)
@@ -100,10 +118,73 @@ namespace Linker.Tests.Engine.Sync
             identity.Token = await host.SignUp("ann@example.org");
             Assert.Equal(IdentityState.Authenticated, identity.State);
 
-            // the login window's logout hands back no tokens, and the main window passes that on
-            identity.Token = null;
+            // the login window's logout hands back no tokens, which the main window passes on as an empty set
+            identity.Token = new TokenSet();
             Assert.Equal((IdentityState.NoUser, null), (identity.State, identity.Token.Identity));
             Assert.Empty(ZoneApplication.Current.Services.Locate<IAppFacilitiesService>().UserSettings.GetValue("Sync/RefreshToken", string.Empty));
+        }
+
+        [Fact]
+        public async Task RevokedShare_LeavesTheUserSignedIn_AndSyncResumesOnceItIsRestored()
+        {
+            _ = EngineZone.EnvironmentService; // the services as the program registers them
+            await using OnlineServiceHost host = await OnlineServiceHost.StartAsync();
+            using WebLynxSecureClient owner = WebLynxSecureClient.Open(host.Endpoint, (await host.SignUp("ann@example.org")).Identity);
+            Guid bucketID = (await owner.Buckets.BucketAdd(new BucketUpdate { Name = "Shared" })).ID;
+            ILinkerIdentityService identity = ZoneApplication.Current.Services.Locate<ILinkerIdentityService>();
+            identity.Token = await host.SignUp("bob@example.org");
+
+            // the bucket is not shared with the user: the bucket fetch after the sign-in is refused
+            using LinkerDocument document = DocumentMacros.CreateDocument(EngineZone.NewPath());
+            Document.DocumentJobTests.AddLink(document, "http://example.com/a", "A");
+            StartSync(document, host.Endpoint, bucketID);
+            WaitFor(document, () => document.LinkSyncManager.State == ManagerState.InitializingFail, () => "the refused bucket did not stop the sync: " + document.LinkSyncManager.State);
+            Assert.Equal(IdentityState.Authenticated, identity.State);
+            Assert.NotEmpty(ZoneApplication.Current.Services.Locate<IAppFacilitiesService>().UserSettings.GetValue("Sync/RefreshToken", string.Empty));
+
+            await owner.Buckets.BucketShare(bucketID, new List<LynxUserShare> { new LynxUserShare { Email = "bob@example.org", AllowUpdate = true } });
+            document.LinkSyncManager.WakeService();
+            WaitFor(document, () => document.LinkSyncManager.State == ManagerState.Synchronised, () => "the sync did not resume: " + document.LinkSyncManager.State);
+            using (var sync = document.LinkerStorage.CreateSync())
+                Assert.Empty(sync.LinkStorage.SyncPushFetch(500));
+        }
+
+        [Fact]
+        public async Task FoldersAndTagsMadeInTheEditLinkWindow_ReachTheOtherDocumentWithTheirPlacements()
+        {
+            _ = EngineZone.EnvironmentService; // the services as the program registers them
+            await using OnlineServiceHost host = await OnlineServiceHost.StartAsync();
+            ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token = await host.SignUp("ann@example.org");
+            Guid bucketID;
+            using (WebLynxSecureClient client = WebLynxSecureClient.Open(host.Endpoint, ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token.Identity))
+                bucketID = (await client.Buckets.BucketAdd(new BucketUpdate { Name = "Links" })).ID;
+            using LinkerDocument first = DocumentMacros.CreateDocument(EngineZone.NewPath());
+            Document.DocumentJobTests.AddLink(first, "http://example.com/a", "A");
+            Document.DocumentJobTests.AddLink(first, "http://example.com/b", "B");
+            StartSync(first, host.Endpoint, bucketID);
+            WaitFor(first, () => first.LinkSyncManager.State == ManagerState.Synchronised, () => "the first document did not sync");
+            using LinkerDocument second = DocumentMacros.CreateDocument(EngineZone.NewPath());
+            StartSync(second, host.Endpoint, bucketID);
+            WaitFor(second, () => second.OpenLinkStorage().FetchCount() == 2, () => "the second document did not receive the links");
+
+            // the Edit Link window's save in a folder source and in a tags source, each queuing what its refresh maps to
+            foreach ((string strURL, SourceType sourceType, string strName) in new[] { ("http://example.com/a", SourceType.Folder, "Drafts"), ("http://example.com/b", SourceType.Tags, "Final") })
+            {
+                ContextLink context = new ContextLink(new ContextLocation(first.LinkerStorage), first.OpenLinkStorage().OpenLink(strURL));
+                context.SetFolderPaths(new[] { "Papers/" + strName }, true);
+                // a new tag's colour is drawn from WPF's, which does not run here, so the tag is made first
+                first.LinkerStorage.TagStorage.AddItem(Tag.Create(strName.ToLower(), 1));
+                context.SetTagNames(new[] { strName.ToLower() }, true);
+                context.UpdateLocations();
+                first.LinkSyncManager.UpdateSyncEntities(DisplayElements.Links.ToSyncEntity(sourceType));
+            }
+            string[] astrPlaced = { "A|Drafts|drafts|", "B|Final|final|" };
+            Func<LinkerDocument, string[]> funcPlaced = document => new[] { Describe(document, "http://example.com/a"), Describe(document, "http://example.com/b") };
+            WaitFor(second, () => funcPlaced(second).SequenceEqual(astrPlaced), () => "the placements did not arrive: " + string.Join(", ", funcPlaced(second)));
+            SyncRounds(second, 2);
+            SyncRounds(first, 2);
+            Assert.Equal(astrPlaced, funcPlaced(first));
+            Assert.Equal(astrPlaced, funcPlaced(second));
         }
 
         [Fact]

@@ -74,6 +74,18 @@ namespace Linker.Tests.Engine.Sync
             document.LinkSyncManager.StateChanged -= handler;
         }
 
+        /// <summary>
+        /// Signs a new user in and adds a bucket of theirs
+        /// </summary>
+        private static async Task<Guid> SignInWithBucket(OnlineServiceHost host)
+        {
+            _ = EngineZone.EnvironmentService; // the services as the program registers them
+            ILinkerIdentityService identity = ZoneApplication.Current.Services.Locate<ILinkerIdentityService>();
+            identity.Token = await host.SignUp("ann@example.org");
+            using WebLynxSecureClient client = WebLynxSecureClient.Open(host.Endpoint, identity.Token.Identity);
+            return (await client.Buckets.BucketAdd(new BucketUpdate { Name = "Links" })).ID;
+        }
+
         private static string Describe(LinkerDocument document, string strURL)
         {
             LinkEdit link = document.OpenLinkStorage().OpenLink(strURL);
@@ -152,12 +164,8 @@ namespace Linker.Tests.Engine.Sync
         [Fact]
         public async Task FoldersAndTagsMadeInTheEditLinkWindow_ReachTheOtherDocumentWithTheirPlacements()
         {
-            _ = EngineZone.EnvironmentService; // the services as the program registers them
             await using OnlineServiceHost host = await OnlineServiceHost.StartAsync();
-            ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token = await host.SignUp("ann@example.org");
-            Guid bucketID;
-            using (WebLynxSecureClient client = WebLynxSecureClient.Open(host.Endpoint, ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token.Identity))
-                bucketID = (await client.Buckets.BucketAdd(new BucketUpdate { Name = "Links" })).ID;
+            Guid bucketID = await SignInWithBucket(host);
             using LinkerDocument first = DocumentMacros.CreateDocument(EngineZone.NewPath());
             Document.DocumentJobTests.AddLink(first, "http://example.com/a", "A");
             Document.DocumentJobTests.AddLink(first, "http://example.com/b", "B");
@@ -192,10 +200,7 @@ namespace Linker.Tests.Engine.Sync
         {
             string strFirst = EngineZone.NewPath(), strSecond = EngineZone.NewPath();
             await using OnlineServiceHost host = await OnlineServiceHost.StartAsync();
-            ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token = await host.SignUp("ann@example.org");
-            Guid bucketID;
-            using (WebLynxSecureClient client = WebLynxSecureClient.Open(host.Endpoint, ZoneApplication.Current.Services.Locate<ILinkerIdentityService>().Token.Identity))
-                bucketID = (await client.Buckets.BucketAdd(new BucketUpdate { Name = "Links" })).ID;
+            Guid bucketID = await SignInWithBucket(host);
 
             using LinkerDocument first = DocumentMacros.CreateDocument(strFirst);
             Folder reading = first.LinkerStorage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Reading"));

@@ -1900,9 +1900,11 @@ namespace Linker.WPFGUI.WindowViewModel.Main
             onlineParams.Token = identityService.Token;
             onlineParams.BucketID = _linkerDocument.LinkSyncManager.BucketID;
 
+            // As in ActionShowLogin, a confirmed dialog that hands back no tokens (after a logout, or
+            // a failed refresh or bucket list) passes them on as an empty set, which signs the user out.
             if (ViewManager.ShowViewInline<WindowOnlineBucketModel>(this, re => { re.Parameters = onlineParams; }) == true)
             {
-                identityService.Token = onlineParams.Token;            
+                identityService.Token = onlineParams.Token ?? new Linker.Online.Model.Authentication.TokenSet();            
                 _linkerDocument.LinkSyncManager.BucketID = onlineParams.BucketID;
                 _linkerDocument.LinkSyncManager.WakeService();
                 _linkerDocument.SaveSettings();

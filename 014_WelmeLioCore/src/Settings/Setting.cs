@@ -36,15 +36,7 @@ namespace WelmeLio.Core.Settings
         public object this[string strPath]
         {
             get { return GetValue<string>(strPath, null); }
-            set
-            {
-                string strName;
-                Setting setting = _Resolve(strPath, true, out strName);
-                string strValue = value == null ? null
-                    : value as string ?? TypeDescriptor.GetConverter(value.GetType()).ConvertToInvariantString(value);
-                lock (setting._objSync)
-                    setting._dictValues[strName] = strValue;
-            }
+            set { _Store(strPath, _ToText(value, value?.GetType())); }
         }
         #endregion
 
@@ -158,14 +150,7 @@ namespace WelmeLio.Core.Settings
         /// </summary>
         public void SetValue<T>(string strPath, T tValue)
         {
-            string strName;
-            Setting setting = _Resolve(strPath, true, out strName);
-            string strValue = tValue == null ? null
-                : tValue is string strText ? strText
-                : TypeDescriptor.GetConverter(typeof(T)).ConvertToInvariantString(tValue);
-
-            lock (setting._objSync)
-                setting._dictValues[strName] = strValue;
+            _Store(strPath, _ToText(tValue, typeof(T)));
         }
 
         /// <summary>
@@ -173,25 +158,37 @@ namespace WelmeLio.Core.Settings
         /// </summary>
         public void SetValue<T>(string strPath, T tValue, Action actChanged)
         {
-            string strName;
-            Setting setting = _Resolve(strPath, true, out strName);
-            string strValue = tValue == null ? null
-                : tValue is string strText ? strText
-                : TypeDescriptor.GetConverter(typeof(T)).ConvertToInvariantString(tValue);
-
-            bool bChanged;
-            lock (setting._objSync)
-            {
-                string strOld;
-                bChanged = !setting._dictValues.TryGetValue(strName, out strOld) || strOld != strValue;
-                setting._dictValues[strName] = strValue;
-            }
-            if (bChanged)
+            if (_Store(strPath, _ToText(tValue, typeof(T))))
                 actChanged?.Invoke();
         }
         #endregion
 
         #region Private
+        /// <summary>
+        /// The value's invariant text, converted as typeValue; null for null.
+        /// </summary>
+        private static string _ToText(object oValue, Type typeValue)
+        {
+            return oValue == null ? null
+                : oValue as string ?? TypeDescriptor.GetConverter(typeValue).ConvertToInvariantString(oValue);
+        }
+
+        /// <summary>
+        /// Stores the text at the path, adding the nodes on the way; true when the stored text changed.
+        /// </summary>
+        private bool _Store(string strPath, string strValue)
+        {
+            string strName;
+            Setting setting = _Resolve(strPath, true, out strName);
+            lock (setting._objSync)
+            {
+                string strOld;
+                bool bChanged = !setting._dictValues.TryGetValue(strName, out strOld) || strOld != strValue;
+                setting._dictValues[strName] = strValue;
+                return bChanged;
+            }
+        }
+
         /// <summary>
         /// The node holding the path's last part, which is returned as the value name; null when
         /// a node is missing and bCreate is false.

@@ -157,10 +157,6 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
             }
         }
 
-        /// <summary>
-        /// The template with the status token replaced by the message, followed by the progress
-        /// when a total is known, e.g. "Folder Copy: Copying (3/10)".
-        /// </summary>
         public Status Status
         {
             get
@@ -181,14 +177,6 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
             get { lock (_objSync) return _dtLastChange; }
         }
 
-        /// <summary>
-        /// Milliseconds since the last change
-        /// </summary>
-        public int Age
-        {
-            get { return (int)Math.Min(int.MaxValue, (DateTime.UtcNow - LastChange.GetValueOrDefault(DateTime.UtcNow)).TotalMilliseconds); }
-        }
-
         public int TaskPosition
         {
             get { lock (_objSync) return _intPosition; }
@@ -199,6 +187,10 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
             get { lock (_objSync) return _intTotal; }
         }
 
+        /// <summary>
+        /// The template with the status token replaced by the message, followed by the progress
+        /// when a total is known, e.g. "Folder Copy: Copying (3/10)".
+        /// </summary>
         public string GetStatusMessage()
         {
             lock (_objSync)

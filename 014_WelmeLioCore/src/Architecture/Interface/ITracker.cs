@@ -47,7 +47,10 @@ namespace WelmeLio.Core.Architecture.Interface
         /// <summary>
         /// Milliseconds since the job's state or progress last changed
         /// </summary>
-        int Age { get; }
+        int Age
+        {
+            get { return (int)Math.Min(int.MaxValue, (DateTime.UtcNow - LastChange.GetValueOrDefault(DateTime.UtcNow)).TotalMilliseconds); }
+        }
 
         /// <summary>
         /// Steps done so far

@@ -45,14 +45,11 @@ namespace WelmeLio.Core.Architecture.Threading.Executor
         }
 
         /// <summary>
-        /// Threads that may still be started.
-        /// </summary>
-        /// <summary>
         /// Threads running now (as UsedThreads)
         /// </summary>
         public int Count
         {
-            get { lock (_objSync) return _lstRunning.Count; }
+            get { return UsedThreads; }
         }
 
         /// <summary>
@@ -63,6 +60,9 @@ namespace WelmeLio.Core.Architecture.Threading.Executor
             get { lock (_objSync) return _lstRunning[intIndex]; }
         }
 
+        /// <summary>
+        /// Threads that may still be started.
+        /// </summary>
         public int AvailableThreads
         {
             get { lock (_objSync) return Math.Max(0, _intRequiredThreads - _lstRunning.Count); }
@@ -135,9 +135,6 @@ namespace WelmeLio.Core.Architecture.Threading.Executor
 
         /// <summary>
         /// The executor a task runs on.
-        /// </summary>
-        /// <summary>
-        /// One running thread of the pool and the task it runs
         /// </summary>
         public class ExecutorThread : ITaskExecutor
         {

@@ -134,14 +134,6 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch
         }
 
         /// <summary>
-        /// Milliseconds since the last change
-        /// </summary>
-        public int Age
-        {
-            get { return (int)Math.Min(int.MaxValue, (DateTime.UtcNow - LastChange.GetValueOrDefault(DateTime.UtcNow)).TotalMilliseconds); }
-        }
-
-        /// <summary>
         /// A fetch is one step: 1 once done
         /// </summary>
         public int TaskPosition

@@ -125,14 +125,6 @@ namespace WelmeLio.Core.WEBEngine.Versions.SiteIterator
         }
 
         /// <summary>
-        /// Milliseconds since the last change
-        /// </summary>
-        public int Age
-        {
-            get { return (int)Math.Min(int.MaxValue, (DateTime.UtcNow - LastChange.GetValueOrDefault(DateTime.UtcNow)).TotalMilliseconds); }
-        }
-
-        /// <summary>
         /// Pages scanned so far
         /// </summary>
         public int TaskPosition

@@ -86,6 +86,10 @@ namespace Linker.Engine.Actions.Update.Construct
                 }
             }
 
+            // A cancelled run keeps the captures, as some of their links may not be stored.
+            if (!monitor.Running)
+                filesToDelete.Clear();
+
             foreach (var file in filesToDelete)
             {
                 // A file that cannot be deleted is left in place. Its links could then be imported

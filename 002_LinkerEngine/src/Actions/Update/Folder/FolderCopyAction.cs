@@ -43,6 +43,7 @@ namespace Linker.Engine.Actions.Update.Folder
 
 	internal class FolderCopyAction : IAsynAction<FolderCopyParams, FolderCopyResult>
 	{
+		private Guid _copyRootID;
 		/// <summary>
 		/// Initialise the execution object to ready for monitoring.
 		/// </summary>
@@ -79,6 +80,7 @@ namespace Linker.Engine.Actions.Update.Folder
 				// The second argument makes the navigator create any missing folders along the
 				// destination path.
 				folder.MoveTo(monitor.Parameter.FolderDest + "/" + folderSrc.Name, true);
+				_copyRootID = folder.Location.ID;
 
 				_CopyFolder(monitor, storage, folder, folderSrc);
 
@@ -124,6 +126,9 @@ namespace Linker.Engine.Actions.Update.Folder
 				{
 					if (!monitor.Running)
 						return;
+
+					if (folderSrcChild.ID == _copyRootID)
+						continue;
 
 					// Enter and Exit must pair around the recursion so the navigator's Location is
 					// back at this folder for the next child.

@@ -149,14 +149,17 @@ namespace Linker.Engine.AsyncOperation.OnlineSync
             }
             private set
             {
+                bool changed = false;
                 lock (SyncObject)
                 {
                     if (_managerState != value)
                     {
                         _managerState = value;
-                        OnStateChanged();
+                        changed = true;
                     }
                 }
+                if (changed)
+                    OnStateChanged();
             }
         }
 

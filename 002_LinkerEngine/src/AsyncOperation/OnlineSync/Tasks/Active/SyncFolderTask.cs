@@ -113,9 +113,10 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active {
 						storageVersion = storage.FolderStorage.SyncMaxServerVersion();
 
 						if (!VersionMapperActive.Equals(storageVersion, serverChanges.VersionTotal)) {
-							manager.ReadVersions[Entity] = Math.Min(
+							var minServerVersion = Math.Min(
 							  storageVersion.MinServerVersion ?? 0,
-							  serverChanges.VersionTotal?.MinVersion ?? 0) - 1;
+							  serverChanges.VersionTotal?.MinVersion ?? 0);
+							manager.ReadVersions[Entity] = minServerVersion > 0 ? minServerVersion - 1 : 0;
 
 							storage.FolderStorage.MarkOutsideServerVersion(
 							  serverChanges.VersionTotal?.MinVersion ?? 0,

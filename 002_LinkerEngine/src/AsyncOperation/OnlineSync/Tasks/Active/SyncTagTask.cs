@@ -123,9 +123,9 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active
                             if (!VersionMapperActive.Equals(localMax, changes.VersionTotal))
                             {
                                 // Rewinds to one below the smaller minimum version so that range
-                                // is pulled again, for example 40 and 25 give 24; a zero min wraps
-                                // in unsigned arithmetic.
-                                ulong lastServerVersion = Math.Min(localMax.MinServerVersion ?? 0, changes.VersionTotal?.MinVersion ?? 0) - 1;
+                                // is pulled again, for example 40 and 25 give 24; a zero min gives 0.
+                                ulong minServerVersion = Math.Min(localMax.MinServerVersion ?? 0, changes.VersionTotal?.MinVersion ?? 0);
+                                ulong lastServerVersion = minServerVersion > 0 ? minServerVersion - 1 : 0;
                                 manager.ReadVersions[Entity] = lastServerVersion;
                                 // Flags tags whose server version lies outside the server's
                                 // reported range.

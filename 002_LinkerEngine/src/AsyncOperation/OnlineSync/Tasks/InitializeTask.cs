@@ -55,7 +55,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks
                 {
                     using (var client = new WebLynxSecureClient(syncSchedule.RemoteUrl, tokenSet.Identity))
                     {
-                        bucket = client.Buckets.BucketFetch(syncSchedule.BucketID.GetValueOrDefault()).Result;
+                        bucket = client.Buckets.BucketFetch(syncSchedule.BucketID.GetValueOrDefault()).GetAwaiter().GetResult();
                     }
                 }
                 catch (RemoteAPIException rem)

@@ -27,16 +27,16 @@ namespace Linker.Engine.AutoFile.Rules.UndoAction
             _ruleContainer.MoveItem(_intIndexFrom, _intOffset);
             // After the move the item sits at from plus offset; undoing 2 by 3 leaves from 5 and
             // offset -3, so the next call moves it back.
-            _intOffset = _intIndexFrom - intFromStore;
-            _intIndexFrom = intFromStore;
+            _intIndexFrom = intFromStore + _intOffset;
+            _intOffset = intFromStore - _intIndexFrom;
         }
 
         public void Redo()
         {
             var intFromStore = _intIndexFrom;
             _ruleContainer.MoveItem(_intIndexFrom, _intOffset);
-            _intOffset = _intIndexFrom - intFromStore;
-            _intIndexFrom = intFromStore;
+            _intIndexFrom = intFromStore + _intOffset;
+            _intOffset = intFromStore - _intIndexFrom;
         }
     }
 }

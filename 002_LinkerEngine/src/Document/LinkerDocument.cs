@@ -420,7 +420,7 @@ namespace Linker.Engine.Document
     void _linkSyncManager_StateChanged(Object sender, EventArgs e)
     {
       // Sync counts as active once a bucket is assigned, that is, any non-empty Guid.
-      SyncActive = _linkSyncManager.BucketID != Guid.Empty;
+      SyncActive = _linkSyncManager.BucketID.GetValueOrDefault() != Guid.Empty;
     }
 
     private void _LoadSettings()

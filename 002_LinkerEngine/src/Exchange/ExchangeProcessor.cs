@@ -158,7 +158,7 @@ namespace Linker.Engine.Exchange
                 {
                     // Any extension already given is replaced, so "C:\x\list.txt" with XML gives
                     // "C:\x\list.xml".
-                    strDestLocation = Path.GetDirectoryName(strDestLocation) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(strDestLocation) + strExtension;
+                    strDestLocation = Path.Combine(Path.GetDirectoryName(strDestLocation) ?? string.Empty, Path.GetFileNameWithoutExtension(strDestLocation) + strExtension);
                 }
                 catch
                 {

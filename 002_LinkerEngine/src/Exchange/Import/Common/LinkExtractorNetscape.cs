@@ -80,8 +80,11 @@ namespace Linker.Engine.Exchange.Import.Common
                         }
                     }
                     break;
-                case TagID.TagDL:
                 case TagID.TagH3:
+                    // A folder heading ends the previous link, so its description is not applied there.
+                    _linkExCurrent = null;
+                    break;
+                case TagID.TagDL:
                 default:
                     break;
             }

@@ -27,11 +27,12 @@ namespace Linker.Engine.Exchange.Import.Parser
         {
             // Nothing is imported when the source has no matching processor, but GetProcessor
             // itself always returns one, falling back to plain text.
-            ParserText processor = GetProcessor(srcSupplier.Name, textReader);
+            string content = textReader.ReadToEnd();
+            ParserText processor = GetProcessor(srcSupplier.Name, new StringReader(content));
 
             if (processor != null)
             {
-                processor.ParseText(monitor, srcSupplier, textReader);
+                processor.ParseText(monitor, srcSupplier, new StringReader(content));
             }
         }
         public ParserText GetProcessor(string filePath, TextReader textReader)
@@ -40,8 +41,8 @@ namespace Linker.Engine.Exchange.Import.Parser
             {
                 case ".htm":
                 case ".html":
-                    // This check reads the first line from the same reader, so the chosen parser
-                    // starts on the second line.
+                    // This check reads the first line from the given reader; ParseText hands the
+                    // chosen parser a fresh reader over the whole text.
                     if (LinkExtractorNetscape.IsNetScapeBookmarksFile(textReader))
                     {
                         return ProcessHTMLNetScape;

@@ -40,7 +40,7 @@ namespace Linker.Engine.Helper
                     {
                         TypeConverter descriptor = TypeDescriptor.GetConverter(typeof(T));
                         // Types whose converter cannot read strings fall back to the default.
-                        value = descriptor.CanConvertFrom(typeof(string)) ? (T)descriptor.ConvertFrom(setting) : objDefault;
+                        value = descriptor.CanConvertFrom(typeof(string)) ? (T)descriptor.ConvertFrom(null, CultureInfo.InvariantCulture, setting) : objDefault;
                     }
                 }
                 catch { /* do nothing, we will return default value */ }

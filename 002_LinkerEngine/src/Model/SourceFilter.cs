@@ -107,10 +107,13 @@ namespace Linker.Engine.Model
         {
             unchecked
             {
-                // This is the reference hash of the set, so two filters that are equal by
-                // SetEquals usually get different hash codes and will not match as dictionary
-                // keys.
-                return ( _tagsInclude != null ? _tagsInclude.GetHashCode() : 0 );
+                // Order-independent sum of the element hashes, so two filters that are equal by
+                // SetEquals get the same hash code and match as dictionary keys.
+                int intHash = 0;
+                if ( _tagsInclude != null )
+                    foreach ( Tag tag in _tagsInclude )
+                        intHash += _tagsInclude.Comparer.GetHashCode( tag );
+                return intHash;
             }
         }
 

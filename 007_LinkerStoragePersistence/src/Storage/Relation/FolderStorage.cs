@@ -52,16 +52,18 @@ namespace Linker.Storage.Persistence.Storage.Relation
             List<Folder> list;
 
             string strSQLChildren = _crudOperator.SelectStatement;
-            // The subquery groups by parent and name but the outer filter matches on name only, so
-            // a folder named like a duplicate elsewhere is also returned.
-            strSQLChildren += @"WHERE Name IN (SELECT Name FROM Folder GROUP BY ParentID, Name HAVING COUNT(ID) > 1) AND DateDeleted IS NULL ORDER BY ID";
+            // Only live folders count, and parent and name are matched together, so a folder named
+            // like a duplicate elsewhere is not returned.
+            strSQLChildren += @"WHERE (ParentID, Name) IN (SELECT ParentID, Name FROM Folder WHERE DateDeleted IS NULL GROUP BY ParentID, Name HAVING COUNT(ID) > 1) AND DateDeleted IS NULL ORDER BY ID";
 
             foreach (FolderEntity item in _crudOperator.FetchWhere(_scopeConnection, strSQLChildren))
             {
-                if (!dicDuplicates.TryGetValue(item.Name, out list))
+                // Keyed by parent and name, so duplicates under different parents stay apart.
+                string strKey = item.ParentID + "/" + item.Name;
+                if (!dicDuplicates.TryGetValue(strKey, out list))
                 {
                     list = new List<Folder>();
-                    dicDuplicates[item.Name] = list;
+                    dicDuplicates[strKey] = list;
                 }
                 list.Add(item.ToDTO());
             }

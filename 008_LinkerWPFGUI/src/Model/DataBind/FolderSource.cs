@@ -174,6 +174,13 @@ namespace Linker.WPFGUI.Model.DataBind
 
             _trackerLoad = null;
 
+            // A full load cancelled this fetch, so its result is dropped and the full load runs.
+            if(_bReprocess)
+                {
+                StartFetchDeltaFolders(true, false);
+                return;
+                }
+
             FetchDeltaFoldersResult result = tracker.Result;
             switch(result.Change)
                 {
@@ -200,15 +207,6 @@ namespace Linker.WPFGUI.Model.DataBind
                 }
             // The stored record becomes the base for the next delta fetch.
             _deltaRecord = result.ChangeMonitor;
-
-            // _bReprocess is set only when a full load cancelled the fetch that just completed.
-            // That full load cleared _deltaRecord, but this line has just set it again, so the
-            // rerun is a delta fetch from the new record and asks for a sync list only if this
-            // result had one.
-            if(_bReprocess)
-                {
-                StartFetchDeltaFolders(false, result.FoldersSync != null);
-                }
             }
 
         }

@@ -198,6 +198,13 @@ namespace Linker.WPFGUI.Model.DataBind
 
             _trackerLoad = null;
 
+            // A full load cancelled this fetch, so its result is dropped and the full load runs.
+            if (_bReprocess)
+                {
+                StartFetchDeltaTags(true, false);
+                return;
+                }
+
             FetchDeltaTagsResult result = tracker.Result;
             switch (result.Change)
                 {
@@ -223,12 +230,6 @@ namespace Linker.WPFGUI.Model.DataBind
                     }
                 }
             _deltaRecord = result.ChangeMonitor;
-
-            // The delta record set just above becomes the base of the rerun.
-            if (_bReprocess)
-                {
-                StartFetchDeltaTags(false, result.TagsSync != null);
-                }
             }
 
 

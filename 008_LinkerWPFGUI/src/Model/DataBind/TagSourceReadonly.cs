@@ -113,17 +113,24 @@ namespace Linker.WPFGUI.Model.DataBind
             }
 
         /// <summary>
-        /// Unlike the other sources there is no disposed check here, so a completion that arrives
-        /// after DisposeObject ran reaches the loops below with _tagCollection set to null.
+        /// A completion that arrives after DisposeObject ran finds _tagCollection set to null
+        /// and is ignored.
         /// </summary>
         void SyncFetchTagUpdatesComplete(ITracker<FetchDeltaTagsResult> tracker)
             {
-            if (tracker != _trackerLoad)
+            if (tracker != _trackerLoad || _tagCollection == null)
                 {
                 return;
                 }
 
             _trackerLoad = null;
+
+            // A full load cancelled this fetch, so its result is dropped and the full load runs.
+            if (_bReprocess)
+                {
+                StartFetchDeltaTags(true, false);
+                return;
+                }
 
             FetchDeltaTagsResult result = tracker.Result;
             switch(result.Change)
@@ -158,11 +165,6 @@ namespace Linker.WPFGUI.Model.DataBind
                     }
                 }
             _deltaRecord = result.ChangeMonitor;
-
-            if (_bReprocess)
-                {
-                StartFetchDeltaTags(false, result.TagsSync != null);
-                }
             }
 
         }

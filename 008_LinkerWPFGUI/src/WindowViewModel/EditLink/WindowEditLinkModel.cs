@@ -1457,7 +1457,7 @@ namespace Linker.WPFGUI.WindowViewModel.EditLink
       }
       catch (InternetFetchException exInetFetch)
       {
-        if (exInetFetch.Result.Status == ResponseStatus.BadRequest || exInetFetch.Result.Status == ResponseStatus.NotFound)
+        if (_linkEdit != null && (exInetFetch.Result.Status == ResponseStatus.BadRequest || exInetFetch.Result.Status == ResponseStatus.NotFound))
         {
           // Only NotFound and BadRequest mark the icon as missing and clear its path; every
           // failure drops the bytes and the image.

@@ -770,6 +770,11 @@ namespace Linker.WPFGUI.WindowViewModel.Import
             }
 
             this._openDocuments.SetSelectedItems(item => Equals(item, args.Item.Model));
+
+            if (this._importTarget == ImportTarget.DocumentOpen && !Equals(this.LinkerDocument, this._openDocuments.FirstSelectedEntry()?.Model))
+            {
+                this.Target_Close();
+            }
         }
 
         private void _linksAnchorModel_LinkCheckChangedChanged(object sender, EventArgs e)
@@ -1036,14 +1041,15 @@ namespace Linker.WPFGUI.WindowViewModel.Import
         }
 
         /// <summary>
-        /// Cancelling only signals the tracker and does not clear it, so Background_IsActive stays
-        /// true until the completion callback runs and sets TaskTrack to null.
+        /// Cancelling signals the tracker and clears it, so a late completion callback from the
+        /// cancelled extraction no longer matches the current tracker and is ignored.
         /// </summary>
         private void Background_Cancel(bool killData)
         {
             if (this._trackerLinks != null)
             {
                 this._trackerLinks.Cancel();
+                this.TaskTrack = null;
             }
 
             if (killData)
@@ -1094,6 +1100,11 @@ namespace Linker.WPFGUI.WindowViewModel.Import
             // so the late result is dropped instead of being applied to a model that no longer
             // exists.
             if (this._linksAnchorModel == null)
+            {
+                return;
+            }
+
+            if (!ReferenceEquals(tracker, this._trackerLinks))
             {
                 return;
             }

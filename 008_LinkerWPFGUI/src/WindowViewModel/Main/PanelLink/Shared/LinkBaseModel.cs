@@ -142,7 +142,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink.Shared {
             // example before the list view exists.
             LinkContainer = Zone.Registery.Locate<ILinkContainer>();
             if(_linkContainer!=null) {
-                _linkSelection.UpdateList(_linkContainer.GetSelectedLinks().Select( l=>l.URL));
+                _linkSelection.UpdateList(_linkContainer.GetSelectedLinks()?.Select( l=>l.URL));
                 // Raised unconditionally on alignment so the derived panel always starts its first
                 // fetch.
                 OnSelectionChanged();

@@ -780,7 +780,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
         public override DisplayElements Elements => DisplayElements.AutoFile_Any;
 
         /// <summary>
-        /// The panel is refreshed at this frequency, and each refresh reloads the shared list from
+        /// The panel is refreshed at this frequency, and each refresh checks the shared list against
         /// disk.
         /// </summary>
         public override int Frequency => 750;
@@ -1071,14 +1071,28 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
                 SetChecks(_viewAutoFilesDocument, LinkerDocument.GetSetting<string>("AutoFile/ChecksDocument", string.Empty));
             }
 
+            // A refresh leaves the list alone while a rename is open or when the stored rule sets
+            // match the listed ones, so ticks and selection are kept.
+            var sharedEntries = _autoFilerSourceShared.FetchAutoFilerEntrys().ToList();
+            if (sharedOnly && (_viewAutoFilesEditing != null
+                || (sharedEntries.Count == _viewAutoFilesShared.Count
+                    && sharedEntries.All(e => _viewAutoFilesShared.Find(e.ID)?.Name == e.Name))))
+            {
+                return;
+            }
+            // A refresh carries over the current ticks rather than the saved ones.
+            string checksShared = sharedOnly
+                ? GetChecks(_viewAutoFilesShared)
+                : LinkerDocument.GetSetting<string>("AutoFile/ChecksShared", string.Empty);
+
             // The shared list is cleared and reloaded from the store, so any selection or edit
             // state held by its items is rebuilt.
             _viewAutoFilesShared.Clear();
             if (_viewAutoFilesShared != null)
             {
-                _viewAutoFilesShared.Load(_autoFilerSourceShared.FetchAutoFilerEntrys());
+                _viewAutoFilesShared.Load(sharedEntries);
             }
-            SetChecks(_viewAutoFilesShared, LinkerDocument.GetSetting<string>("AutoFile/ChecksShared", string.Empty));
+            SetChecks(_viewAutoFilesShared, checksShared);
         }
 
         private void SaveSettings()

@@ -179,6 +179,11 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
                     if (_linkerDocumentLZ != null)
                     {
                         _refreshManager.Remove(this);
+                        if (_trackerLoad != null)
+                        {
+                            _trackerLoad.Cancel();
+                            _trackerLoad = null;
+                        }
                         _linkerDocumentLZ.AsyncUpdate.Processor.TaskStarting -= Processor_TaskStarting;
                         _linkerDocumentLZ.AsyncUpdate.Processor.TaskComplete -= Processor_TaskComplete;
 
@@ -917,7 +922,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelLink
                 _bTidyTags = false;
                 // The flag is reset before starting, so one tidy covers every deletion reported
                 // since the last tick.
-                LinkerDocumentLZ.AsyncUpdate.StartTagRemoveEmpty();
+                LinkerDocumentLZ?.AsyncUpdate.StartTagRemoveEmpty();
             }
 
             _refreshManager.Pump();

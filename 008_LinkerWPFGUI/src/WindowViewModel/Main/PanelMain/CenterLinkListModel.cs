@@ -629,6 +629,10 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain
             {
                 return false;
             }
+            if (_sourceSelection == null)
+            {
+                return false;
+            }
             return Engine.Exchange.InteractiveExchange.HasClipboardData();
         }
 

@@ -328,8 +328,9 @@ namespace Linker.WPFGUI.WindowViewModel.Main
                         if (_trafficMonitorService == null)
                         {
                             _trafficMonitorService = ZoneApplication.Current.Services.Locate<ITrafficMonitorService>();
-                            _trafficMonitorService.StatusChanged += _trafficMonitorService_StatusChanged;
                         }
+                        _trafficMonitorService.StatusChanged -= _trafficMonitorService_StatusChanged;
+                        _trafficMonitorService.StatusChanged += _trafficMonitorService_StatusChanged;
 
                         // The link list is only created when it is not already showing, so
                         // switching between documents does not rebuild the center panel

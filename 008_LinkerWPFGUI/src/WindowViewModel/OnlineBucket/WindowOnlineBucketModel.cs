@@ -812,7 +812,7 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket
 
       private ItemSelectSync<string, BucketShare> ResolveContextShareItem(object objParams)
          {
-         return objParams as ItemEditSync<string, BucketShare>;
+         return objParams as ItemSelectSync<string, BucketShare>;
          }
 
       #endregion
@@ -853,7 +853,7 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket
             }
 
          // handle success
-         if (task.IsFaulted == false)
+         if (task.Status == TaskStatus.RanToCompletion)
             {
             // configure all tokens
             _tokenSet = ((Task<TokenSet>)task).Result;
@@ -904,7 +904,7 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket
             }
 
          // handle success
-         if (task.IsFaulted == false)
+         if (task.Status == TaskStatus.RanToCompletion)
             {
             // accept results
             List<Linker.Online.Model.Shared.Query.Bucket> listBuckets = ((Task<List<Linker.Online.Model.Shared.Query.Bucket>>)task).Result;
@@ -955,7 +955,7 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket
             }
 
          // handle success
-         if (task.IsFaulted == false)
+         if (task.Status == TaskStatus.RanToCompletion)
             {
             var bucket = ((Task<Linker.Online.Model.Shared.Query.Bucket>)task).Result;
             UpdateBucketList(bucket);
@@ -1047,7 +1047,7 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket
          TaskClose(task);
 
          // use result if complete
-         if (task.IsFaulted == false)
+         if (task.Status == TaskStatus.RanToCompletion)
             {
             // CompareBucket may return null, and then no similarity text is shown. A value such as
             // 87.5 is displayed as "Similarity: 87.5%".
@@ -1073,7 +1073,7 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket
             return;
 
          // fetch shares (can only read with super auth)
-         if (_tokenSet != null && bucketItem.IsOwner)
+         if (_tokenSet != null && bucketItem != null && bucketItem.IsOwner)
             {
             OpenRemoteClientSecure();
             TaskOpen(_remoteClientSecure.Buckets.BucketListShares(bucketItem.ID)).ContinueWith(ShareFetchComplete, _taskScheduler);
@@ -1103,7 +1103,7 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket
             }
 
          // handle success
-         if (task.IsFaulted == false)
+         if (task.Status == TaskStatus.RanToCompletion)
             {
             // accept results
             List<LynxUserShare> listShares = ((Task<List<LynxUserShare>>)task).Result;
@@ -1160,7 +1160,10 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket
 
          // reset local value
          if (CurrentBucket != null)
+            {
+            _bucketShares = null;
             ShareFetchStart(CurrentBucket);
+            }
          }
 
       //------------------------------------------------------------

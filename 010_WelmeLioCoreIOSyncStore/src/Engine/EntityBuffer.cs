@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 using WelmeLio.Core.IO.SyncStore.Helper;
@@ -118,9 +119,10 @@ namespace WelmeLio.Core.IO.SyncStore.Engine
             // bytes to read into.
             this._memoryStream.SetLength(requiredSize);
             var buffer = this._memoryStream.GetBuffer();
-            // The byte count returned is not checked, so a short read leaves stale bytes in the
-            // tail of the buffer.
-            streamSource.Read(buffer, 0, requiredSize);
+            // Reads repeat until requiredSize bytes arrive; if the source ends early the length is
+            // trimmed to the bytes actually read.
+            int total = streamSource.ReadAtLeast(buffer.AsSpan(0, requiredSize), requiredSize, false);
+            this._memoryStream.SetLength(total);
 
             // Invalidate the checksum.
             this._checkSum = null;

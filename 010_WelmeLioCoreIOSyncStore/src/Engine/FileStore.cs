@@ -324,8 +324,8 @@ namespace WelmeLio.Core.IO.SyncStore.Engine
         }
 
         /// <summary>
-        /// Lists by type-name prefix, so data files of another entity whose name starts with the
-        /// same text are matched as well.
+        /// Lists by type-name prefix, then deletes only files named "&lt;TypeName&gt;-...", so data
+        /// files of another entity whose name starts with the same text are kept.
         /// </summary>
         private void OldFileCleanup(string fileExcept)
         {
@@ -333,7 +333,7 @@ namespace WelmeLio.Core.IO.SyncStore.Engine
             var files = ListUpdateFiles(type);
             for (var i = 0; i < files.Count; i++)
             {
-                if (!string.Equals(files[i],fileExcept))
+                if (files[i].StartsWith(type.Name + "-", StringComparison.Ordinal) && !string.Equals(files[i],fileExcept))
                 {
                     _fileStore.Delete(files[i]);
                 }

@@ -51,17 +51,29 @@ namespace Linker.Tests.Engine.Actions
             Assert.Null(Find(document, "Archive/Plans"));
 
             Folder dupFirst = storage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Dup"));
-            Folder dupSecond = storage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Dup"));
+            // adding under a taken name gives the folder there, so the duplicate is made by a rename
+            Folder dupSecond = storage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Dup 2"));
+            dupSecond.Name = "Dup";
+            storage.FolderStorage.UpdateItem(dupSecond);
+            Folder dupElsewhere = storage.FolderStorage.AddItem(merged.ID, Folder.Create(merged.ID, "Dup"));
             storage.LinkFolderStorage.UpdateFolders(lngA, new[] { dupSecond.ID }, false);
             EngineZone.Run<FolderRemoveDuplicateResult>(done => document.AsyncUpdate.StartFolderRemoveDuplicate(done));
             Assert.Single(storage.FolderStorage.FetchChildren(KnownFolder.Home), o => o.Name == "Dup");
             Assert.Contains(storage.FolderStorage.FetchChildren(KnownFolder.Home).Single(o => o.Name == "Dup").ID, storage.LinkFolderStorage.FetchFolderIDs(lngA));
+            // a folder named like a duplicate under another parent is left alone
+            Assert.Contains(storage.FolderStorage.FetchChildren(merged.ID), o => o.ID == dupElsewhere.ID);
 
             EngineZone.Run<FolderRemoveEmptyResult>(done => document.AsyncUpdate.StartFolderRemoveEmpty(done));
             Assert.Null(Find(document, "Archive"));
             Assert.Null(Find(document, "Work"));
             EngineZone.Run<FolderDeleteResult>(done => document.AsyncUpdate.StartFolderDelete(new[] { merged }, done));
             Assert.Null(Find(document, "Merged"));
+
+            // a copy into the folder's own subtree is copied once
+            new ContextLocation(storage).GetFolder("Loop/Inner", true);
+            EngineZone.Run<FolderCopyResult>(done => document.AsyncUpdate.StartFolderCopy(Find(document, "Loop"), "Loop/Inner", done));
+            Assert.NotNull(Find(document, "Loop/Inner/Loop/Inner"));
+            Assert.Null(Find(document, "Loop/Inner/Loop/Inner/Loop"));
         }
 
         [Fact]

@@ -60,6 +60,17 @@ namespace Linker.Tests.Engine.AutoFile
             filer.UndoBroker.UndoStack.Redo();
             Assert.Equal("renamed", filer.Rules.Single().Name);
             Assert.True(filer.HasChanged());
+
+            // a move up, as the rule set editor makes it, is undone, redone and undone again
+            Rule_LinkDelete second = new Rule_LinkDelete();
+            filer.Rules.Add(second);
+            filer.Rules.MoveItem(1, -1);
+            filer.UndoBroker.UndoStack.Undo();
+            Assert.Same(second, filer.Rules[1]);
+            filer.UndoBroker.UndoStack.Redo();
+            Assert.Same(second, filer.Rules[0]);
+            filer.UndoBroker.UndoStack.Undo();
+            Assert.Same(second, filer.Rules[1]);
         }
     }
 }

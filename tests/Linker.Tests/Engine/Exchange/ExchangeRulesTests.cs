@@ -22,6 +22,7 @@ namespace Linker.Tests.Engine.Exchange
                 Assert.Equal(Path.Combine(strFolder, "links.html"), ExchangeProcessor.CleanExportName(ExportFormat.HTMLNetScape, strFile));
                 Assert.Equal(Path.Combine(strFolder, "links.htm"), ExchangeProcessor.CleanExportName(ExportFormat.Content, strFile));
                 Assert.Equal(string.Empty, ExchangeProcessor.CleanExportName(ExportFormat.XML, " "));
+                Assert.Equal("links.xml", ExchangeProcessor.CleanExportName(ExportFormat.XML, "links.txt"));
                 Assert.True(ExchangeProcessor.ExportPathIsValid(ExportFormat.XML, Path.Combine(strFolder, "out.xml")));
                 Assert.False(ExchangeProcessor.ExportPathIsValid(ExportFormat.Linker, string.Empty));
 

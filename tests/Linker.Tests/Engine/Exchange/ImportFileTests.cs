@@ -27,6 +27,7 @@ namespace Linker.Tests.Engine.Exchange
             "        <DD>About A\n" +
             "    </DL><p>\n" +
             "    <DT><A HREF=\"https://example.net/\">Net</A>\n" +
+            "    <DT><H3>Later</H3>\n    <DD>About the folder\n" +
             "</DL><p>\n";
 
         private static ImportExtractResult Extract(ImportSource importSource, params string[] astrPaths)
@@ -49,6 +50,7 @@ namespace Linker.Tests.Engine.Exchange
             Assert.Equal(new[] { "blue", "red" }, linkA.Tags);
             Assert.Equal("About A", linkA.MetaData.GetValue(MetaID.PageDescription, string.Empty));
             Assert.False(links["https://example.net/"].HasFolders);
+            Assert.Equal(string.Empty, links["https://example.net/"].MetaData.GetValue(MetaID.PageDescription, string.Empty));
 
             using (LinkerDocument document = ExchangeFixture.NewDocument("red", "blue", "new"))
             {
@@ -77,10 +79,11 @@ namespace Linker.Tests.Engine.Exchange
                 "<LinkerDataExchange>\n <Folder Name=\"Work\">\n  <Link Name=\"Xml link\" URL=\"https://example.com/xml\">\n" +
                 "   <Tags>red,blue</Tags>\n   <PageRating>4</PageRating>\n  </Link>\n </Folder>\n</LinkerDataExchange>\n");
             File.WriteAllText(Path.Combine(strFolder, "notes.txt"), "Read https://example.com/text today.\n");
+            File.WriteAllText(Path.Combine(strFolder, "one line.html"), "<html><body><a href=\"https://example.com/minified\">Minified</a></body></html>");
 
             LinkExCollection links = Extract(ImportSource.File, Directory.GetFiles(strFolder)).Links;
 
-            Assert.Equal(5, links.Count);
+            Assert.Equal(6, links.Count);
             Assert.Equal(("A page", "page.htm"), (links["https://example.com/page"].Name, links["https://example.com/page"].Folders.Single()));
             Assert.Equal("Fav site", links["https://example.com/fav"].Name);
             Assert.False(links["https://example.com/fav"].HasFolders);
@@ -90,6 +93,7 @@ namespace Linker.Tests.Engine.Exchange
             Assert.Equal(("Xml link", "Work", 4), (linkXml.Name, linkXml.Folders.Single(), linkXml.MetaData.GetValue(MetaID.PageRating, 0)));
             Assert.Equal(new[] { "blue", "red" }, linkXml.Tags);
             Assert.Equal("notes.txt", links["https://example.com/text"].Folders.Single());
+            Assert.Equal("Minified", links["https://example.com/minified"].Name);
         }
 
         [Fact]

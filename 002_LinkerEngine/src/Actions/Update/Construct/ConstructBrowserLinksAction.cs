@@ -48,7 +48,7 @@ namespace Linker.Engine.Actions.Update.Construct
         public void Execute(Monitor<ConstructBrowserLinksParams, ConstructBrowserLinksResult> monitor)
         {
             BufferTarget bufferLinks = null;
-            LinkExCollection linkCollection = new LinkExCollection(); ;
+            LinkExCollection linkCollection = new LinkExCollection();
             int count = 0;
             HashSet<string> filesToDelete = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 

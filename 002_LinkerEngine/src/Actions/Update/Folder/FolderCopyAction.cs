@@ -127,6 +127,8 @@ namespace Linker.Engine.Actions.Update.Folder
 					if (!monitor.Running)
 						return;
 
+					// A destination inside the source makes the new copy one of its children; it
+					// is not copied again.
 					if (folderSrcChild.ID == _copyRootID)
 						continue;
 

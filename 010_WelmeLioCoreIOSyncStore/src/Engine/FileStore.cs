@@ -324,8 +324,7 @@ namespace WelmeLio.Core.IO.SyncStore.Engine
         }
 
         /// <summary>
-        /// Lists by type-name prefix, then deletes only files named "&lt;TypeName&gt;-...", so data
-        /// files of another entity whose name starts with the same text are kept.
+        /// Deletes the type's data files except the one named.
         /// </summary>
         private void OldFileCleanup(string fileExcept)
         {
@@ -333,7 +332,7 @@ namespace WelmeLio.Core.IO.SyncStore.Engine
             var files = ListUpdateFiles(type);
             for (var i = 0; i < files.Count; i++)
             {
-                if (files[i].StartsWith(type.Name + "-", StringComparison.Ordinal) && !string.Equals(files[i],fileExcept))
+                if (!string.Equals(files[i],fileExcept))
                 {
                     _fileStore.Delete(files[i]);
                 }
@@ -355,8 +354,9 @@ namespace WelmeLio.Core.IO.SyncStore.Engine
         private List<string> ListUpdateFiles(Type typeEntity)
         {
             // Only names ending in ".data" are kept, which excludes the header from listing and
-            // deletion.
-            var list = _fileStore.List(typeEntity.Name)
+            // deletion. The prefix ends with the "-" of the data file names, so the files of
+            // another entity whose name starts with the same text are not listed.
+            var list = _fileStore.List(typeEntity.Name + "-")
                 .Where((name) =>
                 {
                     return name.EndsWith(".data");

@@ -59,5 +59,15 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Mapper
                    Object.Equals(versionSync.CheckServerVersion, blockVersion.CheckVersion) &&
                    Object.Equals(versionSync.MaxServerVersion, blockVersion.MaxVersion);
         }
+
+        /// <summary>
+        /// The read position one below the lower of the two minimum versions, so that range is
+        /// read again; 0 when either minimum is missing or 0.
+        /// </summary>
+        public static ulong RereadVersion(VersionSync versionSync, BlockVersion blockVersion)
+        {
+            ulong minServerVersion = Math.Min(versionSync.MinServerVersion ?? 0, blockVersion?.MinVersion ?? 0);
+            return minServerVersion > 0 ? minServerVersion - 1 : 0;
+        }
     }
 }

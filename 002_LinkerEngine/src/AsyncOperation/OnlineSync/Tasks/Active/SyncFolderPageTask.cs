@@ -129,9 +129,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active
                                 // versions so the whole range is fetched again. Example: local min
                                 // 40 and server min 25 give 24. If either min is 0 reading
                                 // restarts at 0.
-                                ulong minServerVersion = Math.Min(localMax.MinServerVersion ?? 0, changes.VersionTotal?.MinVersion ?? 0);
-                                ulong lastServerVersion = minServerVersion > 0 ? minServerVersion - 1 : 0;
-                                manager.ReadVersions[Entity] = lastServerVersion;
+                                manager.ReadVersions[Entity] = VersionMapperActive.RereadVersion(localMax, changes.VersionTotal);
                                 // Rows whose server version falls outside the server's current
                                 // min-max range are flagged, since the server no longer reports
                                 // them.

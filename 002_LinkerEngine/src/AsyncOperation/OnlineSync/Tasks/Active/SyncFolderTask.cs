@@ -113,10 +113,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active {
 						storageVersion = storage.FolderStorage.SyncMaxServerVersion();
 
 						if (!VersionMapperActive.Equals(storageVersion, serverChanges.VersionTotal)) {
-							var minServerVersion = Math.Min(
-							  storageVersion.MinServerVersion ?? 0,
-							  serverChanges.VersionTotal?.MinVersion ?? 0);
-							manager.ReadVersions[Entity] = minServerVersion > 0 ? minServerVersion - 1 : 0;
+							manager.ReadVersions[Entity] = VersionMapperActive.RereadVersion(storageVersion, serverChanges.VersionTotal);
 
 							storage.FolderStorage.MarkOutsideServerVersion(
 							  serverChanges.VersionTotal?.MinVersion ?? 0,

@@ -97,9 +97,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active
                                 // Steps back to one below the smaller minimum so everything from
                                 // there is pulled again, for example local 40 and server 25 give
                                 // 24. A zero min stays at zero.
-                                ulong minServerVersion = Math.Min(localMax.MinServerVersion ?? 0, changes.VersionTotal?.MinVersion ?? 0);
-                                ulong lastServerVersion = minServerVersion > 0 ? minServerVersion - 1 : 0;
-                                manager.ReadVersions[Entity] = lastServerVersion;
+                                manager.ReadVersions[Entity] = VersionMapperActive.RereadVersion(localMax, changes.VersionTotal);
                                 // Marks local rows whose server version lies outside the range the
                                 // server now reports.
                                 storage.LinkStorage.MarkOutsideServerVersion(changes.VersionTotal?.MinVersion ?? 0, changes.VersionTotal?.MaxVersion ?? 0);

@@ -125,9 +125,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active
                                 // Rewinds to one below the lower of the local and server minimum
                                 // versions, for example 40 and 25 give 24, so that range is
                                 // fetched again; a zero min gives 0.
-                                ulong minServerVersion = Math.Min(localMax.MinServerVersion ?? 0, changes.VersionTotal?.MinVersion ?? 0);
-                                ulong lastServerVersion = minServerVersion > 0 ? minServerVersion - 1 : 0;
-                                manager.ReadVersions[Entity] = lastServerVersion;
+                                manager.ReadVersions[Entity] = VersionMapperActive.RereadVersion(localMax, changes.VersionTotal);
                                 // Flags local rows outside the server's current version range.
                                 storage.TagPageStorage.MarkOutsideServerVersion(changes.VersionTotal?.MinVersion ?? 0, changes.VersionTotal?.MaxVersion ?? 0);
                             }

@@ -124,9 +124,7 @@ namespace Linker.Engine.AsyncOperation.OnlineSync.Tasks.Active
                             {
                                 // Rewinds to one below the smaller minimum version so that range
                                 // is pulled again, for example 40 and 25 give 24; a zero min gives 0.
-                                ulong minServerVersion = Math.Min(localMax.MinServerVersion ?? 0, changes.VersionTotal?.MinVersion ?? 0);
-                                ulong lastServerVersion = minServerVersion > 0 ? minServerVersion - 1 : 0;
-                                manager.ReadVersions[Entity] = lastServerVersion;
+                                manager.ReadVersions[Entity] = VersionMapperActive.RereadVersion(localMax, changes.VersionTotal);
                                 // Flags tags whose server version lies outside the server's
                                 // reported range.
                                 storage.TagStorage.MarkOutsideServerVersion(changes.VersionTotal?.MinVersion ?? 0, changes.VersionTotal?.MaxVersion ?? 0);

@@ -453,15 +453,16 @@ namespace Linker.Engine.AsyncOperation.OnlineSync
                 else
                     _entitiesNeedingSync |= syncTaskSender.Entity;
 
-                if (directionPull)
-                {
-                    OnEntitiesSynced(syncTaskSender.Entity);
-                }
-
                 // Cleanup starts only once no entity is left pending, not after each task.
                 bNeedsCleanup = _entitiesNeedingSync == SyncEntity.None;
 
                 AppLog.Output.WriteInformation($"Complete - entities: {_entitiesNeedingSync}");
+            }
+
+            // Raised outside the lock, so a handler may wait on a thread that takes SyncObject.
+            if (directionPull)
+            {
+                OnEntitiesSynced(syncTaskSender.Entity);
             }
 
             if (bNeedsCleanup)

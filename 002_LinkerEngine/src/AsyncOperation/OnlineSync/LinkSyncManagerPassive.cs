@@ -429,15 +429,15 @@ namespace Linker.Engine.AsyncOperation.OnlineSync
                 else
                     _entitiesActiveSync |= syncTaskSender.Entity;
 
-                if (pullComplete)
-                    OnEntitiesSynced(syncTaskSender.Entity);
-
                 // Computed under the lock, but the state is changed outside it, because the State
                 // setter raises StateChanged.
                 allComplete = _entitiesActiveSync == SyncEntity.None;
 
                 AppLog.Output.WriteInformation(string.Format("Complete - entities: {0}", _entitiesActiveSync), "Sync Manager");
             }
+            // Raised outside the lock, so a handler may wait on a thread that takes SyncObject.
+            if (pullComplete)
+                OnEntitiesSynced(syncTaskSender.Entity);
             if (allComplete)
                 State = ManagerState.SyncCleanup;
 

@@ -978,6 +978,11 @@ namespace Linker.WPFGUI.WindowViewModel.Import {
          if (_linksAnchorModel == null) {
             return;
          }
+         // An extract that was cancelled or replaced finishes later; its result is dropped, as
+         // for the page fetch.
+         if (tracker != _trackerLinks) {
+            return;
+         }
          ImportExtractResult result = null;
          // The tracker is cleared before the result is read. This makes Background_IsActive false,
          // so Import can become enabled once links are checked.

@@ -49,6 +49,13 @@ namespace Linker.Tests.Engine.Folders
             BoundTreeLeafSync<Guid, Folder> leafOther = tree.LocateID(folders[3].ID);
             EngineZone.Run<FolderMergeResult>(done => document.AsyncUpdate.StartFolderMerge(new[] { leafOther.Model }, leafOther.GetPath(), done));
             Assert.Equal(new[] { folders[0].ID }, storage.LinkFolderStorage.FetchFolderIDs(lngA).ToArray());
+
+            // "Merge folder to folder" with Work and its subtree into Work/Sub: Sub and Work above it keep their links
+            DocumentJobTests.AddLink(document, "http://example.com/b", "B");
+            long lngB = document.OpenLinkStorage().OpenLink("http://example.com/b").Page.ID;
+            storage.LinkFolderStorage.UpdateFolders(lngB, new[] { folders[1].ID }, true);
+            EngineZone.Run<FolderMergeResult>(done => document.AsyncUpdate.StartFolderMerge(new[] { folders[0], folders[1], folders[2] }, "Work/Sub", done));
+            Assert.Equal((folders[0].ID, folders[1].ID), (storage.LinkFolderStorage.FetchFolderIDs(lngA).Single(), storage.LinkFolderStorage.FetchFolderIDs(lngB).Single()));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -172,6 +173,9 @@ namespace Linker.Tests.Engine.Sync
             StartSync(first, host.Endpoint, bucketID);
             WaitFor(first, () => first.LinkSyncManager.State == ManagerState.Synchronised, () => "the first document did not sync");
             using LinkerDocument second = DocumentMacros.CreateDocument(EngineZone.NewPath());
+            // a handler of EntitiesSynced may wait on a thread that asks the sync state
+            ConcurrentQueue<bool> answered = new ConcurrentQueue<bool>();
+            second.LinkSyncManager.EntitiesSynced += (s, e) => answered.Enqueue(Task.Run(() => second.LinkSyncManager.State).Wait(TimeSpan.FromSeconds(5)));
             StartSync(second, host.Endpoint, bucketID);
             WaitFor(second, () => second.OpenLinkStorage().FetchCount() == 2, () => "the second document did not receive the links");
 
@@ -193,6 +197,7 @@ namespace Linker.Tests.Engine.Sync
             SyncRounds(first, 2);
             Assert.Equal(astrPlaced, funcPlaced(first));
             Assert.Equal(astrPlaced, funcPlaced(second));
+            Assert.True(!answered.IsEmpty && answered.All(b => b), "a handler of EntitiesSynced could not read the sync state");
         }
 
         [Fact]

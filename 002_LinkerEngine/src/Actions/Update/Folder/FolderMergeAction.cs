@@ -45,8 +45,8 @@ namespace Linker.Engine.Actions.Update.Folder
 	}
 
     /// <summary>
-    /// Merges every folder in FoldersMerge into one destination folder, moving their pages across
-    /// and then deleting the emptied source folders.
+    /// Merges every folder in FoldersMerge, but the destination and the folders above it, into one
+    /// destination folder, moving their pages across and then deleting the emptied source folders.
     /// </summary>
     class FolderMergeAction : IAsynAction<FolderMergeParams, FolderMergeResult>
     {
@@ -69,6 +69,8 @@ namespace Linker.Engine.Actions.Update.Folder
                 {
                     foreach (var folderMerge in monitor.Parameter.FoldersMerge)
                     {
+                        // The destination and the folders above it are not merged into it.
+                        if (navigateTo.Contains(folderMerge)) continue;
                         // Pages must be transferred before the folders are deleted below,
                         // otherwise the links would lose their folder.
                         linkerStorage.LinkFolderStorage.TransferPages(folderMerge.ID, dest.ID, true);
@@ -76,6 +78,7 @@ namespace Linker.Engine.Actions.Update.Folder
 
                     foreach (var folderMerge in monitor.Parameter.FoldersMerge)
                     {
+                        if (navigateTo.Contains(folderMerge)) continue;
                         // Deleting runs as a separate pass so that every transfer has finished
                         // before any source folder is removed.
                         linkerStorage.FolderStorage.DeleteItem(folderMerge);

@@ -581,8 +581,8 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelPopup
             {
                 // Error and Timeout clear the recorded icon path; for any failure, the shown icon
                 // falls back to the default resource.
-                if ((ex.Result.Status == ResponseStatus.Unknown)
-                    || (ex.Result.Status == ResponseStatus.TimedOut))
+                if ((_linkEdit != null) && ((ex.Result.Status == ResponseStatus.Unknown)
+                    || (ex.Result.Status == ResponseStatus.TimedOut)))
                 {
                     _linkEdit.EnsureOnline();
                     _linkEdit.SiteOnline.IconStatus = Storage.Contract.Constant.IconOnlineState.None;

@@ -11,9 +11,8 @@ namespace Linker.WPFGUI.WindowViewModel.OnlineBucket.Helper
     {
         public static Decimal CompareBucket(BucketSummary bucketSummary, SummarySync summarySync)
         {
-            // Here an empty side scores a full 1.0, unlike the passive comparison, which returns
-            // no score.
-            if ((bucketSummary.Tags.Count == 0 && bucketSummary.Folders.Count == 0) || (summarySync.Tags.Count == 0 && summarySync.Folders.Count == 0))
+            // Two empty sides score a full 1.0; one empty side shares nothing and scores 0.
+            if ((bucketSummary.Tags.Count == 0 && bucketSummary.Folders.Count == 0) && (summarySync.Tags.Count == 0 && summarySync.Folders.Count == 0))
             {
                 return 1.0m;
             }

@@ -84,7 +84,7 @@ namespace Linker.WPFGUI.WindowViewModel.Main.PanelMain.LinkListView
         {
           imageIcon = cahceEntry.Image;
         }
-        else if (cahceEntry.CacheState == IconCacheState.CacheMiss)
+        else if (bDownloadIfMissing && cahceEntry.CacheState == IconCacheState.CacheMiss)
         {
           cahceEntry.CacheState = IconCacheState.Loading;
           strDownload = linkFetch.IconPath;
